@@ -1,0 +1,251 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
+using System.Resources;
+
+[DebuggerNonUserCode]
+[GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
+internal sealed class ImageResources
+{
+	private static ResourceManager resourceManager;
+	private static CultureInfo resourceCulture;
+
+	internal ImageResources()
+	{
+	}
+
+	internal static ResourceManager GetResourceManager()
+	{
+		if (object.ReferenceEquals(resourceManager, null))
+		{
+			resourceManager = new ResourceManager(StringResources.GetString(-1782767859), typeof(ImageResources).Assembly);
+		}
+		return resourceManager;
+	}
+
+	internal static CultureInfo GetResourceCulture()
+	{
+		return resourceCulture;
+	}
+
+	internal static void SetResourceCulture(CultureInfo culture)
+	{
+		resourceCulture = culture;
+	}
+
+	internal static Icon GetIcon01()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782767932), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap02()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782767914), resourceCulture);
+	}
+
+	internal static Icon GetIcon03()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782767893), resourceCulture);
+	}
+
+	internal static Icon GetIcon04()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768000), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap05()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782767976), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap06()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782767949), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap07()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768060), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap08()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768044), resourceCulture);
+	}
+
+	internal static Icon GetIcon09()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768027), resourceCulture);
+	}
+
+	internal static Icon GetIcon10()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768007), resourceCulture);
+	}
+
+	internal static Icon GetIcon11()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768121), resourceCulture);
+	}
+
+	internal static Icon GetIcon12()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768101), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap13()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768085), resourceCulture);
+	}
+
+	internal static Icon GetIcon14()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768069), resourceCulture);
+	}
+
+	internal static Icon GetIcon15()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768180), resourceCulture);
+	}
+
+	internal static Icon GetIcon16()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768154), resourceCulture);
+	}
+
+	internal static Icon GetIcon17()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768256), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap18()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768237), resourceCulture);
+	}
+
+	internal static Icon GetIcon19()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768217), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap20()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768204), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap21()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768313), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap22()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768299), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap23()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768283), resourceCulture);
+	}
+
+	internal static Icon GetIcon24()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768269), resourceCulture);
+	}
+
+	internal static Icon GetIcon25()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768379), resourceCulture);
+	}
+
+	internal static Icon GetIcon26()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768356), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap27()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782773915), resourceCulture);
+	}
+
+	internal static Icon GetIcon28()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768335), resourceCulture);
+	}
+
+	internal static Icon GetIcon29()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768445), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap30()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768424), resourceCulture);
+	}
+
+	internal static Icon GetIcon31()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768408), resourceCulture);
+	}
+
+	internal static Icon GetIcon32()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768389), resourceCulture);
+	}
+
+	internal static Icon GetIcon33()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768493), resourceCulture);
+	}
+
+	internal static Icon GetIcon34()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768478), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap35()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768462), resourceCulture);
+	}
+
+	internal static Icon GetIcon36()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768569), resourceCulture);
+	}
+
+	internal static Icon GetIcon37()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768549), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap38()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768529), resourceCulture);
+	}
+
+	internal static Icon GetIcon39()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768514), resourceCulture);
+	}
+
+	internal static Bitmap GetBitmap40()
+	{
+		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768619), resourceCulture);
+	}
+
+	internal static Icon GetIcon41()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768604), resourceCulture);
+	}
+
+	internal static Icon GetIcon42()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768587), resourceCulture);
+	}
+
+	internal static Icon GetIcon43()
+	{
+		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768697), resourceCulture);
+	}
+}

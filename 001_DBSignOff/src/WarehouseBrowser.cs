@@ -1,0 +1,511 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.ComponentModel;
+using System.Drawing;
+using System.Data;
+using System.Windows.Forms;
+using ObdeTra.DBSignOff.ScriptWarehouse;
+using ObdeTra.DBSignOff.RemotingLibrary;
+using System.Runtime.Remoting;
+
+
+public sealed partial class WarehouseBrowser : UserControl {
+    IContainer components;
+    TreeView ProjectExplorerTreeView;
+    ToolStrip ProjectExplorerToolStrip;
+    ToolStripButton ProjectExplorerAddConnectionToolStripButton;
+    ToolStripButton ProjectExplorerCloseConnectionToolStripButton;
+    ToolStripButton ProjectExplorerCommitToolStripButton;
+    DialogHost _ConnectionForm;
+    AppSession _ClientViewFacade;
+
+    //Events
+    EventHandler _AddServerClickedHandler;
+    EventHandler _RemoveServerClickedHandler;
+
+    public WarehouseBrowser() {
+        InitializeComponent();
+    }
+    protected override void Dispose(bool disposing) {
+        if (disposing && (components != null)) {
+            components.Dispose();
+        }
+        base.Dispose(disposing);
+    }
+
+    private void InitializeComponent() {
+        System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(WarehouseBrowser));
+        this.ProjectExplorerTreeView = new System.Windows.Forms.TreeView();
+        this.ProjectExplorerToolStrip = new System.Windows.Forms.ToolStrip();
+        this.ProjectExplorerAddConnectionToolStripButton = new System.Windows.Forms.ToolStripButton();
+        this.ProjectExplorerCloseConnectionToolStripButton = new System.Windows.Forms.ToolStripButton();
+        this.ProjectExplorerCommitToolStripButton = new System.Windows.Forms.ToolStripButton();
+        this.ProjectExplorerToolStrip.SuspendLayout();
+        this.SuspendLayout();
+        // 
+        // Initialize tree view control.
+        // 
+        this.ProjectExplorerTreeView.AllowDrop = true;
+        this.ProjectExplorerTreeView.BackColor = System.Drawing.SystemColors.Window;
+        this.ProjectExplorerTreeView.Cursor = System.Windows.Forms.Cursors.Default;
+        this.ProjectExplorerTreeView.Dock = System.Windows.Forms.DockStyle.Fill;
+        this.ProjectExplorerTreeView.LineColor = System.Drawing.Color.FromArgb(((int)(((byte)(160)))), ((int)(((byte)(160)))), ((int)(((byte)(160)))));
+        this.ProjectExplorerTreeView.Location = new System.Drawing.Point(0, 25);
+        this.ProjectExplorerTreeView.Name = "ProjectExplorerTreeView";
+        this.ProjectExplorerTreeView.ShowNodeToolTips = true;
+        this.ProjectExplorerTreeView.Size = new System.Drawing.Size(221, 394);
+        this.ProjectExplorerTreeView.TabIndex = 0;
+        this.ProjectExplorerTreeView.Text = "TreeView1";
+        this.ProjectExplorerTreeView.Click += new System.EventHandler(this.ProjectExplorerTreeView_Clicked);
+        // 
+        // Initialize tool strip control.
+        // 
+        this.ProjectExplorerToolStrip.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
+        this.ProjectExplorerToolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+        this.ProjectExplorerAddConnectionToolStripButton,
+        this.ProjectExplorerCloseConnectionToolStripButton,
+        this.ProjectExplorerCommitToolStripButton});
+        this.ProjectExplorerToolStrip.Location = new System.Drawing.Point(0, 0);
+        this.ProjectExplorerToolStrip.Name = "ProjectExplorerToolStrip";
+        this.ProjectExplorerToolStrip.Size = new System.Drawing.Size(221, 25);
+        this.ProjectExplorerToolStrip.TabIndex = 1;
+        this.ProjectExplorerToolStrip.Text = "ProjectExplorerToolStrip";
+        // 
+        // ProjectExplorerAddConnectionToolStripButton
+        // 
+        this.ProjectExplorerAddConnectionToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+        this.ProjectExplorerAddConnectionToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("ProjectExplorerAddConnectionToolStripButton.Image")));
+        this.ProjectExplorerAddConnectionToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+        this.ProjectExplorerAddConnectionToolStripButton.Name = "ProjectExplorerAddConnectionToolStripButton";
+        this.ProjectExplorerAddConnectionToolStripButton.Size = new System.Drawing.Size(56, 22);
+        this.ProjectExplorerAddConnectionToolStripButton.Text = "Sign In";
+        this.ProjectExplorerAddConnectionToolStripButton.Click += new System.EventHandler(this.ProjectExplorerAddConnectionToolStripButton_Clicked);
+        // 
+        // ProjectExplorerCloseConnectionToolStripButton
+        // 
+        this.ProjectExplorerCloseConnectionToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+        this.ProjectExplorerCloseConnectionToolStripButton.Image = ImageResources.GetBitmap05();
+        this.ProjectExplorerCloseConnectionToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+        this.ProjectExplorerCloseConnectionToolStripButton.Name = "ProjectExplorerCloseConnectionToolStripButton";
+        this.ProjectExplorerCloseConnectionToolStripButton.Size = new System.Drawing.Size(23, 22);
+        this.ProjectExplorerCloseConnectionToolStripButton.Text = "toolStripButton2";
+        this.ProjectExplorerCloseConnectionToolStripButton.Click += new System.EventHandler(this.ProjectExplorerCloseConnectionToolStripButton_Clicked);
+        // 
+        // ProjectExplorerCommitToolStripButton
+        // 
+        this.ProjectExplorerCommitToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+        this.ProjectExplorerCommitToolStripButton.Image = ImageResources.GetBitmap27();
+        this.ProjectExplorerCommitToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+        this.ProjectExplorerCommitToolStripButton.Name = "ProjectExplorerCommitToolStripButton";
+        this.ProjectExplorerCommitToolStripButton.Size = new System.Drawing.Size(23, 22);
+        this.ProjectExplorerCommitToolStripButton.Text = "toolStripButton1";
+        this.ProjectExplorerCommitToolStripButton.Click += new System.EventHandler(this.ProjectExplorerCommitToolStripButton_Clicked);
+        // 
+        // WarehouseBrowser
+        // 
+        this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+        this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+        this.Controls.Add(this.ProjectExplorerTreeView);
+        this.Controls.Add(this.ProjectExplorerToolStrip);
+        this.Name = "ExplorerTreeViewUserControl";
+        this.Size = new System.Drawing.Size(221, 419);
+        this.ProjectExplorerToolStrip.ResumeLayout(false);
+        this.ProjectExplorerToolStrip.PerformLayout();
+        this.ResumeLayout(false);
+        this.PerformLayout();
+
+    }
+
+    //Events
+    [MethodImpl(MethodImplOptions.Synchronized)]
+    public void AddDataChangedHandler(EventHandler eventHandler)
+    {
+        // These handlers are attached to the delegate that runs after a successful sign-in.
+        _AddServerClickedHandler += eventHandler;
+    }
+    [MethodImpl(MethodImplOptions.Synchronized)]
+    public void RemoveDataChangedHandler(EventHandler eventHandler)
+    {
+        _AddServerClickedHandler -= eventHandler;
+    }
+    [MethodImpl(MethodImplOptions.Synchronized)]
+    public void AddClosedHandler(EventHandler eventHandler)
+    {
+        // These handlers are attached to the delegate that runs after the connection is closed.
+        _RemoveServerClickedHandler += eventHandler;
+    }
+    [MethodImpl(MethodImplOptions.Synchronized)]
+    public void RemoveClosedHandler(EventHandler eventHandler)
+    {
+        _RemoveServerClickedHandler -= eventHandler;
+    }
+    //
+
+    public void Attach(AppSession facade) {
+        _ClientViewFacade = facade;
+        _ClientViewFacade.treeView = ProjectExplorerTreeView;
+        // Keeps the selected node highlighted while the tree does not have focus, because
+        // refreshes and dialogs move the focus elsewhere.
+        ProjectExplorerTreeView.HideSelection = false;
+        ProjectExplorerTreeView.BeforeExpand += new TreeViewCancelEventHandler(ProjectExplorerTreeView_BeforeExpand);
+        // BeforeSelect shares the BeforeExpand handler, so selecting an unloaded node also loads
+        // its children.
+        ProjectExplorerTreeView.BeforeSelect += new TreeViewCancelEventHandler(ProjectExplorerTreeView_BeforeExpand);
+        ProjectExplorerTreeView.MouseDown += new MouseEventHandler(ProjectExplorerTreeView_MouseDown);
+        ProjectExplorerAddConnectionToolStripButton.ToolTipText = "Sign In to ScriptWarehouse";
+        SetTreeViewImageLists();
+        // The explorer starts disconnected, so only Sign In is enabled.
+        SetExplorerEnabled(false);
+    }
+
+    public void OnRefreshRequested(object sender, System.EventArgs e) {
+        _ClientViewFacade.SaveSettings();
+    }
+    /// <summary>
+    /// Rebuilds the tree from the root when parentNode is null, otherwise loads the children of
+    /// that one node. The expand and select handlers are detached for the duration so that
+    /// populating nodes does not re-enter this method.
+    /// </summary>
+    private void ExpandTreeView(TreeView treeViewControl, TreeNode parentNode) {
+        //Turn off events for ExpandBefore, BeforeSelect.
+        ProjectExplorerTreeView.BeforeExpand -= new TreeViewCancelEventHandler(ProjectExplorerTreeView_BeforeExpand);
+        ProjectExplorerTreeView.BeforeSelect -= new TreeViewCancelEventHandler(ProjectExplorerTreeView_BeforeExpand);
+
+
+        System.Windows.Forms.Cursor currentCursor = this.Cursor;
+        this.Cursor = Cursors.WaitCursor;
+        // Tag counts how many times an expansion has been started. For example, it goes from null
+        // to 1 on the first call and then to 2, 3 and so on.
+        if (ProjectExplorerTreeView.Tag == null)
+            ProjectExplorerTreeView.Tag = 1;
+        else
+            ProjectExplorerTreeView.Tag = (int)ProjectExplorerTreeView.Tag + 1;
+
+        string errorMessage = string.Empty;
+
+        //Always show the server/folder structure.
+        int intTreeViewState = 1;
+        try
+        {
+            // A full rebuild clears every node and starts a fresh TreeBuilder, and it passes state
+            // 2 instead of 1 to PopulateTree.
+            if (parentNode == null)
+            {
+                ProjectExplorerTreeView.Nodes.Clear();
+                _ClientViewFacade.treeBuilder = new TreeBuilder(_ClientViewFacade);
+                intTreeViewState = 2;
+            }
+
+            //This call will eventually fail if the connection is not open.
+            _ClientViewFacade.treeBuilder.PopulateTree(treeViewControl,parentNode,intTreeViewState);
+
+            //Always select the first node by default.
+            if (parentNode == null)
+                ProjectExplorerTreeView.SelectedNode = ProjectExplorerTreeView.Nodes[0];
+
+            this.Cursor = currentCursor;
+
+            // The handlers are reattached only when population succeeds. After a failure they stay
+            // detached, and the connection is closed in the finally block.
+            ProjectExplorerTreeView.BeforeExpand += new TreeViewCancelEventHandler(ProjectExplorerTreeView_BeforeExpand);
+            ProjectExplorerTreeView.BeforeSelect += new TreeViewCancelEventHandler(ProjectExplorerTreeView_BeforeExpand);
+       }
+        catch (CredentialSinkException ex)
+        {
+            errorMessage = ex.Message;
+        }
+        catch (System.Exception)
+        {
+            errorMessage = "Unable to connect to server.  Please check connection and try again.";
+        }
+        finally
+        {
+            //Only show one exception at a time.
+            if (errorMessage.Length > 0)
+            {
+                // Any failure, whether a credential error or any other exception, closes the
+                // connection, so the user has to sign in again.
+                MessageBox.Show("An error occurred when expanding the Project Explorer tree: " + errorMessage, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                
+                //Remove the server connection.
+                DeleteConnection();
+            }
+        }
+
+        // The cursor is restored on both the success path and the failure path.
+        this.Cursor = currentCursor;
+    }
+
+    private void ProjectExplorerTreeView_Clicked(object sender, EventArgs e) {
+    }
+
+    private void ProjectExplorerTreeView_DragEnter(object sender, DragEventArgs e) {
+    }
+
+    private void ProjectExplorerTreeView_DragDrop(object sender, DragEventArgs e) {
+    }
+
+    private void ProjectExplorerAddConnectionToolStripButton_Clicked(object sender, EventArgs e) {
+        // A new dialog is created for every sign-in. The tree is built only when the dialog
+        // returns OK.
+        _ConnectionForm = new DialogHost(new LoginForm(_ClientViewFacade));
+        DialogResult DialogResult = _ConnectionForm.ShowDialog(this.ParentForm);
+
+        //Only if the server connection was successfully added.
+        if (DialogResult == DialogResult.OK) {
+            //We have to redefine the entire tree view to protect against dummy/dead nodes.
+            ExpandTreeView(ProjectExplorerTreeView,null);
+            SetExplorerEnabled(true);
+            //Register with parent form that a server connection was added.
+            _AddServerClickedHandler.Invoke(this, null);
+        }
+    }
+
+    private void ProjectExplorerCloseConnectionToolStripButton_Clicked(object sender, EventArgs e) {
+        DeleteConnection();
+    }
+
+    private void ProjectExplorerCommitToolStripButton_Clicked(object sender, EventArgs e) {
+        RefreshNode(ProjectExplorerTreeView.SelectedNode);
+    }
+
+    /// <summary>
+    /// Right-clicking moves the selection to the node under the pointer, so the context menu acts
+    /// on that node. A click on empty space sets the selection to null.
+    /// </summary>
+    private void ProjectExplorerTreeView_MouseDown(object sender, MouseEventArgs e) {
+        if (e.Button == MouseButtons.Right) {
+            TreeNode ptnv = ProjectExplorerTreeView.GetNodeAt(e.X, e.Y);
+            ProjectExplorerTreeView.SelectedNode = ptnv;
+        }
+    }
+
+    /// <summary>
+    /// Every node is assumed to be a WarehouseTreeNode, since a plain TreeNode would cause a null
+    /// dereference here. Children load only once, until RefreshNode clears the flag.
+    /// </summary>
+    private void ProjectExplorerTreeView_BeforeExpand(object sender, TreeViewCancelEventArgs e) {
+        if (!(e.Node as WarehouseTreeNode).ChildrenLoaded)
+            ExpandTreeView(sender as TreeView, e.Node);
+        e.Cancel = false;
+    }
+
+    /// <summary>
+    /// The context menu stores the node it was opened for in its Tag. These handlers read that node
+    /// back from the owning ToolStrip.
+    /// </summary>
+    public void OnPropertiesClick(object sender, EventArgs e)
+    {
+        TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
+
+        TreefyUp(tn, NodeAction.Properties);
+    }
+
+    public void OnScriptViewClick(object sender, EventArgs e)
+    {
+        TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
+        TreefyUp(tn, NodeAction.ScriptView);
+    }
+
+    public void OnScriptEditClick(object sender, EventArgs e)
+    {
+        TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
+        TreefyUp(tn, NodeAction.ScriptEdit);
+    }
+
+    public void OnAddClick(object sender, EventArgs e)
+    {
+        TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
+        TreefyUp(tn, NodeAction.Add);
+    }
+
+    public void OnVersionDetailsClick(object sender, EventArgs e)
+    {
+        TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
+        TreefyUp(tn, NodeAction.VersionDetails);
+    }
+
+    public void OnVersionHistoryClick(object sender, EventArgs e)
+    {
+        TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
+        TreefyUp(tn, NodeAction.VersionHistory);
+    }
+    public void OnSelectClick(object sender, EventArgs e)
+    {
+        TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
+        TreefyUp(tn, NodeAction.Select);
+    }
+
+    public void OnDisconnectClick(object sender, EventArgs e)
+    {
+        TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
+        TreefyUp(tn, NodeAction.Disconnect);
+    }
+    
+    /// <summary>
+    /// Chooses a dialog based on the action and the DataRow type in the node's Tag, shows the
+    /// dialog modally, and then reloads the affected node. If the combination of action and row
+    /// type has no match, no dialog is shown, but the node is still refreshed.
+    /// </summary>
+    private void TreefyUp(TreeNode currentTreeNode, NodeAction action)
+    {
+        TreeNode tnParent = currentTreeNode.Parent;
+        TreeNode refreshTreeNode = null;
+        DialogHost currentForm = null;
+
+        if (action==NodeAction.Properties)
+        {
+            if (currentTreeNode.Tag is PlaceHolderDS.FolderRow)
+            {
+                // Folder rows are told apart only by their Name, and only the "Scripts" and
+                // "Users" folders open an editor.
+                if ( ((PlaceHolderDS.FolderRow)(currentTreeNode.Tag)).Name == "Scripts")
+                    currentForm = new DialogHost(new ProjectEditorForm(_ClientViewFacade, currentTreeNode));
+                else if (((PlaceHolderDS.FolderRow)(currentTreeNode.Tag)).Name == "Users")
+                    currentForm = new DialogHost(new UserEditForm(_ClientViewFacade, currentTreeNode));
+            }
+            else if (currentTreeNode.Tag is ProjectsDS.ProjectsRow)
+                currentForm = new DialogHost(new ProjectVersionEditForm(_ClientViewFacade, currentTreeNode));
+            else if (currentTreeNode.Tag is ProjectsDS.ProjectVersionsRow)
+                currentForm = new DialogHost(new ScriptEditorForm(_ClientViewFacade,currentTreeNode,false, false));
+
+            refreshTreeNode = currentTreeNode;
+        }
+        else if (action==NodeAction.Add)
+        {
+            if (currentTreeNode.Tag is ProjectsDS.ProjectsRow)
+                currentForm = new DialogHost(new ProjectEditorForm(_ClientViewFacade, currentTreeNode));
+            else if (currentTreeNode.Tag is ProjectsDS.ProjectVersionsRow)
+                currentForm = new DialogHost(new ProjectVersionEditForm(_ClientViewFacade, currentTreeNode));
+            else if (currentTreeNode.Tag is ScriptItemsDS.ScriptItemsRow)
+                currentForm = new DialogHost(new ScriptEditorForm(_ClientViewFacade, currentTreeNode, false, false));
+            else if (currentTreeNode.Tag is AuthenticationDS.UsersRow)
+                currentForm = new DialogHost(new UserEditForm(_ClientViewFacade, currentTreeNode));
+
+            refreshTreeNode = currentTreeNode;
+        }
+        else if (action == NodeAction.VersionDetails)
+        {
+            if (currentTreeNode.Tag is ProjectsDS.ProjectVersionsRow)
+            {
+                currentForm = new DialogHost(new ScriptRunForm(_ClientViewFacade, currentTreeNode));
+                // These two run dialogs can be resized by the user, unlike the other dialogs,
+                // which keep DialogHost's own sizing.
+                currentForm.AutoSize = false;
+                currentForm.MinimumSize = Size.Empty;
+                currentForm.MaximumSize = Size.Empty;
+                currentForm.FormBorderStyle = FormBorderStyle.Sizable;
+            }
+            refreshTreeNode = currentTreeNode;
+        } else if (action == NodeAction.VersionHistory) 
+        {
+            if (currentTreeNode.Tag is ProjectsDS.ProjectVersionsRow)
+            {
+                currentForm = new DialogHost(new ScriptStatusForm(_ClientViewFacade, currentTreeNode));
+                currentForm.AutoSize = false;
+                currentForm.MinimumSize = Size.Empty;
+                currentForm.MaximumSize = Size.Empty;
+                currentForm.FormBorderStyle = FormBorderStyle.Sizable;
+            }
+            refreshTreeNode = currentTreeNode;
+        }
+        else if (action == NodeAction.ScriptView)
+        {
+            if (currentTreeNode.Tag is ScriptItemsDS.ScriptItemsRow)
+            {
+                currentForm = new DialogHost(new ScriptEditorForm(_ClientViewFacade, currentTreeNode, true, false));
+            }
+            // Viewing or editing a script refreshes the parent node, so the script's siblings and
+            // the script itself are reloaded.
+            refreshTreeNode = tnParent;
+        }
+        else if (action == NodeAction.ScriptEdit)
+        {
+            if (currentTreeNode.Tag is ScriptItemsDS.ScriptItemsRow)
+            {
+                currentForm = new DialogHost(new ScriptEditorForm(_ClientViewFacade, currentTreeNode, false, true));
+            }
+            refreshTreeNode = tnParent;
+        }
+
+        else if (action == NodeAction.Select)
+        {
+            refreshTreeNode = currentTreeNode;
+        }
+        else if (action == NodeAction.Disconnect)
+        {
+            // Disconnect sets no refresh node, because the tree is cleared.
+            DeleteConnection();
+        }
+
+
+        
+        if (currentForm != null)
+            currentForm.ShowDialog(this);
+
+        //Onlt refresh once we're done showing the dialog.
+        if (refreshTreeNode != null)
+            RefreshNode(refreshTreeNode);
+
+    }
+
+    private void RefreshNode(TreeNode tnCurrent)
+    {
+        //Forces the child nodes to be populated again.
+        (tnCurrent as WarehouseTreeNode).ChildrenLoaded = false;
+        ExpandTreeView(ProjectExplorerTreeView, tnCurrent);
+
+        TreeNode currentSelectedNode = ProjectExplorerTreeView.SelectedNode;
+        // Setting the same node again does not raise the selection events, so the selection is
+        // cleared first.
+        ProjectExplorerTreeView.SelectedNode = null;
+        //We have to do this to insure the event handler will fire.
+        ProjectExplorerTreeView.SelectedNode = currentSelectedNode;
+    }
+
+    /// <summary>
+    /// Closes the remote connection, clears the tree, and returns the toolbar to its signed-out
+    /// state. Listeners registered through AddClosedHandler are then notified, and the call throws
+    /// if none are registered.
+    /// </summary>
+    private void DeleteConnection()
+    {
+        _ClientViewFacade.GetRemotingClient().CloseConnection();
+
+        if (_ClientViewFacade.treeBuilder != null)
+            _ClientViewFacade.treeBuilder.ClearTree(ProjectExplorerTreeView);
+
+        SetExplorerEnabled(false);
+
+        _RemoveServerClickedHandler.Invoke(this, null);
+    }
+
+    /// <summary>
+    /// Each image key is the full type name of a DataRow class, so a node whose Tag is a row of
+    /// that type can use the matching image key.
+    /// </summary>
+    private void SetTreeViewImageLists() {
+        //Define the tree view image list.
+        ProjectExplorerTreeView.ImageList = new ImageList();
+        ProjectExplorerTreeView.ImageList.ColorDepth = ColorDepth.Depth32Bit;
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(PlaceHolderDS.ServerRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon33(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(PlaceHolderDS.FolderRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon17(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ProjectsDS.ProjectsRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon24(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ProjectsDS.ProjectVersionsRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon25(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ScriptItemsDS.ScriptItemsRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon31(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ScriptItemsDS.ScriptVersionsRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon32(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(AuthenticationDS.UsersRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon41(), new System.Drawing.Size(16, 16)));
+    }
+
+    /// <summary>
+    /// Sign In is enabled only while disconnected, and Close and Refresh only while connected.
+    /// </summary>
+    private void SetExplorerEnabled(bool isEnabled)
+    {
+        ProjectExplorerAddConnectionToolStripButton.Enabled = !isEnabled;
+        ProjectExplorerCloseConnectionToolStripButton.Enabled = isEnabled;
+        ProjectExplorerCommitToolStripButton.Enabled = isEnabled;
+    }
+
+}
