@@ -1,0 +1,20 @@
+#!/usr/bin/env bash
+# Installs what is missing (Mono, Xvfb), builds every part and runs the tests under Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+missing=()
+command -v mono >/dev/null 2>&1 || missing+=(mono-complete)
+command -v xvfb-run >/dev/null 2>&1 || missing+=(xvfb)
+command -v xauth >/dev/null 2>&1 || missing+=(xauth)
+ldconfig -p 2>/dev/null | grep -q libsqlite3.so.0 || missing+=(libsqlite3-0)
+if [ ${#missing[@]} -gt 0 ]; then
+    sudo=""; [ "$(id -u)" -eq 0 ] || sudo="sudo"
+    $sudo apt-get update
+    DEBIAN_FRONTEND=noninteractive $sudo apt-get install -y "${missing[@]}"
+fi
+
+dotnet build DBSignOff.sln -nologo -v q
+runner="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe)"
+export MONO_IOMAP=all
+xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -parallel none -noshadow -xml tests/bin/results.xml "$@"
