@@ -15,6 +15,5 @@ if [ ${#missing[@]} -gt 0 ]; then
 fi
 
 dotnet build DBSignOff.sln -nologo -v q
-runner="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe)"
 export MONO_IOMAP=all
-xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -parallel none -noshadow -xml tests/bin/results.xml "$@"
+xvfb-run -a mono tests/bin/Debug/xunit.console.exe tests/bin/Debug/Tests.dll -parallel none -noshadow -xml tests/bin/results.xml "$@"

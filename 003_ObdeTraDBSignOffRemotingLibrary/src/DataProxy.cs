@@ -490,7 +490,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
             _globalProjectHierarchyLock.EnterReadLock();
             try
             {
-                ProjectsDS.ProjectsRow[] goodRows = _projectsDataSet.Projects.Select(string.Empty, "Name ASC") as ProjectsDS.ProjectsRow[];
+                ProjectsDS.ProjectsRow[] goodRows = _projectsDataSet.Projects.Select(string.Empty, "ProjectName ASC") as ProjectsDS.ProjectsRow[];
                 ProjectsDS.ProjectsDataTable returnTable = DataUtility.CreateTable<ProjectsDS.ProjectsDataTable, ProjectsDS.ProjectsRow>(goodRows);
                 
                 _globalProjectHierarchyLock.ExitReadLock();
@@ -517,7 +517,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
             try
             {
                 ProjectsDS.ProjectVersionsRow[] goodRows = _projectsDataSet.ProjectVersions.Select(
-                    string.Format("ProjectID = {0}", projectID), "Path DESC") as ProjectsDS.ProjectVersionsRow[];
+                    string.Format("ProjectID = {0}", projectID), "VersionName DESC") as ProjectsDS.ProjectVersionsRow[];
 
                 ProjectsDS.ProjectVersionsDataTable returnTable = DataUtility.CreateTable<ProjectsDS.ProjectVersionsDataTable, ProjectsDS.ProjectVersionsRow>(goodRows);
                 
@@ -553,7 +553,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
                 }
 
                 ScriptItemsDS.ScriptItemsRow[] goodRows = parentTable.ScriptItems.Select(
-                    string.Format("ProjectVersionID = {0}", projectVersionID), "Name ASC") as ScriptItemsDS.ScriptItemsRow[];
+                    string.Format("ProjectVersionID = {0}", projectVersionID), "RunOrder ASC") as ScriptItemsDS.ScriptItemsRow[];
 
                 ScriptItemsDS.ScriptItemsDataTable returnTable = DataUtility.CreateTable<ScriptItemsDS.ScriptItemsDataTable, ScriptItemsDS.ScriptItemsRow>(goodRows);
                 
@@ -590,7 +590,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
                 }
 
                 ScriptItemsDS.ScriptVersionsRow[] goodRows = parentTable.ScriptVersions.Select(
-                    string.Format("ScriptID = {0}", scriptID), "CreationDate DESC") as ScriptItemsDS.ScriptVersionsRow[];
+                    string.Format("ScriptID = {0}", scriptID), "VersionDate DESC") as ScriptItemsDS.ScriptVersionsRow[];
 
                 ScriptItemsDS.ScriptVersionsDataTable returnTable = DataUtility.CreateTable<ScriptItemsDS.ScriptVersionsDataTable, ScriptItemsDS.ScriptVersionsRow>(goodRows);
                 

@@ -1,0 +1,193 @@
+using System;
+using System.Linq;
+using System.Threading;
+using ObdeTra.DBSignOff.RemotingLibrary;
+using ObdeTra.DBSignOff.ScriptWarehouse;
+using ObdeTra.DBSignOff.ServerLibrary;
+using ObdeTra.DBSignOff.Utilities;
+using Xunit;
+
+public class RemotingTests : IDisposable
+{
+    private readonly TestServer server = new TestServer("ann", "ann-pw", (int)AuthenticationDS.UserRoles.Developer);
+
+    public void Dispose()
+    {
+        server.Dispose();
+    }
+
+    [Fact]
+    public void AdminAndUserSignInAndAWrongPasswordIsRefused()
+    {
+        RemotingClient admin = server.Connect();
+        Assert.Equal((int)AuthenticationDS.UserRoles.Admin, admin.UserRole.RoleID);
+        RemotingClient ann = server.Connect("ann", "ann-pw");
+        Assert.Equal("ann", ann.UserName);
+        Assert.Equal((int)AuthenticationDS.UserRoles.Developer, ann.UserRole.RoleID);
+        Assert.Throws<CredentialSinkException>(() => server.Connect("ann", "wrong"));
+        Assert.Throws<CredentialSinkException>(() => server.Connect(RemotingServer.ADMIN_USER_NAME, "ann-pw"));
+    }
+
+    [Fact]
+    public void ProjectsAndVersionsAreAddedAndRenamed()
+    {
+        DataProxy proxy = server.Connect().RemoteDataProxy;
+        ProjectsDS.ProjectsDataTable projects = proxy.GetProjectsTable();
+        foreach (string name in new[] { "Zeta", "Alpha" })
+        {
+            ProjectsDS.ProjectsRow row = projects.NewProjectsRow();
+            row.ProjectID = proxy.GetNextUniqueID(); row.ProjectName = name; row.ModifiedBy = "admin";
+            projects.AddProjectsRow(row);
+        }
+        projects = proxy.SaveProjectDataChanges((ProjectsDS.ProjectsDataTable)projects.GetChanges());
+        Assert.Equal(new[] { "Alpha", "Zeta" }, projects.Select(p => p.ProjectName));
+        projects[0].ProjectName = "Beta";
+        projects = proxy.SaveProjectDataChanges((ProjectsDS.ProjectsDataTable)projects.GetChanges());
+        Assert.Equal(new[] { "Beta", "Zeta" }, projects.Select(p => p.ProjectName));
+
+        int projectID = projects[0].ProjectID;
+        ProjectsDS.ProjectVersionsDataTable versions = proxy.GetProjectVersionsTable(projectID);
+        ProjectsDS.ProjectVersionsRow version = versions.NewProjectVersionsRow();
+        version.ProjectVersionID = proxy.GetNextUniqueID(); version.ProjectID = projectID; version.VersionName = "1.0"; version.ModifiedBy = "admin";
+        versions.AddProjectVersionsRow(version);
+        versions = proxy.SaveProjectVersionDataChanges((ProjectsDS.ProjectVersionsDataTable)versions.GetChanges(), projectID);
+        versions[0].VersionName = "1.1";
+        versions = proxy.SaveProjectVersionDataChanges((ProjectsDS.ProjectVersionsDataTable)versions.GetChanges(), projectID);
+        Assert.Equal("1.1", proxy.GetProjectVersionsTable(projectID).Single().VersionName);
+    }
+
+    /// <summary>
+    /// Adds a project with one version and returns the version's id.
+    /// </summary>
+    internal static int AddProjectVersion(DataProxy proxy)
+    {
+        ProjectsDS.ProjectsDataTable projects = proxy.GetProjectsTable();
+        ProjectsDS.ProjectsRow project = projects.NewProjectsRow();
+        project.ProjectID = proxy.GetNextUniqueID(); project.ProjectName = "Billing"; project.ModifiedBy = "admin";
+        projects.AddProjectsRow(project);
+        proxy.SaveProjectDataChanges((ProjectsDS.ProjectsDataTable)projects.GetChanges());
+        ProjectsDS.ProjectVersionsDataTable versions = proxy.GetProjectVersionsTable(project.ProjectID);
+        ProjectsDS.ProjectVersionsRow version = versions.NewProjectVersionsRow();
+        version.ProjectVersionID = proxy.GetNextUniqueID(); version.ProjectID = project.ProjectID; version.VersionName = "1.0"; version.ModifiedBy = "admin";
+        versions.AddProjectVersionsRow(version);
+        proxy.SaveProjectVersionDataChanges((ProjectsDS.ProjectVersionsDataTable)versions.GetChanges(), project.ProjectID);
+        return version.ProjectVersionID;
+    }
+
+    [Fact]
+    public void ScriptWithTwoVersionsIsAddedAndSignedOff()
+    {
+        DataProxy proxy = server.Connect().RemoteDataProxy;
+        int versionID = AddProjectVersion(proxy);
+        ScriptItemsDS.ScriptItemsDataTable scripts = proxy.GetScriptItemsTable(versionID);
+        ScriptItemsDS.ScriptItemsRow script = scripts.NewScriptItemsRow();
+        script.ScriptID = proxy.GetNextUniqueID(); script.ProjectVersionID = versionID; script.ScriptName = "a.sql"; script.Description = ""; script.RunOrder = 1;
+        scripts.AddScriptItemsRow(script);
+        ScriptItemsDS.ScriptVersionsDataTable versions = new ScriptItemsDS.ScriptVersionsDataTable();
+        versions.AddScriptVersionsRow(proxy.GetNextUniqueID(), script, 1, "select 1", DateTime.Now, "admin");
+        int activeID = proxy.GetNextUniqueID();
+        versions.AddScriptVersionsRow(activeID, script, 2, "select 2", DateTime.Now, "admin");
+        script.ActiveVersionID = activeID;
+        proxy.SaveScriptDataChanges((ScriptItemsDS.ScriptItemsDataTable)scripts.GetChanges(), versionID);
+        proxy.SaveScriptVersionDataChanges((ScriptItemsDS.ScriptVersionsDataTable)versions.GetChanges(), versionID, script.ScriptID);
+
+        Assert.Equal(new[] { 2, 1 }, proxy.GetScriptVersionsTable(versionID, script.ScriptID).Select(v => v.VersionNum).OrderByDescending(n => n));
+        Assert.Equal("select 2", proxy.GetActiveScriptVersionsTable(versionID).Single().ScriptText);
+
+        ScriptItemsDS.ScriptSignOffsDataTable signOffs = proxy.GetScriptSignOffsTable(versionID);
+        ScriptItemsDS.ScriptSignOffsRow signOff = signOffs.NewScriptSignOffsRow();
+        signOff.ScriptSignOffID = proxy.GetNextUniqueID(); signOff.ScriptID = script.ScriptID; signOff.ScriptVersionID = activeID;
+        signOff.RunOrder = 1; signOff.SignOffState = (int)ScriptExecStatus.ExecutionSuccess; signOff.SignOffDate = DateTime.Now;
+        signOffs.AddScriptSignOffsRow(signOff);
+        proxy.SaveScriptSignOffsDataChanges((ScriptItemsDS.ScriptSignOffsDataTable)signOffs.GetChanges(), versionID);
+        Assert.Equal(activeID, proxy.GetScriptSignOffsTable(versionID).FindByScriptID(script.ScriptID).ScriptVersionID);
+    }
+
+    [Fact]
+    public void UsersAreListedAPasswordChangesAndTheLicenceRefusesANewUser()
+    {
+        DataProxy proxy = server.Connect().RemoteDataProxy;
+        AuthenticationDS.UsersDataTable users = proxy.GetUsers();
+        Assert.Equal(new[] { "ann" }, users.Select(u => u.UserName));
+        users[0].Password = Credentials.Encrypt("new-pw");
+        proxy.SaveUsersDataChanges((AuthenticationDS.UsersDataTable)users.GetChanges());
+        Assert.Equal("ann", server.Connect("ann", "new-pw").UserName);
+        Assert.Throws<CredentialSinkException>(() => server.Connect("ann", "ann-pw"));
+
+        users = proxy.GetUsers();
+        AuthenticationDS.UsersRow bob = users.NewUsersRow();
+        bob.UserID = proxy.GetNextUniqueID(); bob.UserName = "bob"; bob.Password = Credentials.Encrypt("bob"); bob.RoleID = 3;
+        users.AddUsersRow(bob);
+        Exception refused = Assert.ThrowsAny<Exception>(() => proxy.SaveUsersDataChanges((AuthenticationDS.UsersDataTable)users.GetChanges()));
+        Assert.Contains("maximum number of users", refused.Message);
+    }
+
+    [Fact]
+    public void UniqueIdsKeepGoingUpAcrossARestart()
+    {
+        int first = server.Connect().RemoteDataProxy.GetNextUniqueID();
+        server.Stop();
+        server.Start();
+        Assert.Equal(first + 1, server.Connect().RemoteDataProxy.GetNextUniqueID());
+    }
+
+    [Fact]
+    public void ALockHeldByOneClientIsRefusedToAnotherUntilReleased()
+    {
+        RemotingClient ann = server.Connect("ann", "ann-pw");
+        RemotingClient admin = server.Connect();
+        int versionID = AddProjectVersion(admin.RemoteDataProxy);
+        ProjectsDS.ProjectVersionsRow version = admin.RemoteDataProxy.GetProjectVersionsTable(admin.RemoteDataProxy.GetProjectsTable()[0].ProjectID)[0];
+        Type type = typeof(ProjectsDS.ProjectVersionsRow);
+
+        Assert.True(ann.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.UserInputLock));
+        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.UserInputLock));
+        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.SelfDestructLock));
+        // the lock on the version marks its project as in use too
+        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(typeof(ProjectsDS.ProjectsRow), version.ProjectID, 0, ExclusiveItemLocksDS.ExclusiveLockType.Exclusive));
+
+        ann.RemoteDataProxy.ReleaseExclusiveLock();
+        Assert.True(admin.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.SelfDestructLock));
+        // a client that has signed out holds nothing
+        admin.CloseConnection();
+        Assert.True(ann.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.SelfDestructLock));
+    }
+
+    [Fact]
+    public void ABroadcastReachesAConnectedClient()
+    {
+        RemotingClient ann = server.Connect("ann", "ann-pw");
+        string received = null;
+        ManualResetEvent arrived = new ManualResetEvent(false);
+        ann.ServerMessageReceived += delegate(object sender, EventArgs e) { received = ((NotifySinkEventArg)e).Message; arrived.Set(); };
+        server.Connect().RemoteDataProxy.SendBroadcastedMessage("maintenance at noon");
+        Assert.True(arrived.WaitOne(10000));
+        Assert.Equal("maintenance at noon", received);
+    }
+
+    [Theory]
+    [InlineData(ConnectionSettings.Protocol.Ipc)]
+    [InlineData(ConnectionSettings.Protocol.Tcp)]
+    [InlineData(ConnectionSettings.Protocol.Http)]
+    public void SignInAndListingWorkOverEachProtocol(ConnectionSettings.Protocol protocol)
+    {
+        AddProjectVersion(server.Connect().RemoteDataProxy);
+        RemotingClient ann = server.Connect("ann", "ann-pw", protocol);
+        Assert.Equal("Billing", ann.RemoteDataProxy.GetProjectsTable().Single().ProjectName);
+        Assert.Throws<CredentialSinkException>(() => server.Connect("ann", "wrong", protocol));
+    }
+
+    [Fact]
+    public void TheAdminPasswordIsReloadedWhenTheSettingsFileChanges()
+    {
+        ServerSettingsDS settings = new ServerSettingsDS(TestServer.SettingsFile);
+        settings.LoadServerSettings();
+        settings.ServerSettings[0].AdminPassword = Credentials.Encrypt("changed");
+        settings.SaveServerSettings();
+        for (int i = 0; i < 100 && server.Proxy.EncryptedAdminPassword != Credentials.Encrypt("changed"); i++)
+        {
+            Thread.Sleep(100);
+        }
+        Assert.Equal("admin", server.Connect(RemotingServer.ADMIN_USER_NAME, "changed").UserName);
+    }
+}
