@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using ObdeTra.DBSignOff.Collections;
 using ObdeTra.DBSignOff.ScriptWarehouse;
+using EnumConverter = ObdeTra.DBSignOff.ScriptWarehouse.EnumConverter;
 
 namespace ObdeTra.DBSignOff.DataTools
 {
