@@ -108,4 +108,12 @@ public sealed class RoleChecker
 		return value;
 	}
 
+	/// <summary>
+	/// Signing off a run is the privileged users' right.
+	/// </summary>
+	public bool CanSignOff()
+	{
+		return IsPrivilegedUser();
+	}
+
 }

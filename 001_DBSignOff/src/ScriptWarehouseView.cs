@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using ObdeTra.DBSignOff.ScriptWarehouse;
-using ObdeTra.DBSignOff.ScriptWarehouse.ScriptItemsDSTableAdapters;
 using ObdeTra.DBSignOff.DataTools;
 using System.Collections.Generic;
 using ObdeTra.DBSignOff.RemotingLibrary;

@@ -358,9 +358,9 @@ public sealed partial class WarehouseBrowser : UserControl {
         {
             if (currentTreeNode.Tag is PlaceHolderDS.FolderRow)
             {
-                // Folder rows are told apart only by their Name, and only the "Scripts" and
+                // Folder rows are told apart only by their Name, and only the "Projects" and
                 // "Users" folders open an editor.
-                if ( ((PlaceHolderDS.FolderRow)(currentTreeNode.Tag)).Name == "Scripts")
+                if ( ((PlaceHolderDS.FolderRow)(currentTreeNode.Tag)).Name == "Projects")
                     currentForm = new DialogHost(new ProjectEditorForm(_ClientViewFacade, currentTreeNode));
                 else if (((PlaceHolderDS.FolderRow)(currentTreeNode.Tag)).Name == "Users")
                     currentForm = new DialogHost(new UserEditForm(_ClientViewFacade, currentTreeNode));

@@ -75,7 +75,7 @@ namespace ObdeTra.DBSignOff {
 				// count is used as a byte length.
 				Boolean isAscii = !((count & int.MinValue) == 0);
 				if (isAscii) count &= int.MaxValue;
-				byte[] data = XorStreamCipher.ty(key, reader.ReadBytes(count));
+				byte[] data = Decryptor.Decrypt(key, reader.ReadBytes(count));
 				if ((publicKeyToken != null) != skipDecoding)
 				{
 					for (int index = 0; index < count; index++)

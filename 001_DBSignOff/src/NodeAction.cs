@@ -1,0 +1,14 @@
+/// <summary>
+/// What a tree menu item asks WarehouseBrowser.TreefyUp to do with the node it was opened for.
+/// </summary>
+public enum NodeAction
+{
+    Properties,
+    ScriptView,
+    ScriptEdit,
+    Add,
+    VersionDetails,
+    VersionHistory,
+    Select,
+    Disconnect
+}
