@@ -202,6 +202,31 @@ public class ClientTests : IDisposable
         admin.GetRemotingClient().CloseConnection();
     }
 
+    [Fact]
+    public void TheUserScreenChangesAUsersRoleAndPasswordOnTheServer()
+    {
+        server = new TestServer("ann", "ann-pw", (int)AuthenticationDS.UserRoles.Developer);
+        AppSession admin = SignIn(RemotingServer.ADMIN_USER_NAME, "admin");
+        TreeView tree = BrowserTree();
+        TreeBuilder builder = new TreeBuilder(admin);
+        Expand(builder, tree, null);
+        Expand(builder, tree, tree.Nodes[0].Nodes[1]);
+        TreeNode ann = tree.Nodes[0].Nodes[1].Nodes.Cast<TreeNode>().Single();
+
+        using (Form host = new Form())
+        {
+            client::UserEditForm screen = new client::UserEditForm(admin, ann);
+            host.Controls.Add(screen);
+            host.Show();
+            ((ComboBox)screen.Controls["roleComboBox"]).SelectedItem = AuthenticationDS.UserRoles.DBA;
+            screen.Controls["passwordTextBox"].Text = "new-pw";
+            ((Button)screen.Controls["applyButton"]).PerformClick();
+        }
+        admin.GetRemotingClient().CloseConnection();
+
+        Assert.Equal((int)AuthenticationDS.UserRoles.DBA, server.Connect("ann", "new-pw").UserRole.RoleID);
+    }
+
     [Theory]
     // role: sees the Users folder, users (ADMIN), projects (OWNER), versions (MANAGE), scripts (EDIT), signs off
     [InlineData(AuthenticationDS.UserRoles.Admin, true, true, true, true, true, true)]
