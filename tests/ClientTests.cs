@@ -12,7 +12,7 @@ using AppSession = client::AppSession;
 using RoleChecker = client::RoleChecker;
 using TreeBuilder = client::TreeBuilder;
 
-// The client's screens read hidden text as they open (DESIGN.md), so these tests go through the
+// The client's screens read hidden text as they open (see README), so these tests go through the
 // logic beneath them: the session, the sign-in call LoginForm makes, the tree and the roles.
 public class ClientTests : IDisposable
 {
