@@ -6,10 +6,10 @@ using System.IO;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using ObdeTra.DBSignOff.ServerLibrary;
 using ObdeTra.DBSignOff.RemotingLibrary;
-using ObdeTra.DBSignOff.RemotingLibrary.ConnectionSettings;
+using static ObdeTra.DBSignOff.RemotingLibrary.ConnectionSettings;
 using ObdeTra.DBSignOff.Utilities;
 
-public sealed class MainForm : Form
+public sealed partial class MainForm : Form
 {
 	private delegate void CloseHandler(object sender, EventArgs e);
 
@@ -91,10 +91,10 @@ public sealed class MainForm : Form
 
             serverLib.LoadServerSettings();
 
-            // In Serviceable mode this process hosts the remoting server itself, so only the
+            // In Server mode this process hosts the remoting server itself, so only the
             // application tab and no Save button are left. The settings fields are still filled
             // below even though their tabs are removed.
-            if (launchMode == LaunchMode.Serviceable)
+            if (launchMode == LaunchMode.Server)
             {
                 serverLib.LoadRemotingServer();
 
@@ -104,6 +104,9 @@ public sealed class MainForm : Form
                 // marshals that request onto the UI thread.
                 serverLib.ShutdownReady += new EventHandler(Form_OnClose);
 
+                // Mono leaves hidden the page it selects when the selected page is removed, so the
+                // page that stays is selected first.
+                tab_control.SelectedTab = application_tab;
                 tab_control.TabPages.Remove(this.service_tab);
 
                 StartUpdatingServerSettings();
@@ -341,9 +344,9 @@ public sealed class MainForm : Form
         get
         {
             CreateParams cp;
-            // The extra class style is applied only in Serviceable mode. Config mode uses the
+            // The extra class style is applied only in Server mode. Config mode uses the
             // default window class style unchanged.
-            if (launchMode == LaunchMode.Serviceable)
+            if (launchMode == LaunchMode.Server)
             {
                 cp = base.CreateParams;
                 cp.ClassStyle = cp.ClassStyle | 0x200;

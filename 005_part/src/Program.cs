@@ -23,7 +23,7 @@ static class StartupController
     [STAThread]
     private static void Main(string[] args)
     {
-        LaunchMode appType = LaunchMode.Server;
+        LaunchMode appType = args.Length > 0 ? (LaunchMode)Enum.Parse(typeof(LaunchMode), args[0]) : LaunchMode.Server;
 
         //Validate that the app is registered
         StartupController.CheckRegistration(appType);

@@ -8,9 +8,8 @@ using ObdeTra.DBSignOff.Utilities;
 using System.IO;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 
-public sealed class MainForm : System.Windows.Forms.Form
+public sealed partial class MainForm : System.Windows.Forms.Form
 {
-    private System.ComponentModel.IContainer components;
     private System.Windows.Forms.NotifyIcon notifyIconMain;
     private System.Windows.Forms.ContextMenuStrip contextMenuStripTray;
     private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemShow;
@@ -46,8 +45,6 @@ public sealed class MainForm : System.Windows.Forms.Form
     private System.Windows.Forms.Label lblServiceStatusHeader;
     private System.Windows.Forms.Button buttonCancel;
     private System.Windows.Forms.Label labelPasswordNote;
-    private ServerLib serverLib;
-    private RemotingClient remotingClient;
     ServiceController serverServiceController;
 
     #region Constructor, dispose, load, close
@@ -57,7 +54,7 @@ public sealed class MainForm : System.Windows.Forms.Form
     /// </summary>
     public MainForm()
     {
-        InitializeComponent();
+        InitializeConfigComponent();
         this.numTcpPort.Leave += new EventHandler(textboxNumTcpPort_Leave);
         this.numHttpPort.Leave += new EventHandler(textboxNumHttpPort_Leave);
         // An empty server address is not allowed; it is replaced by the saved value.
@@ -102,26 +99,11 @@ public sealed class MainForm : System.Windows.Forms.Form
         this.Resize += new EventHandler(MainForm_Resize);
         this.Text = StringTable.GetString(1084311799);
         this.notifyIconMain.Text = this.Text;
-        this.Icon = Resources2.GetIcon();
-        this.notifyIconMain.Icon = Resources2.GetIcon();
+        this.Icon = IconResources.SERVER_ICON;
+        this.notifyIconMain.Icon = IconResources.SERVER_ICON;
     }
 
-    /// <summary>
-    /// Clean up any resources being used.
-    /// </summary>
-    protected override void Dispose( bool disposing )
-    {
-        if( disposing )
-        {
-            if (components != null) 
-            {
-                components.Dispose();
-            }
-        }
-        base.Dispose( disposing );
-    }
-
-    private void InitializeComponent()
+    private void InitializeConfigComponent()
     {
         this.components = new System.ComponentModel.Container();
         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
@@ -628,7 +610,7 @@ public sealed class MainForm : System.Windows.Forms.Form
     }
     private void timerCallServerTasksRefresh_Tick(object sender, EventArgs e)
     {
-        Program.CheckRegistration();
+        StartupController.CheckRegistration(LaunchMode.Config);
     }
     /// <summary>
     /// Runs every 200 ms on the UI thread; Refresh must come first because ServiceController caches
@@ -717,16 +699,6 @@ public sealed class MainForm : System.Windows.Forms.Form
                 lblServiceStatusHeader.Text = StringTable.GetString(1084312446);
                 lblServiceStatusHeader.ForeColor = Color.Red;
                 break;
-        }
-    }
-    #endregion
-
-    #region Create Params
-    protected override CreateParams CreateParams
-    {
-        get
-        {
-            return base.CreateParams;
         }
     }
     #endregion
@@ -978,26 +950,6 @@ public sealed class MainForm : System.Windows.Forms.Form
     private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
         this.HandleException(e.ExceptionObject as Exception);
-    }
-    /// <summary>
-    /// If the policy call itself throws, rethrow is still false, so the exception is dropped; the
-    /// form is closed in every case.
-    /// </summary>
-    private void HandleException(Exception e)
-    {
-        bool rethrow = false;
-        try
-        {
-            rethrow = ExceptionPolicy.HandleException(e, StringTable.GetString(1084310799));
-        }
-        catch (Exception)
-        {
-            if (rethrow)
-            {
-                throw;
-            }
-        }
-        this.Close();
     }
     #endregion
 
