@@ -40,7 +40,7 @@ public class ClientSettingsDataSet : DataSet
         return this.tableDbConnections;
     }
 
-        public class ServerConnectionDataTable : WarehouseTable<ServerConnectionRow>
+    public class ServerConnectionDataTable : WarehouseTable<ServerConnectionRow>
     {
         public ServerConnectionDataTable()
             : base("ServerConnection")
@@ -106,7 +106,7 @@ public class ClientSettingsDataSet : DataSet
     /// <summary>
     /// ConnectionID numbers itself: a new row takes the next number above those already read.
     /// </summary>
-        public class DbConnectionsDataTable : WarehouseTable<DbConnectionsRow>
+    public class DbConnectionsDataTable : WarehouseTable<DbConnectionsRow>
     {
         public DbConnectionsDataTable()
             : base("DbConnections")
