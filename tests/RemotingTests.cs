@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using ObdeTra.DBSignOff.RemotingLibrary;
 using ObdeTra.DBSignOff.ScriptWarehouse;
@@ -151,6 +153,27 @@ public class RemotingTests : IDisposable
         // a client that has signed out holds nothing
         admin.CloseConnection();
         Assert.True(ann.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.SelfDestructLock));
+    }
+
+    [Fact]
+    public void CallsWithoutCredentialsAndCallsAfterAShutdownAreRefused()
+    {
+        RemotingClient ann = server.Connect("ann", "ann-pw");
+        DataProxy bare = (DataProxy)Activator.GetObject(typeof(DataProxy), "ipc://" + TestServer.IpcPortName + "/" + TestServer.ServiceName);
+        Assert.Throws<CredentialSinkException>(() => bare.GetProjectsTable());
+
+        CallContext.LogicalSetData(DataProxy.CONTEXT_DATA_SECURITY_TOKEN, "ROOT_CHANNEL");
+        CallContext.LogicalSetData(TokenCredential.CONTEXT_DATA_CREDENTIAL, new TokenCredential(RemotingServer.ADMIN_USER_NAME, "admin"));
+        try
+        {
+            Assert.True(bare.ShutdownServer());
+        }
+        finally
+        {
+            CallContext.FreeNamedDataSlot(DataProxy.CONTEXT_DATA_SECURITY_TOKEN);
+            CallContext.FreeNamedDataSlot(TokenCredential.CONTEXT_DATA_CREDENTIAL);
+        }
+        Assert.Throws<RemotingException>(() => ann.RemoteDataProxy.GetProjectsTable());
     }
 
     [Fact]
