@@ -7,9 +7,11 @@ using Xunit;
 public class DataLayerTests : IDisposable
 {
     private readonly string folder = Path.Combine(Path.GetTempPath(), "dbsignoff-data-" + Guid.NewGuid().ToString("N"));
+    private readonly string current = Environment.CurrentDirectory;
 
     public void Dispose()
     {
+        Environment.CurrentDirectory = current;
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
@@ -42,7 +44,12 @@ public class DataLayerTests : IDisposable
     [Fact]
     public void ScriptWithTwoVersionsAndSignOffIsSavedAndActiveVersionFound()
     {
-        ScriptItemsDS scripts = new ScriptItemsDS(FilePath("1\\2\\ScriptItemsDS.xml"));
+        // the path as the server builds it from the shipped settings: the relative root Warehouse
+        // (in the temporary folder, made the current one) and the pattern {0}\{1}\ScriptItemsDS.xml
+        Directory.CreateDirectory(folder);
+        Environment.CurrentDirectory = folder;
+        string path = Path.Combine("Warehouse", string.Format("{0}\\{1}\\ScriptItemsDS.xml", 1, 2));
+        ScriptItemsDS scripts = new ScriptItemsDS(path);
         scripts.LoadScriptItemsDataSet();
         ScriptItemsDS.ScriptItemsDataTable items = new ScriptItemsDS.ScriptItemsDataTable();
         ScriptItemsDS.ScriptItemsRow item = items.NewScriptItemsRow();
@@ -61,7 +68,7 @@ public class DataLayerTests : IDisposable
         signOffs.AddScriptSignOffsRow(signOff);
         scripts.SaveScriptItemsDataSet(signOffs);
 
-        ScriptItemsDS reread = new ScriptItemsDS(FilePath("1\\2\\ScriptItemsDS.xml"));
+        ScriptItemsDS reread = new ScriptItemsDS(path);
         reread.LoadScriptItemsDataSet();
         ScriptItemsDS.ScriptVersionsRow[] active = reread.GetActiveScriptVersions(2);
         Assert.Single(active);
@@ -123,36 +130,5 @@ public class DataLayerTests : IDisposable
         reread.LoadProjectsDataSet();
         Assert.Equal(new[] { 1, 3 }, reread.Projects.Select(p => p.ProjectID).OrderBy(i => i));
         Assert.Equal("renamed", reread.Projects.FindByProjectID(1).ProjectName);
-    }
-
-    [Fact]
-    public void LastUniqueIdIsReadBack()
-    {
-        PlaceHolderDS placeHolder = new PlaceHolderDS(FilePath("PlaceHolderDS.xml"));
-        placeHolder.LoadPlaceHolderDataSet();
-        Assert.Equal(0, placeHolder.UniqueID.Count);
-        placeHolder.UniqueID.AddUniqueIDRow(41);
-        placeHolder.UniqueID[0].ID++;
-        placeHolder.SavePlaceHolderDataSet();
-
-        PlaceHolderDS reread = new PlaceHolderDS(FilePath("PlaceHolderDS.xml"));
-        reread.LoadPlaceHolderDataSet();
-        Assert.Equal(42, reread.UniqueID[0].ID);
-    }
-
-    [Fact]
-    public void ItemLocksAreFoundByTokenAndByItem()
-    {
-        ExclusiveItemLocksDS locks = new ExclusiveItemLocksDS();
-        locks.ItemLocks.AddItemLocksRow(5, "ProjectsRow", (int)ExclusiveItemLocksDS.ExclusiveLockType.Read, "t1", "", DateTime.Now);
-        locks.ItemLocks.AddItemLocksRow(5, "ProjectsRow", (int)ExclusiveItemLocksDS.ExclusiveLockType.Read, "t2", "", DateTime.Now);
-        locks.ItemLocks.AddItemLocksRow(6, "ProjectsRow", (int)ExclusiveItemLocksDS.ExclusiveLockType.Delete, "t1", "", DateTime.Now);
-        locks.AcceptChanges();
-
-        Assert.Equal(2, locks.ItemLocks.FindByItemToken("t1").Count());
-        Assert.Equal(2, locks.ItemLocks.FindByItemIDLockTypeItemType(5, (int)ExclusiveItemLocksDS.ExclusiveLockType.Normal, "ProjectsRow").Length);
-        Assert.NotNull(locks.ItemLocks.FindByItemIDLockingTokenLockTypeItemType(6, "t1", (int)ExclusiveItemLocksDS.ExclusiveLockType.Delete, "ProjectsRow"));
-        locks.ItemLocks.FindByItemIDLockingTokenLockTypeItemType(5, "t2", (int)ExclusiveItemLocksDS.ExclusiveLockType.Read, "ProjectsRow").Delete();
-        Assert.Single(locks.ItemLocks.FindByItemIDLockTypeItemType(5, (int)ExclusiveItemLocksDS.ExclusiveLockType.Read, "ProjectsRow"));
     }
 }

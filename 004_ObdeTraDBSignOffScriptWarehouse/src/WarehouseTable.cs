@@ -109,15 +109,10 @@ namespace ObdeTra.DBSignOff.ScriptWarehouse
         {
         }
 
-        public string FileName
-        {
-            get { return this.fileName; }
-        }
-
         protected void LoadFile()
         {
             this.Clear();
-            if (File.Exists(this.fileName))
+            if (File.Exists(this.fileName.Replace('\\', Path.DirectorySeparatorChar)))
             {
                 this.ReadXml(this.fileName, XmlReadMode.IgnoreSchema);
             }
