@@ -33,7 +33,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
 
         private event EventHandler QueueCountChangedEvent;
         private event EventHandler ShutdownReadyEvent;
-        private static ReaderWriterLockSlim _globalProjectHierarchyLock;
+        internal static ReaderWriterLockSlim _globalProjectHierarchyLock;
 
         private static string _scriptItemsFilePath;
         private static string _projectsFilePath;

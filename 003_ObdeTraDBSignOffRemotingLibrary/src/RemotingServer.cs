@@ -90,14 +90,23 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
             {
                 return password == dataProxy.EncryptedAdminPassword;
             }
-            foreach (AuthenticationDS.UsersRow user in dataProxy.GetAuthenticationDS().Users.FindByUserName(credential.UserName, false, false))
+            // the users are read under the lock that their reload after each save takes
+            DataProxy._globalProjectHierarchyLock.EnterReadLock();
+            try
             {
-                if (user.Password == password)
+                foreach (AuthenticationDS.UsersRow user in dataProxy.GetAuthenticationDS().Users.FindByUserName(credential.UserName, false, false))
                 {
-                    return true;
+                    if (user.Password == password)
+                    {
+                        return true;
+                    }
                 }
+                return false;
             }
-            return false;
+            finally
+            {
+                DataProxy._globalProjectHierarchyLock.ExitReadLock();
+            }
         }
     }
 
