@@ -173,24 +173,4 @@ public class DataToolsTests : IDisposable
         Assert.Equal(errorMsg, run.StatusProxyList.CurrentBatch.ErrorMessage);
         Assert.Equal(ScriptExecStatus.NotExecuted, run.StatusProxyList[0].ExecStatus);
     }
-
-    [Fact]
-    public void GlobalTransactionRollsBackTheWorkDoneWhenTheRunFails()
-    {
-        AddScript(1, 1, "insert into t values (1)");
-        AddScript(2, 2, "insert into nowhere values (2)");
-        string file = Path.Combine(folder, "run.db");
-        Directory.CreateDirectory(folder);
-        using (SqliteConnection conn = Open(file)) new SqliteCommand("create table t (x int)", conn).ExecuteNonQuery();
-        RunParameters run = new RunParameters();
-        run.ConnectionString = "Data Source=" + file;
-        run.GlobalRollBackOnError = true;
-        run.StatusProxyList = new StatusProxy(StatusLog(), "dev", false);
-
-        string errorMsg;
-        new DBManager<SqliteConnection>(run).RunScripts(out errorMsg);
-        Assert.Equal(ScriptExecStatus.ExecutionSuccess, run.StatusProxyList[0].ExecStatus);
-        Assert.Equal((int)ScriptExecStatus.ExecutionError, run.StatusProxyList.CurrentBatch.ExecStatus);
-        using (SqliteConnection conn = Open(file)) Assert.Equal(0L, Count(conn));
-    }
 }

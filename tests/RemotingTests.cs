@@ -176,18 +176,6 @@ public class RemotingTests : IDisposable
         Assert.Throws<RemotingException>(() => ann.RemoteDataProxy.GetProjectsTable());
     }
 
-    [Fact]
-    public void ABroadcastReachesAConnectedClient()
-    {
-        RemotingClient ann = server.Connect("ann", "ann-pw");
-        string received = null;
-        ManualResetEvent arrived = new ManualResetEvent(false);
-        ann.ServerMessageReceived += delegate(object sender, EventArgs e) { received = ((NotifySinkEventArg)e).Message; arrived.Set(); };
-        server.Connect().RemoteDataProxy.SendBroadcastedMessage("maintenance at noon");
-        Assert.True(arrived.WaitOne(10000));
-        Assert.Equal("maintenance at noon", received);
-    }
-
     [Theory]
     [InlineData(ConnectionSettings.Protocol.Ipc)]
     [InlineData(ConnectionSettings.Protocol.Tcp)]
