@@ -122,6 +122,12 @@ public class RemotingTests : IDisposable
         users.AddUsersRow(bob);
         Exception refused = Assert.ThrowsAny<Exception>(() => proxy.SaveUsersDataChanges((AuthenticationDS.UsersDataTable)users.GetChanges()));
         Assert.Contains("maximum number of users", refused.Message);
+
+        // the admin password is the administrator's own to change
+        server.Connect("ann", "new-pw").RemoteDataProxy.ChangeAdminPassword(Credentials.Encrypt("ann-made"));
+        Assert.Throws<CredentialSinkException>(() => server.Connect(RemotingServer.ADMIN_USER_NAME, "ann-made"));
+        proxy.ChangeAdminPassword(Credentials.Encrypt("admin-made"));
+        Assert.Equal("admin", server.Connect(RemotingServer.ADMIN_USER_NAME, "admin-made").UserName);
     }
 
     [Fact]
@@ -153,6 +159,42 @@ public class RemotingTests : IDisposable
         // a client that has signed out holds nothing
         admin.CloseConnection();
         Assert.True(ann.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.SelfDestructLock));
+        // a version locked for deletion lends none of its scripts to another client
+        admin = server.Connect();
+        int scriptID = admin.RemoteDataProxy.GetNextUniqueID();
+        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(typeof(ScriptItemsDS.ScriptItemsRow), scriptID, versionID, ExclusiveItemLocksDS.ExclusiveLockType.Delete));
+        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(typeof(ScriptItemsDS.ScriptItemsRow), scriptID, versionID, ExclusiveItemLocksDS.ExclusiveLockType.UserInputLock));
+    }
+
+    [Fact]
+    public void ConcurrentCallsGetDistinctIdsTakeAndReleaseLocksAndLeaveNoRequestQueued()
+    {
+        RemotingClient[] clients = { server.Connect(), server.Connect("ann", "ann-pw"), server.Connect(), server.Connect("ann", "ann-pw") };
+        int[][] ids = new int[clients.Length][];
+        Exception[] errors = new Exception[clients.Length];
+        Thread[] threads = clients.Select((client, i) => new Thread(() =>
+        {
+            try
+            {
+                ids[i] = Enumerable.Range(0, 40).Select(n => client.RemoteDataProxy.GetNextUniqueID()).ToArray();
+                for (int n = 0; n < 500; n++) client.RemoteDataProxy.TestConnection();
+                for (int n = 0; n < 100; n++)
+                {
+                    Assert.True(client.RemoteDataProxy.RequestExclusiveLock(typeof(ProjectsDS.ProjectsRow), ids[i][0], 0, ExclusiveItemLocksDS.ExclusiveLockType.Exclusive));
+                    client.RemoteDataProxy.ReleaseExclusiveLock();
+                }
+            }
+            catch (Exception ex)
+            {
+                errors[i] = ex;
+            }
+        })).ToArray();
+        foreach (Thread thread in threads) thread.Start();
+        foreach (Thread thread in threads) thread.Join();
+
+        Assert.Equal(new Exception[clients.Length], errors);
+        Assert.Equal(160, ids.SelectMany(i => i).Distinct().Count());
+        Assert.Equal(0, server.Proxy.QueueCount);
     }
 
     [Fact]

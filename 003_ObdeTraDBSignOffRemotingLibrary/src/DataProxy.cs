@@ -198,11 +198,11 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
             if (increase)
             {
-                _queueCount++;
+                Interlocked.Increment(ref _queueCount);
             }
             else
             {
-                _queueCount--;
+                Interlocked.Decrement(ref _queueCount);
             }
 
             QueueCountChangedEvent(this, null);
@@ -226,11 +226,11 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
             add
             {
-                s_notify = (NotifyCallback)Delegate.Combine(s_notify, value);
+                InternalNotify(value);
             }
             remove
             {
-                s_notify = (NotifyCallback)Delegate.Remove(s_notify, value);
+                RemoveNotify(value);
             }
         }
 
@@ -259,7 +259,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
                         {
                             //allow exceptions to continue processing
                             //handle corrupted callback
-                            s_notify = (NotifyCallback)Delegate.Remove(s_notify, del);
+                            RemoveNotify((NotifyCallback)del);
                         }
 
                     };
@@ -302,21 +302,24 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         /// <returns></returns>
         public int GetNextUniqueID()
         {
-            // this is the very first time the program is running
-            // need to initialize
-            if (_placeHolderDataSet.UniqueID.Count == 0)
+            lock(this)
             {
-                _placeHolderDataSet.UniqueID.AddUniqueIDRow(1);
-            }
-            else
-            {
-                _placeHolderDataSet.UniqueID[0].ID++;
-            }
+                // this is the very first time the program is running
+                // need to initialize
+                if (_placeHolderDataSet.UniqueID.Count == 0)
+                {
+                    _placeHolderDataSet.UniqueID.AddUniqueIDRow(1);
+                }
+                else
+                {
+                    _placeHolderDataSet.UniqueID[0].ID++;
+                }
 
-            //save the changes
-            this.SavePlaceHolderChanges();
+                //save the changes
+                this.SavePlaceHolderChanges();
 
-            return _placeHolderDataSet.UniqueID[0].ID;
+                return _placeHolderDataSet.UniqueID[0].ID;
+            }
 
 
         }
@@ -327,7 +330,12 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
 
         public void ChangeAdminPassword(string newPassword)
         {
-            EncryptedAdminPassword = newPassword;
+            // only the administrator can do this.
+            TokenCredential credential = CallContext.GetData(TokenCredential.CONTEXT_DATA_CREDENTIAL) as TokenCredential;
+            if (credential != null && credential.UserName == RemotingServer.ADMIN_USER_NAME)
+            {
+                EncryptedAdminPassword = newPassword;
+            }
         }
 
         #endregion // Change Admin Password
@@ -358,7 +366,10 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
                     return false;
                 }
 
-                RequestExclusiveLockInternal(itemType, itemID, itemParentID, ExclusiveItemLocksDS.ExclusiveLockType.Delete);
+                if (!RequestExclusiveLockInternal(itemType, itemID, itemParentID, ExclusiveItemLocksDS.ExclusiveLockType.Delete))
+                {
+                    return false;
+                }
             }
             if (lockType == ExclusiveItemLocksDS.ExclusiveLockType.Write)
             {
@@ -381,7 +392,10 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
                     // right now, no children allowed in script items, don't need to check if children are present
 
                     // now if the parent hasn't been locked by the user, need to do that now
-                    RequestExclusiveLockInternal(parentRow.GetType(), parentRow.ProjectVersionID, parentRow.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.Delete);
+                    if (!RequestExclusiveLockInternal(parentRow.GetType(), parentRow.ProjectVersionID, parentRow.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.Delete))
+                    {
+                        return false;
+                    }
 
                 }
                 else if (itemType == typeof(ProjectsDS.ProjectVersionsRow))
@@ -389,7 +403,10 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
                     ProjectsDS.ProjectsRow parentRow = _projectsDataSet.Projects.FindByProjectID(itemParentID);
 
                     // now if the parent hasn't been locked by the user, need to do that now
-                    RequestExclusiveLockInternal(parentRow.GetType(), parentRow.ProjectID, 0, ExclusiveItemLocksDS.ExclusiveLockType.Delete);
+                    if (!RequestExclusiveLockInternal(parentRow.GetType(), parentRow.ProjectID, 0, ExclusiveItemLocksDS.ExclusiveLockType.Delete))
+                    {
+                        return false;
+                    }
                 }
 
             }
@@ -412,12 +429,14 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
             string securityToken =  CallContext.GetData(CONTEXT_DATA_SECURITY_TOKEN) as string;
 
-
-            foreach (ExclusiveItemLocksDS.ItemLocksRow lockRow in _exclusiveItemLocksDataSet.ItemLocks.FindByItemToken(securityToken))
+            lock(this)
             {
-                lockRow.Delete();
+                foreach (ExclusiveItemLocksDS.ItemLocksRow lockRow in _exclusiveItemLocksDataSet.ItemLocks.FindByItemToken(securityToken))
+                {
+                    lockRow.Delete();
+                }
+                ((System.Data.DataSet)_exclusiveItemLocksDataSet).AcceptChanges();
             }
-            ((System.Data.DataSet)_exclusiveItemLocksDataSet).AcceptChanges();
         }
 
         #region Helper Methods for Exclusive Locks
