@@ -159,6 +159,26 @@ public class DataToolsTests : IDisposable
     }
 
     [Fact]
+    public void AScriptThatSucceedsInItsOwnTransactionIsCommitted()
+    {
+        AddScript(1, 1, "create table t (x int)");
+        Directory.CreateDirectory(folder);
+        RunParameters run = new RunParameters();
+        run.ConnectionString = "Data Source=" + Path.Combine(folder, "run.db");
+        run.StatusProxyList = new StatusProxy(StatusLog(), "dev", false);
+        run.RollbackLastError = true;
+
+        string errorMsg;
+        new DBManager<SqliteConnection>(run).RunScripts(out errorMsg);
+        Assert.Equal(ScriptExecStatus.ExecutionSuccess, run.StatusProxyList[0].ExecStatus);
+        Assert.Equal(ScriptPersistence.Commited, run.StatusProxyList[0].Persistence);
+        using (SqliteConnection conn = Open(Path.Combine(folder, "run.db")))
+        {
+            Assert.Equal(0L, Count(conn));
+        }
+    }
+
+    [Fact]
     public void ConnectionThatCannotOpenIsReportedAndRecordedInTheBatch()
     {
         AddScript(1, 1, "select 1");

@@ -69,6 +69,9 @@ namespace ObdeTra.DBSignOff.DataTools
         /// </summary>
         public void PauseExecution()
         {
+            // Clears a resume that no wait took, so this pause waits.
+            m_eventWaitHandle.Reset();
+
             this.m_isPausedExecution = true;
         }
 
@@ -77,7 +80,7 @@ namespace ObdeTra.DBSignOff.DataTools
             this.m_isPausedExecution = false;
 
             // The AutoReset handle releases one wait. If resumed before the run reaches its wait,
-            // the handle stays signaled and the next pause returns at once.
+            // the handle stays signaled until the next pause clears it.
             m_eventWaitHandle.Set();
         }
 
@@ -253,12 +256,14 @@ namespace ObdeTra.DBSignOff.DataTools
 
                                 DbTransaction localTransaction = null;
 
-                                if (m_runParams.RollbackLastError)
+                                // A connection holds one transaction at a time: with a global
+                                // transaction open, no script transaction is opened.
+                                if (m_runParams.RollbackLastError && globalTransaction == null)
                                     localTransaction = (DbTransaction)sqlConn.BeginTransaction(IsolationLevel.Serializable);
 
                                 try
                                 {
-                                    if (m_runParams.RollbackLastError)
+                                    if (localTransaction != null)
                                         m_sqlCmd.Transaction = localTransaction;
 
                                     DateTime scriptExecStartTime = DateTime.Now;
@@ -284,10 +289,16 @@ namespace ObdeTra.DBSignOff.DataTools
                                         this.m_batchExecStatus = resultExecStatus(this.m_batchExecStatus, ScriptExecStatus.ExecutionSuccess);
 
                                         item.ErrorMessage = String.Empty;
-                                        // Commits only this script. With a global transaction also
-                                        // open, the final global step still decides.
-                                        if (m_runParams.RollbackLastError)
+                                        // Commits only this script. With a global transaction open,
+                                        // the final global step decides instead.
+                                        if (localTransaction != null)
+                                        {
                                             m_sqlCmd.Transaction.Commit();
+
+                                            item.Persistence = ScriptPersistence.Commited;
+
+                                            this.m_batchPersistence = ScriptPersistence.Commited;
+                                        }
                                     }
                                     else
                                         if (ex is DbException)
@@ -298,13 +309,13 @@ namespace ObdeTra.DBSignOff.DataTools
 
                                             item.ErrorMessage = ex.Message;
 
-                                            if (m_runParams.RollbackLastError)
+                                            if (localTransaction != null)
                                             {
                                                 m_sqlCmd.Transaction.Rollback();
 
                                                 item.Persistence = ScriptPersistence.RolledBack;
 
-                                                if (this.m_batchPersistence == ScriptPersistence.NotSaved)
+                                                if (this.m_batchPersistence == ScriptPersistence.NotCommited)
                                                     this.m_batchPersistence = ScriptPersistence.RolledBack;
                                             }
 
@@ -319,13 +330,13 @@ namespace ObdeTra.DBSignOff.DataTools
                                         {
                                             // Any non-database exception always halts the
                                             // remaining scripts, whatever StopOnError says.
-                                            if (m_runParams.RollbackLastError)
+                                            if (localTransaction != null)
                                             {
                                                 m_sqlCmd.Transaction.Rollback();
 
                                                 item.Persistence = ScriptPersistence.RolledBack;
 
-                                                if (this.m_batchPersistence == ScriptPersistence.NotSaved)
+                                                if (this.m_batchPersistence == ScriptPersistence.NotCommited)
                                                     this.m_batchPersistence = ScriptPersistence.RolledBack;
                                             }
 
@@ -366,13 +377,15 @@ namespace ObdeTra.DBSignOff.DataTools
 
                             // Raised after each script, including skipped ones, so listeners see
                             // every row.
-                            this.m_scriptFinishedEvent(item, null);
+                            if (this.m_scriptFinishedEvent != null)
+                                this.m_scriptFinishedEvent(item, null);
 
                             // Pausing is checked only between scripts. The thread blocks until
                             // Resume or Abort signals the handle.
                             if (m_isPausedExecution)
                             {
-                                this.m_executionPausedEvent(this, null);
+                                if (this.m_executionPausedEvent != null)
+                                    this.m_executionPausedEvent(this, null);
 
                                 m_eventWaitHandle.WaitOne();
                             }
