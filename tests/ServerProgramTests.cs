@@ -183,6 +183,12 @@ public class ServerProgramTests : IDisposable
         Assert.Equal(Credentials.Encrypt("secret"), Settings().ServerSettings[0].AdminPassword);
         Assert.Equal("", password.Text + confirm.Text);
         Assert.Single(shown);
+
+        // saved before the confirmation was typed
+        password.Text = "unconfirmed";
+        Field<Button>("save_btn").PerformClick();
+        Assert.Equal(Credentials.Encrypt("secret"), Settings().ServerSettings[0].AdminPassword);
+        Assert.Equal(new[] { Text("PASSWORD_MISMATCH_MESSAGE"), Text("PASSWORD_MISMATCH_MESSAGE") }, shown);
     }
 
     [Fact]
@@ -207,6 +213,13 @@ public class ServerProgramTests : IDisposable
         Assert.Equal(server.TcpPort.ToString(), tcp.Text);
         Assert.Equal(server.HttpPort.ToString(), http.Text);
         Assert.Equal(TestServer.ServiceName, uri.Text);
+
+        // saved by its mnemonic while the focus stays in the emptied box
+        form.ActiveControl = http;
+        http.Text = "";
+        Field<Button>("save_btn").PerformClick();
+        Assert.Equal(portMessage, shown.Last());
+        Assert.Equal(server.HttpPort, Settings().ServerSettings[0].HttpPort);
     }
 
     [Fact]

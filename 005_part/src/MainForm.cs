@@ -364,6 +364,11 @@ public sealed partial class MainForm : Form
 
     void SaveButton_Click(object sender, System.EventArgs e)
 	{
+        // Saved by its mnemonic, the focus stays in the box being edited: moving it here runs
+        // that box's checks (Leave) as a click does, and the password's confirmation is checked.
+        save_btn.Select();
+        PasswordConfirmLostFocus(sender, e);
+
         serverLib.ServerSettingsDataRow.TcpEnabled = tcp_enabled_chk.Checked;
         serverLib.ServerSettingsDataRow.TcpPort = ushort.Parse(server_port_txt_box.Text);
 
@@ -520,22 +525,23 @@ public sealed partial class MainForm : Form
     void CheckWorkingPath()
     {
         // The checks short-circuit: the Yes/No prompt appears only when the path does not exist
-        // and is rooted. Relative or empty paths are left alone without any prompt.
-        if ( !Directory.Exists(location_txt_box.Text) && 
-            Path.IsPathRooted(location_txt_box.Text) &&
-            MessageBox.Show(string.Format(ResourceText.WORKING_DIRECTORY_MESSAGE, Path.GetFullPath(location_txt_box.Text)), ResourceText.WORKING_DIRECTORY_HEADER,
-                MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+        // and is rooted. Relative or empty paths are left alone without any prompt. A path that
+        // the checks cannot read is reported as one that cannot be created.
+        try
         {
-            try
+            if ( !Directory.Exists(location_txt_box.Text) && 
+                Path.IsPathRooted(location_txt_box.Text) &&
+                MessageBox.Show(string.Format(ResourceText.WORKING_DIRECTORY_MESSAGE, Path.GetFullPath(location_txt_box.Text)), ResourceText.WORKING_DIRECTORY_HEADER,
+                    MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 Directory.CreateDirectory(location_txt_box.Text);
                 // On success, the box is rewritten to the full normalised path that was created.
                 location_txt_box.Text = Path.GetFullPath(location_txt_box.Text);
             }
-            catch (Exception)
-            {
-                MessageBox.Show(ResourceText.WORKING_DIRECTORY_ERROR_MESSAGE, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-            }
+        }
+        catch (Exception)
+        {
+            MessageBox.Show(ResourceText.WORKING_DIRECTORY_ERROR_MESSAGE, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         }
     }
 
