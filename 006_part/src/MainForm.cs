@@ -728,11 +728,20 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     #endregion
     #region Handling events
     /// <summary>
-    /// The port boxes are checked when they lose focus, but ushort.Parse throws if Apply is clicked
-    /// with invalid text while the box still has focus.
+    /// The port boxes are checked when they lose focus, and again here, since Apply can be clicked
+    /// with invalid text while the box still has focus; so is the retyped password, which Apply
+    /// can meet unconfirmed.
     /// </summary>
     private void Apply(object sender, EventArgs e)
     {
+        this.textboxNumTcpPort_Leave(sender, e);
+        this.textboxNumHttpPort_Leave(sender, e);
+        if (this.txtAdminPasswordRetype.Text.CompareTo(this.txtAdminPassword.Text) != 0)
+        {
+            MessageBox.Show(StringTable.GetString(1084310881));
+            this.txtAdminPassword.Text = string.Empty;
+            this.txtAdminPasswordRetype.Text = string.Empty;
+        }
         this.serverLib.ServerSettingsDataRow.TcpEnabled = this.chckTcpEnabled.Checked;
         this.serverLib.ServerSettingsDataRow.TcpPort = ushort.Parse(this.numTcpPort.Text);
         this.serverLib.ServerSettingsDataRow.HttpEnabled = this.chckHttpEnabled.Checked;
