@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
@@ -233,6 +234,18 @@ public class RemotingTests : IDisposable
     [Fact]
     public void TheAdminPasswordIsReloadedWhenTheSettingsFileChanges()
     {
+        // a change seen while its writer still holds the file is not read, and the next is
+        ServerSettingsDS loaded = server.Lib.ServerSettingsDataSet;
+        using (FileStream writer = new FileStream(TestServer.SettingsFile, FileMode.Append, FileAccess.Write, FileShare.None))
+        {
+            writer.WriteByte((byte)' ');
+            writer.Flush();
+            for (int i = 0; i < 100 && server.Lib.ServerSettingsDataSet == loaded; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Thread.Sleep(200);
+        }
         ServerSettingsDS settings = new ServerSettingsDS(TestServer.SettingsFile);
         settings.LoadServerSettings();
         settings.ServerSettings[0].AdminPassword = Credentials.Encrypt("changed");

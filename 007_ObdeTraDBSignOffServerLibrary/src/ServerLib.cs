@@ -26,11 +26,26 @@ namespace ObdeTra.DBSignOff.ServerLibrary
 			ServerLib.serverSettingsWatcher = new FileSystemWatcher();
 			// Changed can fire more than once for a single save. Raising is turned off while
 			// settings reload, so the reload's own file access does not queue further events.
+			// A file that its writer still holds is not read now: the writer's later changes are.
 			ServerLib.serverSettingsWatcher.Changed += new FileSystemEventHandler(delegate(object sender, FileSystemEventArgs e) 
 			{
 				ServerLib.serverSettingsWatcher.EnableRaisingEvents = false;
-				LoadServerSettings();
-				ServerLib.serverSettingsWatcher.EnableRaisingEvents = true;
+				try
+				{
+					LoadServerSettings();
+				}
+				catch (IOException)
+				{
+					return;
+				}
+				catch (System.Xml.XmlException)
+				{
+					return;
+				}
+				finally
+				{
+					ServerLib.serverSettingsWatcher.EnableRaisingEvents = true;
+				}
 				// This runs after the reload so the proxy gets the new row's password. It needs
 				// LoadRemotingServer to have run first, or remotingServer is null.
 				remotingServer.RemoteDataProxy.EncryptedAdminPassword = serverSettingsDataRow.AdminPassword;
