@@ -1,10 +1,13 @@
 extern alias client;
 
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
+using ObdeTra.DBSignOff.DataTools;
 using ObdeTra.DBSignOff.RemotingLibrary;
 using ObdeTra.DBSignOff.ScriptWarehouse;
 using Xunit;
@@ -13,16 +16,56 @@ using RoleChecker = client::RoleChecker;
 using TreeBuilder = client::TreeBuilder;
 
 // The client's screens read hidden text as they open (see README), so these tests go through the
-// logic beneath them: the session, the sign-in call LoginForm makes, the tree and the roles.
+// logic beneath them: the session, the sign-in call LoginForm makes, the tree and the roles, and
+// the few screens whose layout holds plain text. Their message boxes are answered by a timer that
+// runs in the boxes' modal loop.
 public class ClientTests : IDisposable
 {
+    private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
     private readonly string folder = Path.Combine(Path.GetTempPath(), "dbsignoff-client-" + Guid.NewGuid().ToString("N"));
+    private readonly List<string> shown = new List<string>();
+    private Timer answerer;
     private TestServer server;
 
     public void Dispose()
     {
+        if (answerer != null) answerer.Dispose();
         if (server != null) server.Dispose();
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    /// <summary>
+    /// From now on every message box is noted and closed with OK.
+    /// </summary>
+    private void AnswerMessageBoxes()
+    {
+        answerer = new Timer { Interval = 50 };
+        answerer.Tick += delegate
+        {
+            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                shown.Add((string)box.GetType().GetField("msgbox_text", Private).GetValue(box));
+                box.DialogResult = DialogResult.OK;
+            }
+        };
+        answerer.Start();
+    }
+
+    /// <summary>
+    /// The one version that RemotingTests.AddProjectVersion added, as the tree's node holds it.
+    /// </summary>
+    private static TreeNode VersionNode(DataProxy proxy)
+    {
+        return new TreeNode { Tag = proxy.GetProjectVersionsTable(proxy.GetProjectsTable()[0].ProjectID)[0] };
+    }
+
+    /// <summary>
+    /// The check every editing screen runs on its node when it opens.
+    /// </summary>
+    private sealed class NodeCheck : client::ScriptBrowserControl
+    {
+        public NodeCheck(AppSession session) { this.session = session; }
+        public bool Validate(TreeNode node) { return ValidateNodeSelection(node); }
     }
 
     /// <summary>
@@ -258,5 +301,92 @@ public class ClientTests : IDisposable
         Assert.Equal("select 1", view.Text);
         view.activateButton.PerformClick();
         Assert.Equal(11, item.ActiveVersionID);
+    }
+    [Fact]
+    public void TheServerConnectionScreenRefusesAnEmptyPortAndChangesNoSetting()
+    {
+        AppSession session = Session();
+        session.LoadSettings();
+        AnswerMessageBoxes();
+        using (Form host = new Form())
+        {
+            client::ConnectionSettingsForm2 screen = new client::ConnectionSettingsForm2(session);
+            host.Controls.Add(screen);
+            host.Show();
+            ((RadioButton)screen.Controls["groupBox1"].Controls["radHTTP"]).Checked = true;
+            screen.Controls["textPort"].Text = string.Empty;
+            ((Button)screen.Controls["btnConnect"]).PerformClick();
+        }
+
+        Assert.Contains("port number", shown.Single());
+        Assert.Equal(ConnectionSettings.Protocol.Tcp, (ConnectionSettings.Protocol)session.GetServerConnectionRow().ConnProtocol);
+        Assert.Equal(11345, session.GetServerConnectionRow().CommPort);
+    }
+
+    [Fact]
+    public void AScriptNodeWhoseScriptsAreNotLoadedIsCheckedByItsVersionWhichStillExists()
+    {
+        server = new TestServer();
+        DataProxy proxy = server.Connect().RemoteDataProxy;
+        int versionID = RemotingTests.AddProjectVersion(proxy);
+        AppSession admin = SignIn(RemotingServer.ADMIN_USER_NAME, "admin");
+        TreeNode version = VersionNode(proxy);
+        ScriptItemsDS.ScriptItemsRow script = new ScriptItemsDS.ScriptItemsDataTable().NewScriptItemsRow();
+        script.ScriptID = 1; script.ProjectVersionID = versionID;
+        TreeNode scriptNode = version.Nodes.Add("a.sql");
+        scriptNode.Tag = script;
+        AnswerMessageBoxes();
+
+        using (Form host = new Form())
+        {
+            NodeCheck check = new NodeCheck(admin);
+            host.Controls.Add(check);
+            host.Show();
+            Assert.True(check.Validate(scriptNode));
+        }
+        Assert.Empty(shown);
+        admin.GetRemotingClient().CloseConnection();
+    }
+
+    [Fact]
+    public void TheStatusScreenShowsTheBatchWhoseLogIsClickedWhenNoRowIsSelected()
+    {
+        server = new TestServer();
+        DataProxy proxy = server.Connect().RemoteDataProxy;
+        int versionID = RemotingTests.AddProjectVersion(proxy);
+        AppSession admin = SignIn(RemotingServer.ADMIN_USER_NAME, "admin");
+        admin.statusMessage = Path.Combine(folder, "ExecLog\\{0}-ExecStatus.xml");
+        // a run of the version, which has no scripts yet
+        ScriptStatusDS log = new ScriptStatusDS(string.Format(admin.statusMessage, versionID), proxy.GetScriptItemsTable(versionID), proxy.GetActiveScriptVersionsTable(versionID));
+        log.LoadScriptStatusDataSet();
+        log.AddNewBatchStatus("dev", out _);
+        log.SaveScriptStatusDataSet();
+
+        using (Form host = new Form())
+        {
+            client::ScriptStatusForm screen = new client::ScriptStatusForm(admin, VersionNode(proxy));
+            host.Controls.Add(screen);
+            host.Show();
+            DataGridView batches = (DataGridView)screen.Controls.Find("dgBatches", true).Single();
+            Assert.Empty(batches.SelectedRows);
+            // a click on the Log cell of the batch's row
+            typeof(DataGridView).GetMethod("OnCellClick", Private).Invoke(batches, new object[] { new DataGridViewCellEventArgs(0, 0) });
+            Assert.IsType<StatusProxy>(((DataGridView)screen.Controls.Find("dgStatus", true).Single()).DataSource);
+        }
+        admin.GetRemotingClient().CloseConnection();
+    }
+
+    [Fact]
+    public void RefreshWithNoNodeSelectedLeavesTheTreeAsItIs()
+    {
+        client::WarehouseBrowser browser = (client::WarehouseBrowser)FormatterServices.GetUninitializedObject(typeof(client::WarehouseBrowser));
+        typeof(UserControl).GetConstructor(Type.EmptyTypes).Invoke(browser, null);
+        TreeView tree = new TreeView { Parent = browser };
+        tree.Nodes.Add("DBSignOff -> localhost");
+        typeof(client::WarehouseBrowser).GetField("ProjectExplorerTreeView", Private).SetValue(browser, tree);
+
+        // a right-click on empty space has cleared the selection; then the refresh button
+        typeof(client::WarehouseBrowser).GetMethod("ProjectExplorerCommitToolStripButton_Clicked", Private).Invoke(browser, new object[] { null, EventArgs.Empty });
+        Assert.Equal(new[] { "DBSignOff -> localhost" }, Texts(tree.Nodes));
     }
 }

@@ -44,14 +44,19 @@ public sealed class ChangePasswordForm : ScriptBrowserControl
   #region Private Functions
 
   /// <summary>
-  /// An empty new password sends nothing and returns false. For the special user name, the admin
-  /// call is used and the users table is left untouched. Every other user relies on the user row
-  /// found in Load.
+  /// An empty new password sends nothing and returns false, and so does a confirmation that does
+  /// not match, after telling the user. For the special user name, the admin call is used and the
+  /// users table is left untouched. Every other user relies on the user row found in Load.
   /// </summary>
   private bool UpdateChanges()
   {
     if (txtNewPassword.Text.Length > 0)
     {
+      if (txtConfirm.Text.CompareTo(txtNewPassword.Text) != 0)
+      {
+        MessageBox.Show(StringResources.GetString(-1782765798));
+        return false;
+      }
       if (session.GetRemotingClient().UserName == StringResources.GetString(-1782765810))
       {
         session.GetRemotingClient().RemoteDataProxy.ChangeAdminPassword(

@@ -75,14 +75,21 @@ public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
 	/// </summary>
 	private void btnConnect_Click(object sender, EventArgs e)
 	{
+		// An empty or non-numeric port, or one over 65535 (MaxLength 5 still allows 99999), is
+		// refused before any field is copied to the row.
+		ushort port;
+		if (!ushort.TryParse(textPort.Text, out port))
+		{
+			MessageBox.Show("Please enter a port number from 0 to 65535.");
+			return;
+		}
+
 		// first disable user from this page
 		isEditable = false;
 
 		// keep settings
 		m_session.GetServerConnectionRow().ConnProtocol = (int)GetProtocol();
-		// ushort.Parse throws on empty or non-numeric text, and on values over 65535. MaxLength 5
-		// still allows 99999.
-		m_session.GetServerConnectionRow().CommPort = ushort.Parse(textPort.Text);
+		m_session.GetServerConnectionRow().CommPort = port;
 		m_session.GetServerConnectionRow().ServerName = textServer.Text;
 		m_session.GetServerConnectionRow().ServiceName = textServiceName.Text;
 		m_session.GetServerConnectionRow().IsEncryptedConn = chkEncryptConn.Checked;
@@ -248,9 +255,15 @@ public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
 		this.btnDB.UseVisualStyleBackColor = true;
 		this.btnDB.Click += new System.EventHandler(delegate(object sender, EventArgs e)
 		{
+			ushort port;
+			if (!ushort.TryParse(textPort.Text, out port))
+			{
+				MessageBox.Show("Please enter a port number from 0 to 65535.");
+				return;
+			}
 			DialogHost dlg = new DialogHost(new ConnectionTestForm(m_session, ObdeTra.DBSignOff.Client.Properties.Settings.Default.IpcPortName,
 				ObdeTra.DBSignOff.Client.Properties.Settings.Default.IpcCallBackPortName, GetProtocol(),
-				ushort.Parse(textPort.Text), textServer.Text, textServiceName.Text, chkEncryptConn.Checked));
+				port, textServer.Text, textServiceName.Text, chkEncryptConn.Checked));
 			dlg.ShowDialog(this);
 		});
 		// 

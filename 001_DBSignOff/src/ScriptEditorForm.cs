@@ -236,9 +236,10 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
 
             this.scriptItems = this.session.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(this.activeProjectVersionId);
 
-            // The early return only happens when the table is null and the node also fails
-            // validation; otherwise loading continues with the fetched table.
-            if ((this.scriptItems == null) && (this.ValidateNodeSelection(this.currentNode) == false)) {
+            // A null table means the script's version could not be loaded. Validation reports a
+            // missing version and closes the panel; with no table to edit, loading stops either way.
+            if (this.scriptItems == null) {
+                this.ValidateNodeSelection(this.currentNode);
                 return; // No valid version found;
             }
 

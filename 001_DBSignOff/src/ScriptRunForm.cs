@@ -833,12 +833,13 @@ public sealed class ScriptRunForm : ScriptBrowserControl
     /// Self-explanatory.
     /// </summary>
     /// <param name="enabled">
-    /// True if controls are to be enabled otherwise false.
+    /// True if controls are to be enabled otherwise false. The sign-off settings are enabled only
+    /// for a user who may sign off.
     /// </param>
     private void SetCommandControlStates(bool enabled)
     {
         m_runParamsGb.Enabled = enabled;
-        m_settingsGb.Enabled = enabled;
+        m_settingsGb.Enabled = enabled && session.GetAccessRights().CanSignOff();
         m_selectConnectionCb.Enabled = enabled;
         m_viewStatusBtn.Enabled = enabled;
         m_backBtn.Enabled = enabled;

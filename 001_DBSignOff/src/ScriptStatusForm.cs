@@ -459,9 +459,9 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         if (e.ColumnIndex == 0 && e.RowIndex >= 0)
         {
             DataGridView thisDataGridView = (DataGridView)sender;
-            // This reads the first selected row rather than e.RowIndex. It relies on the full-row
-            // selection having moved to the clicked row.
-            DataGridViewRow thisRow = thisDataGridView.SelectedRows[0];
+            // The clicked row, whatever the selection: a control-click may have deselected it, and
+            // with several batches selected the first selected row may be another one.
+            DataGridViewRow thisRow = thisDataGridView.Rows[e.RowIndex];
 
             BatchStatusProxyItem batch = (BatchStatusProxyItem)thisRow.DataBoundItem;
 

@@ -56,12 +56,14 @@ public sealed class ScriptWarehouseView : UserControl {
 	}
 
 	/// <summary>
-	/// The up and down buttons are enabled only for script rows. The first row can never move up
-	/// and the last can never move down, and changeOrder relies on this to keep Rows[i + diff] in
-	/// range.
+	/// The up and down buttons are enabled only for a selected script row, so both are off when
+	/// nothing is selected. The first row can never move up and the last can never move down, and
+	/// changeOrder relies on this to keep SelectedRows[0] and Rows[i + diff] in range.
 	/// </summary>
 	private void OnSelectionChanged(object sender, EventArgs e) {
 		// control up and down buttons accordingly
+		upButton.Enabled = false;
+		downButton.Enabled = false;
 		if (gridView.SelectedRows.Count > 0  && gridView.SelectedRows[0].Tag is TreeNode) {
 			object rowObject = (gridView.SelectedRows[0].Tag as TreeNode).Tag;
 			if (rowObject is ScriptItemsDS.ScriptItemsRow) {

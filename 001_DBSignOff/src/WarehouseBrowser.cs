@@ -256,6 +256,9 @@ public sealed partial class WarehouseBrowser : UserControl {
         if (DialogResult == DialogResult.OK) {
             //We have to redefine the entire tree view to protect against dummy/dead nodes.
             ExpandTreeView(ProjectExplorerTreeView,null);
+            // A tree that failed to load has already closed the connection and told the listeners.
+            if (_ClientViewFacade.GetRemotingClient().RemoteDataProxy == null)
+                return;
             SetExplorerEnabled(true);
             //Register with parent form that a server connection was added.
             _AddServerClickedHandler.Invoke(this, null);
@@ -267,7 +270,9 @@ public sealed partial class WarehouseBrowser : UserControl {
     }
 
     private void ProjectExplorerCommitToolStripButton_Clicked(object sender, EventArgs e) {
-        RefreshNode(ProjectExplorerTreeView.SelectedNode);
+        // A right-click on empty space leaves no node selected, and then there is nothing to refresh.
+        if (ProjectExplorerTreeView.SelectedNode != null)
+            RefreshNode(ProjectExplorerTreeView.SelectedNode);
     }
 
     /// <summary>

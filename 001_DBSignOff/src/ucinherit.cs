@@ -65,10 +65,10 @@ public class ScriptBrowserControl : UserControl, IDisplayText
             if (this.scriptItems == null)
             {
                 // Without a loaded script table the script cannot be checked, so the check moves
-                // up to the project version node that holds the script.
+                // up to the project version node that holds the script. Nothing is missing yet:
+                // the version check below decides.
                 tnSelected = tnSelected.Parent;//find the parent of the document calling
                 //the control and select it instead of the document node
-                bProjectVersionFlag = true;
             }
             else
             {
@@ -304,11 +304,13 @@ public sealed class AppSession
     }//public void SaveSettings()
 
     /// <summary>
-    /// acfFiles must already exist, so LoadSettings or an earlier reset has to run first.
+    /// Like LoadSettings, the file is read into a fresh data set, so rows already loaded are not
+    /// read in twice.
     /// </summary>
     public void ResetSettings()
     {
         //reload the settings file
+        this.acfFiles = new ClientSettingsDataSet(); //new instance to avoid append problem
         this.acfFiles.ReadXml(this.strClientconfigPath, XmlReadMode.Fragment);
         //remove all the rows
         this.acfFiles.GetServerConnectionTable().Rows.Clear();
