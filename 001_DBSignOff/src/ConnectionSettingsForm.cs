@@ -153,6 +153,7 @@ public sealed class ConnectionSettingsForm : ScriptBrowserControl
             }
             else
             {
+                lstConfigurations.SelectedValueChanged -= this.lstConfigurations_SelectedIndexChanged;
                 lstConfigurations.SelectedValueChanged += this.lstConfigurations_SelectedIndexChanged;
                 MessageBox.Show("Please save with a unique name.");
                 this.isEditable = true;
@@ -406,7 +407,7 @@ public sealed class ConnectionSettingsForm : ScriptBrowserControl
 
     internal static string EncryptString(string plainText)
     {
-        ASCIIEncoding encoding = new ASCIIEncoding();
+        UTF8Encoding encoding = new UTF8Encoding();
         RijndaelManaged rijndael = new RijndaelManaged();
         byte[] key, iv;
         GetKeyAndIV(out key, out iv);
@@ -426,7 +427,7 @@ public sealed class ConnectionSettingsForm : ScriptBrowserControl
         {
             return string.Empty;
         }
-        ASCIIEncoding encoding = new ASCIIEncoding();
+        UTF8Encoding encoding = new UTF8Encoding();
         RijndaelManaged rijndael = new RijndaelManaged();
         byte[] key, iv;
         GetKeyAndIV(out key, out iv);

@@ -265,6 +265,7 @@ public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
 				ObdeTra.DBSignOff.Client.Properties.Settings.Default.IpcCallBackPortName, GetProtocol(),
 				port, textServer.Text, textServiceName.Text, chkEncryptConn.Checked));
 			dlg.ShowDialog(this);
+			dlg.Dispose();
 		});
 		// 
 		// btnCancel

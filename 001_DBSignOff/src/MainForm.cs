@@ -119,6 +119,7 @@ public sealed class MainForm : Form, IConnectionProvider
         {
             DialogHost dialogHost = new DialogHost(new ConnectionSettingsForm2(SignOffServices));
             dialogHost.ShowDialog(this);
+            dialogHost.Dispose();
         });
         // 
         // serverMessageToEventLogMenuStripMenuItem
@@ -130,6 +131,7 @@ public sealed class MainForm : Form, IConnectionProvider
         {
             DialogHost dialogHost = new DialogHost(new ChangePasswordForm(SignOffServices));
             dialogHost.ShowDialog(this);
+            dialogHost.Dispose();
         });
         // 
         // helpMenuStripMenuItem
@@ -517,6 +519,7 @@ public sealed class MainForm : Form, IConnectionProvider
     {
         DialogHost scriptExecutionSettings = new DialogHost(new ConnectionSettingsForm(SignOffServices));
         scriptExecutionSettings.ShowDialog(this);
+        scriptExecutionSettings.Dispose();
     }
     #endregion
 
@@ -525,6 +528,7 @@ public sealed class MainForm : Form, IConnectionProvider
     {
         DialogHost aboutBoxModel = new DialogHost(new AboutForm(SignOffServices));
         aboutBoxModel.ShowDialog(this);
+        aboutBoxModel.Dispose();
     }
     #endregion
 }

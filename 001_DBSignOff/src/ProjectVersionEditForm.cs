@@ -67,7 +67,7 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
 		this.btnNewVersion.Name = "btnNewVersion";
 		this.btnNewVersion.Size = new System.Drawing.Size(75, 23);
 		this.btnNewVersion.TabIndex = 14;
-		this.btnNewVersion.Text = "&New";
+		this.btnNewVersion.Text = "&Delete";
 		this.btnNewVersion.UseVisualStyleBackColor = true;
 		this.btnNewVersion.Click += new System.EventHandler(this.btnDeleteVersion_Click);
 		// 

@@ -394,7 +394,9 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
         // Counts down to index 1 so that tab 0, the new-version editor, is never removed while the
         // other tabs are rebuilt.
         for (Int32 count = this.scriptVersionsTabControl.TabPages.Count - 1; count > 0; --count) {
-            this.scriptVersionsTabControl.TabPages.RemoveAt(count);
+            using (TabPage removedPage = this.scriptVersionsTabControl.TabPages[count]) {
+                this.scriptVersionsTabControl.TabPages.RemoveAt(count);
+            }
         }
         this.currentActiveVersionID = newScriptRow.ActiveVersionID;
 

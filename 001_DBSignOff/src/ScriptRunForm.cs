@@ -1032,6 +1032,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
         dialog.MaximumSize = Size.Empty;
         dialog.FormBorderStyle = FormBorderStyle.Sizable;
         dialog.ShowDialog(this);
+        dialog.Dispose();
 
         LoadStatusDataSet();
 

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using ObdeTra.DBSignOff.ScriptWarehouse;
 using ObdeTra.DBSignOff.DataTools;
 using System.Collections.Generic;
+using System.Linq;
 using ObdeTra.DBSignOff.RemotingLibrary;
 using ObdeTra.DBSignOff.Forms;
 
@@ -90,6 +91,7 @@ public sealed class ScriptWarehouseView : UserControl {
 	/// A null node resets the header to its empty state and shows an empty grid.
 	/// </summary>
 	private void UpdateDetail(TreeNode selectedNode) {
+		Image previousImage = iconPictureBox.Image;
 		UpdateGrid(selectedNode);
 		if (selectedNode == null) {
 			nameLabel.Text = StringResources.GetString(-1782767181);
@@ -104,17 +106,21 @@ public sealed class ScriptWarehouseView : UserControl {
 			// makes the dictionary lookup throw.
 			iconPictureBox.Image = iconsDictionary[selectedNode.ImageKey].ToBitmap();
 		}
+		// Each call makes a new bitmap, so the one it replaces is released.
+		if (previousImage != null) previousImage.Dispose();
 	}
 
 	/// <summary>
-	/// Rebuilds the grid from scratch for the selected node's type. Controls.Clear also removes any
-	/// ScriptVersionView hosted by an earlier script selection.
+	/// Rebuilds the grid from scratch for the selected node's type. Any ScriptVersionView hosted by
+	/// an earlier script selection is disposed, which also removes it from the grid.
 	/// </summary>
 	private void UpdateGrid(TreeNode selectedNode) {
 		this.gridView.RowHeadersVisible = false;
 		// remove old controls
 		this.gridView.Rows.Clear();
 		this.gridView.Columns.Clear();
+		foreach (ScriptVersionView viewer in this.gridView.Controls.OfType<ScriptVersionView>().ToList())
+			viewer.Dispose();
 		this.gridView.Controls.Clear();
 
 		editButton.Visible = false;
@@ -478,6 +484,8 @@ public sealed class ScriptWarehouseView : UserControl {
 			// diff. Selecting that row keeps it highlighted for repeated moves.
 			gridView.Rows[i + diff].Selected = true;
 		} catch (Exception eve) {
+			// The swap was not stored, so the two rows go back to their run orders as loaded.
+			currRow.Table.RejectChanges();
 			System.Windows.Forms.MessageBox.Show(string.Format(StringResources.GetString(-1782769855), eve.Message));
 		}
 	}

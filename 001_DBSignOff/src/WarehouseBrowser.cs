@@ -251,6 +251,7 @@ public sealed partial class WarehouseBrowser : UserControl {
         // returns OK.
         _ConnectionForm = new DialogHost(new LoginForm(_ClientViewFacade));
         DialogResult DialogResult = _ConnectionForm.ShowDialog(this.ParentForm);
+        _ConnectionForm.Dispose();
 
         //Only if the server connection was successfully added.
         if (DialogResult == DialogResult.OK) {
@@ -447,7 +448,8 @@ public sealed partial class WarehouseBrowser : UserControl {
 
         
         if (currentForm != null)
-            currentForm.ShowDialog(this);
+            using (currentForm)
+                currentForm.ShowDialog(this);
 
         //Onlt refresh once we're done showing the dialog.
         if (refreshTreeNode != null)
