@@ -236,9 +236,10 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
 
             this.scriptItems = this.session.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(this.activeProjectVersionId);
 
-            // The early return only happens when the table is null and the node also fails
-            // validation; otherwise loading continues with the fetched table.
-            if ((this.scriptItems == null) && (this.ValidateNodeSelection(this.currentNode) == false)) {
+            // A null table means the script's version could not be loaded. Validation reports a
+            // missing version and closes the panel; with no table to edit, loading stops either way.
+            if (this.scriptItems == null) {
+                this.ValidateNodeSelection(this.currentNode);
                 return; // No valid version found;
             }
 
@@ -393,7 +394,9 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
         // Counts down to index 1 so that tab 0, the new-version editor, is never removed while the
         // other tabs are rebuilt.
         for (Int32 count = this.scriptVersionsTabControl.TabPages.Count - 1; count > 0; --count) {
-            this.scriptVersionsTabControl.TabPages.RemoveAt(count);
+            using (TabPage removedPage = this.scriptVersionsTabControl.TabPages[count]) {
+                this.scriptVersionsTabControl.TabPages.RemoveAt(count);
+            }
         }
         this.currentActiveVersionID = newScriptRow.ActiveVersionID;
 

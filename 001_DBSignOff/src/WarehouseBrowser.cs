@@ -251,11 +251,15 @@ public sealed partial class WarehouseBrowser : UserControl {
         // returns OK.
         _ConnectionForm = new DialogHost(new LoginForm(_ClientViewFacade));
         DialogResult DialogResult = _ConnectionForm.ShowDialog(this.ParentForm);
+        _ConnectionForm.Dispose();
 
         //Only if the server connection was successfully added.
         if (DialogResult == DialogResult.OK) {
             //We have to redefine the entire tree view to protect against dummy/dead nodes.
             ExpandTreeView(ProjectExplorerTreeView,null);
+            // A tree that failed to load has already closed the connection and told the listeners.
+            if (_ClientViewFacade.GetRemotingClient().RemoteDataProxy == null)
+                return;
             SetExplorerEnabled(true);
             //Register with parent form that a server connection was added.
             _AddServerClickedHandler.Invoke(this, null);
@@ -267,7 +271,9 @@ public sealed partial class WarehouseBrowser : UserControl {
     }
 
     private void ProjectExplorerCommitToolStripButton_Clicked(object sender, EventArgs e) {
-        RefreshNode(ProjectExplorerTreeView.SelectedNode);
+        // A right-click on empty space leaves no node selected, and then there is nothing to refresh.
+        if (ProjectExplorerTreeView.SelectedNode != null)
+            RefreshNode(ProjectExplorerTreeView.SelectedNode);
     }
 
     /// <summary>
@@ -442,7 +448,8 @@ public sealed partial class WarehouseBrowser : UserControl {
 
         
         if (currentForm != null)
-            currentForm.ShowDialog(this);
+            using (currentForm)
+                currentForm.ShowDialog(this);
 
         //Onlt refresh once we're done showing the dialog.
         if (refreshTreeNode != null)
