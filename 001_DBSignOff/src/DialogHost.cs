@@ -22,12 +22,13 @@ public sealed class DialogHost : Form
     /// </summary>
     protected override CreateParams CreateParams { get { CreateParams createParams = base.CreateParams; createParams.ClassStyle = createParams.ClassStyle | 512; return createParams; } }
     /// <summary>
-    /// These handlers are attached on Load and detached when the dialog closes, so only errors
-    /// raised while it is open reach the policy, and a closed dialog is not kept alive by them. A
-    /// non-Exception error object arrives as null.
+    /// These handlers are attached on Load, so only errors raised after the dialog loads reach the
+    /// policy. The domain's handler, which every dialog would add to, is detached when the dialog
+    /// closes; the UI thread's handler stays, as the window's one handler until another replaces it.
+    /// A non-Exception error object arrives as null.
     /// </summary>
     private void DialogHost_Load(object sender, EventArgs e) { Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(OnThreadException); AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException); }
-    protected override void OnFormClosed(FormClosedEventArgs e) { Application.ThreadException -= new System.Threading.ThreadExceptionEventHandler(OnThreadException); AppDomain.CurrentDomain.UnhandledException -= new UnhandledExceptionEventHandler(OnUnhandledException); base.OnFormClosed(e); }
+    protected override void OnFormClosed(FormClosedEventArgs e) { AppDomain.CurrentDomain.UnhandledException -= new UnhandledExceptionEventHandler(OnUnhandledException); base.OnFormClosed(e); }
     private void OnUnhandledException(object source, UnhandledExceptionEventArgs args) { HandleException(args.ExceptionObject as Exception); }
     private void OnThreadException(object sender, System.Threading.ThreadExceptionEventArgs e) { HandleException(e.Exception); }
     private void HandleException(Exception exception) { bool rethrow = false; try { rethrow = Microsoft.Practices.EnterpriseLibrary.ExceptionHandling.ExceptionPolicy.HandleException(exception, StringResources.GetString(-1782765716)); } catch (Exception) { if (rethrow) { throw; } } }
