@@ -302,6 +302,7 @@ public class ClientTests : IDisposable
         view.activateButton.PerformClick();
         Assert.Equal(11, item.ActiveVersionID);
     }
+
     [Fact]
     public void TheServerConnectionScreenRefusesAnEmptyPortAndChangesNoSetting()
     {
