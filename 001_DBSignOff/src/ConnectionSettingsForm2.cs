@@ -71,18 +71,26 @@ public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
 	}
 
 	/// <summary>
+	/// The typed port; an empty or non-numeric one, or one over 65535 (MaxLength 5 still allows
+	/// 99999), is refused with a message.
+	/// </summary>
+	private bool TryGetPort(out ushort port)
+	{
+		if (ushort.TryParse(textPort.Text, out port))
+			return true;
+		MessageBox.Show("Please enter a port number from 0 to 65535.");
+		return false;
+	}
+
+	/// <summary>
 	/// OK button
 	/// </summary>
 	private void btnConnect_Click(object sender, EventArgs e)
 	{
-		// An empty or non-numeric port, or one over 65535 (MaxLength 5 still allows 99999), is
-		// refused before any field is copied to the row.
+		// A refused port is refused before any field is copied to the row.
 		ushort port;
-		if (!ushort.TryParse(textPort.Text, out port))
-		{
-			MessageBox.Show("Please enter a port number from 0 to 65535.");
+		if (!TryGetPort(out port))
 			return;
-		}
 
 		// first disable user from this page
 		isEditable = false;
@@ -256,11 +264,8 @@ public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
 		this.btnDB.Click += new System.EventHandler(delegate(object sender, EventArgs e)
 		{
 			ushort port;
-			if (!ushort.TryParse(textPort.Text, out port))
-			{
-				MessageBox.Show("Please enter a port number from 0 to 65535.");
+			if (!TryGetPort(out port))
 				return;
-			}
 			DialogHost dlg = new DialogHost(new ConnectionTestForm(m_session, ObdeTra.DBSignOff.Client.Properties.Settings.Default.IpcPortName,
 				ObdeTra.DBSignOff.Client.Properties.Settings.Default.IpcCallBackPortName, GetProtocol(),
 				port, textServer.Text, textServiceName.Text, chkEncryptConn.Checked));
