@@ -429,7 +429,7 @@ namespace ObdeTra.DBSignOff.DataTools
 
                                 foreach (ScriptStatusDS.ScriptStatusRow row in m_runParams.StatusProxyList.ScriptStatusDataTable)
                                 {
-                                    if (row.ExecStatus !=1)
+                                    if (row.ExecStatus != (int)ScriptExecStatus.ExecutionDisabled)
                                     {
                                         row.Persistence = (int)ScriptPersistence.Commited;
                                         this.m_batchPersistence= ScriptPersistence.Commited;
