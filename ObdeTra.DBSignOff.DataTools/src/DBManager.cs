@@ -174,10 +174,6 @@ namespace ObdeTra.DBSignOff.DataTools
             m_runParams = runParams;
 
             m_eventWaitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
-
-            Type t = typeof(TConnection);
-
-            Type b = typeof(OleDbConnection);
         }
 
         public bool RunScripts(out string errorMsg)
