@@ -27,7 +27,7 @@ internal static class StringTable
         string text;
             if (cache.TryGetValue(id, out text))
                 return text;
-		// The reader and header are loaded on first use and again after a close at line 168.
+		// The reader and header are loaded on first use and again after the close below.
 		if (reader == null)
 		{
 			Assembly executingAssembly = Assembly.GetExecutingAssembly();
@@ -43,7 +43,7 @@ internal static class StringTable
 			{
 				sharedKey = reader.ReadBytes((int)headerLength);
 			}
-			// An empty token is stored as null, so the later check at line 140 treats unsigned and
+			// An empty token is stored as null, so the later token check treats unsigned and
 			// empty-token callers the same.
 			publicKeyToken = callingAssembly.GetName().GetPublicKeyToken();
 			if (publicKeyToken != null && publicKeyToken.Length == 0)
