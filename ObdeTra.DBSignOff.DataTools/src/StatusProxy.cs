@@ -43,11 +43,11 @@ namespace ObdeTra.DBSignOff.DataTools
 
                 // Matched by ScriptID, and the first match wins. A script new since the last batch
                 // gets a null previous row.
-                foreach (ScriptStatusDS.ScriptStatusRow prevRow1 in m_prevRows)
+                foreach (ScriptStatusDS.ScriptStatusRow lastBatchRow in m_prevRows)
                 {
-                    if (row.ScriptID == prevRow1.ScriptID)
+                    if (row.ScriptID == lastBatchRow.ScriptID)
                     {
-                        prevRow = prevRow1;
+                        prevRow = lastBatchRow;
                         break;
                     }
                 }
