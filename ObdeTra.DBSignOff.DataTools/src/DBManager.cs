@@ -266,11 +266,11 @@ namespace ObdeTra.DBSignOff.DataTools
 
                                     Exception ex = this.ExecuteCommand(m_sqlCmd, item.ScriptText);
 
-                                    TimeSpan ts = DateTime.Now - scriptExecStartTime;
+                                    TimeSpan scriptDuration = DateTime.Now - scriptExecStartTime;
 
                                     // Stored in whole milliseconds as text. For example, 1.5
                                     // seconds is stored as "1500".
-                                    item.Duration = ((long)ts.TotalMilliseconds).ToString();
+                                    item.Duration = ((long)scriptDuration.TotalMilliseconds).ToString();
 
                                     // NotCommited until some transaction outcome is known. Without
                                     // any transaction, it stays NotCommited.
@@ -434,10 +434,10 @@ namespace ObdeTra.DBSignOff.DataTools
                             }
                         }
 
-                        TimeSpan ts1 = DateTime.Now - execStartTime;
+                        TimeSpan batchDuration = DateTime.Now - execStartTime;
 
                         // Covers the whole loop, including any time spent paused, in milliseconds.
-                        m_runParams.StatusProxyList.CurrentBatch.Duration = (int)ts1.TotalMilliseconds;            
+                        m_runParams.StatusProxyList.CurrentBatch.Duration = (int)batchDuration.TotalMilliseconds;            
                     }
                     finally
                     {
