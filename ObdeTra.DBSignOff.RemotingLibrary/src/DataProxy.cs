@@ -176,7 +176,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
             // only root can do this.
             string securityToken = CallContext.GetData(CONTEXT_DATA_SECURITY_TOKEN) as string;
-            if ((securityToken as string) == "ROOT_CHANNEL")
+            if (securityToken == "ROOT_CHANNEL")
             {
                 _allowRequests = false;
                 _isShuttingDown = true;
@@ -420,7 +420,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
             {
                 _exclusiveItemLocksDataSet.ItemLocks.AddItemLocksRow(itemID, itemType.Name, (int)lockType, securityToken,
                     string.Empty, System.DateTime.Now);
-                ((System.Data.DataSet)_exclusiveItemLocksDataSet).AcceptChanges();
+                _exclusiveItemLocksDataSet.AcceptChanges();
             }
             return true;
         }
@@ -435,7 +435,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
                 {
                     lockRow.Delete();
                 }
-                ((System.Data.DataSet)_exclusiveItemLocksDataSet).AcceptChanges();
+                _exclusiveItemLocksDataSet.AcceptChanges();
             }
         }
 
@@ -493,7 +493,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
                 }
             }
 
-            ((System.Data.DataSet)_exclusiveItemLocksDataSet).AcceptChanges();
+            _exclusiveItemLocksDataSet.AcceptChanges();
         }
         #endregion // Helper Methods for Exclusive Locks
         #endregion // Exclusive Locks
