@@ -210,7 +210,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         #endregion // ChangeQueueCount
         #region Notify
         [MethodImpl(MethodImplOptions.Synchronized)]
-        private static void InternalNotify(NotifyCallback callback)
+        private static void AddNotify(NotifyCallback callback)
         {
             s_notify += callback;
         }
@@ -226,7 +226,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
             add
             {
-                InternalNotify(value);
+                AddNotify(value);
             }
             remove
             {
