@@ -140,7 +140,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
 
         #region Overridden Methods
 
-        // Overridden to supress lifetime
+        // Overridden to suppress lifetime
         public override object InitializeLifetimeService()
         {
             return null;
@@ -1004,7 +1004,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         }
         #endregion // SaveUsersDataChanges
 
-        #endregion // Authentication Datata Methods
+        #endregion // Authentication Data Methods
 
         #region Placeholder Data Methods
         #region LoadPlaceHolderData
@@ -1076,7 +1076,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
             _exclusiveItemLocksDataSet = new ExclusiveItemLocksDS();
         }
-        #endregion // SetupExclsuiveLockDataSet
+        #endregion // SetupExclusiveLockDataSet
         #endregion // Private Supporting Methods
 
         #region IDisposable Members
