@@ -119,7 +119,7 @@ namespace ObdeTra.DBSignOff.ServerLibrary
 			// ServerSettings row.
 			this.serverSettingsDataRow = this.serverSettingsDataSet.ServerSettings[0];
 			
-			/// setup file watcher on server settio record changes
+			/// setup file watcher on server settings record changes
 			ServerLib.serverSettingsWatcher.Path = Path.GetDirectoryName(this.ServerSettingsFilePath);
 			ServerLib.serverSettingsWatcher.Filter = Path.GetFileName(this.ServerSettingsFilePath);
 			ServerLib.serverSettingsWatcher.NotifyFilter = NotifyFilters.LastWrite;
@@ -131,7 +131,7 @@ namespace ObdeTra.DBSignOff.ServerLibrary
 			// ProjectRootDir.
 			this.remotingServer = new RemotingServer(GetDataFilePath(serverSettingsDataRow.ProjectRootDir, ObdeTra.DBSignOff.ServerLibrary.Properties.Settings.Default.AuthenticationDSFileName), GetDataFilePath(serverSettingsDataRow.ProjectRootDir, ObdeTra.DBSignOff.ServerLibrary.Properties.Settings.Default.ProjectsDSFileName), GetDataFilePath(serverSettingsDataRow.ProjectRootDir, ObdeTra.DBSignOff.ServerLibrary.Properties.Settings.Default.ScriptItemsDSFileName), GetDataFilePath(serverSettingsDataRow.ProjectRootDir, ObdeTra.DBSignOff.ServerLibrary.Properties.Settings.Default.PlaceHolderDSFileName), this.ServerSettingsFilePath);
 			
-			/// setup file watcher on server settio record changes
+			/// setup file watcher on server settings record changes
 			ServerLib.serverSettingsWatcher.EnableRaisingEvents = true;
 			
 			this.remotingServer.RemoteDataProxy.EncryptedAdminPassword = serverSettingsDataRow.AdminPassword;
