@@ -39,7 +39,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         private static string _projectsFilePath;
         private static string _authenticationFilePath;
         private static string _placeHolderFilePath;
-        private static string _serverSettingsFileName;
+        private static string _serverSettingsFilePath;
 
         // points to the remoting server that
         // the app is hosting
@@ -59,7 +59,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
         }
 
-        public DataProxy(RemotingServer remotingServer, string authenticationFilePath, string projectsFilePath, string scriptItemsFilePath, string placeHolderFilePath, string serverSettingsFileName)
+        public DataProxy(RemotingServer remotingServer, string authenticationFilePath, string projectsFilePath, string scriptItemsFilePath, string placeHolderFilePath, string serverSettingsFilePath)
         {
             _remotingServer = remotingServer;
             _allowRequests = true;
@@ -73,7 +73,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
             _scriptItemsFilePath = scriptItemsFilePath;
             _authenticationFilePath = authenticationFilePath;
             _placeHolderFilePath = placeHolderFilePath;
-            _serverSettingsFileName = serverSettingsFileName;
+            _serverSettingsFilePath = serverSettingsFilePath;
 
             _projectsDataSet = new ProjectsDS(_projectsFilePath);
             _authenticationDataSet = new AuthenticationDS(_authenticationFilePath);

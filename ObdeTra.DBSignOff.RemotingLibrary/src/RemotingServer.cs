@@ -27,9 +27,9 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
 
         private DataProxy remoteDataProxy;
 
-        public RemotingServer(string authenticationFilePath, string projectsFilePath, string scriptItemsFilePath, string placeHolderFilePath, string serverSettingsFileName)
+        public RemotingServer(string authenticationFilePath, string projectsFilePath, string scriptItemsFilePath, string placeHolderFilePath, string serverSettingsFilePath)
         {
-            this.remoteDataProxy = new DataProxy(this, authenticationFilePath, projectsFilePath, scriptItemsFilePath, placeHolderFilePath, serverSettingsFileName);
+            this.remoteDataProxy = new DataProxy(this, authenticationFilePath, projectsFilePath, scriptItemsFilePath, placeHolderFilePath, serverSettingsFilePath);
             this.remoteDataProxy.LoadProjectData();
             this.remoteDataProxy.LoadUserAuthentication();
             this.remoteDataProxy.LoadPlaceHolderData();
