@@ -39,7 +39,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         private static string _projectsFilePath;
         private static string _authenticationFilePath;
         private static string _placeHolderFilePath;
-        private static string _serverSettingsFileName;
+        private static string _serverSettingsFilePath;
 
         // points to the remoting server that
         // the app is hosting
@@ -59,7 +59,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
         }
 
-        public DataProxy(RemotingServer remotingServer, string authenticationFilePath, string projectsFilePath, string scriptItemsFilePath, string placeHolderFilePath, string serverSettingsFileName)
+        public DataProxy(RemotingServer remotingServer, string authenticationFilePath, string projectsFilePath, string scriptItemsFilePath, string placeHolderFilePath, string serverSettingsFilePath)
         {
             _remotingServer = remotingServer;
             _allowRequests = true;
@@ -73,7 +73,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
             _scriptItemsFilePath = scriptItemsFilePath;
             _authenticationFilePath = authenticationFilePath;
             _placeHolderFilePath = placeHolderFilePath;
-            _serverSettingsFileName = serverSettingsFileName;
+            _serverSettingsFilePath = serverSettingsFilePath;
 
             _projectsDataSet = new ProjectsDS(_projectsFilePath);
             _authenticationDataSet = new AuthenticationDS(_authenticationFilePath);
@@ -140,7 +140,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
 
         #region Overridden Methods
 
-        // Overridden to supress lifetime
+        // Overridden to suppress lifetime
         public override object InitializeLifetimeService()
         {
             return null;
@@ -176,7 +176,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
             // only root can do this.
             string securityToken = CallContext.GetData(CONTEXT_DATA_SECURITY_TOKEN) as string;
-            if ((securityToken as string) == "ROOT_CHANNEL")
+            if (securityToken == "ROOT_CHANNEL")
             {
                 _allowRequests = false;
                 _isShuttingDown = true;
@@ -210,7 +210,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         #endregion // ChangeQueueCount
         #region Notify
         [MethodImpl(MethodImplOptions.Synchronized)]
-        private static void InternalNotify(NotifyCallback callback)
+        private static void AddNotify(NotifyCallback callback)
         {
             s_notify += callback;
         }
@@ -226,7 +226,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
             add
             {
-                InternalNotify(value);
+                AddNotify(value);
             }
             remove
             {
@@ -420,7 +420,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
             {
                 _exclusiveItemLocksDataSet.ItemLocks.AddItemLocksRow(itemID, itemType.Name, (int)lockType, securityToken,
                     string.Empty, System.DateTime.Now);
-                ((System.Data.DataSet)_exclusiveItemLocksDataSet).AcceptChanges();
+                _exclusiveItemLocksDataSet.AcceptChanges();
             }
             return true;
         }
@@ -435,7 +435,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
                 {
                     lockRow.Delete();
                 }
-                ((System.Data.DataSet)_exclusiveItemLocksDataSet).AcceptChanges();
+                _exclusiveItemLocksDataSet.AcceptChanges();
             }
         }
 
@@ -493,7 +493,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
                 }
             }
 
-            ((System.Data.DataSet)_exclusiveItemLocksDataSet).AcceptChanges();
+            _exclusiveItemLocksDataSet.AcceptChanges();
         }
         #endregion // Helper Methods for Exclusive Locks
         #endregion // Exclusive Locks
@@ -1004,7 +1004,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         }
         #endregion // SaveUsersDataChanges
 
-        #endregion // Authentication Datata Methods
+        #endregion // Authentication Data Methods
 
         #region Placeholder Data Methods
         #region LoadPlaceHolderData
@@ -1076,7 +1076,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
         {
             _exclusiveItemLocksDataSet = new ExclusiveItemLocksDS();
         }
-        #endregion // SetupExclsuiveLockDataSet
+        #endregion // SetupExclusiveLockDataSet
         #endregion // Private Supporting Methods
 
         #region IDisposable Members
