@@ -20,7 +20,7 @@ public sealed class RoleChecker
 		bool value = false;
 		switch (mode)
 		{
-			case AccessLevel.DataModel:
+			case AccessLevel.ADMIN:
 				if (_enum == AuthenticationDS.UserRoles.Admin)
 				{
 					value = true;
@@ -41,8 +41,8 @@ public sealed class RoleChecker
 		bool value = false;
 		switch (mode)
 		{
-			// Data model access is Admin only here, although CanViewBasic also lets DBA view it.
-			case AccessLevel.DataModel:
+			// ADMIN access is Admin only here, although CanViewBasic also lets DBA view it.
+			case AccessLevel.ADMIN:
 				if (_enum == AuthenticationDS.UserRoles.Admin)
 				{
 					value = true;
@@ -50,7 +50,7 @@ public sealed class RoleChecker
 				break;
 			// Mode values not listed fall to default and return false, so a new AccessLevel is
 			// denied until a case is added.
-			case AccessLevel.ModifiedApproveScripts:
+			case AccessLevel.OWNER:
 				if (_enum == AuthenticationDS.UserRoles.Admin)
 				{
 					value = true;
@@ -60,7 +60,7 @@ public sealed class RoleChecker
 					value = true;
 				}
 				break;
-			case AccessLevel.ModifiedMarkAsOk:
+			case AccessLevel.MANAGE:
 				if (_enum == AuthenticationDS.UserRoles.Admin)
 				{
 					value = true;
@@ -71,7 +71,7 @@ public sealed class RoleChecker
 				}
 				break;
 			// Only mode where Developer is granted access.
-			case AccessLevel.IssueGroupProperties:
+			case AccessLevel.EDIT:
 				if (_enum == AuthenticationDS.UserRoles.Admin)
 				{
 					value = true;

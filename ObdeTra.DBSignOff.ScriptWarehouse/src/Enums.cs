@@ -52,18 +52,14 @@ namespace ObdeTra.DBSignOff.ScriptWarehouse
     }
 
     /// <summary>
-    /// What a role may do. The tree asks by the level it guards (users, projects, versions,
-    /// scripts); RoleChecker answers by the older names that stand for the same levels.
+    /// What a role may do. The tree asks by the level it guards: ADMIN the users, OWNER the
+    /// projects, MANAGE the project versions, EDIT the scripts.
     /// </summary>
     public enum AccessLevel
     {
-        DataModel,
-        ModifiedApproveScripts,
-        ModifiedMarkAsOk,
-        IssueGroupProperties,
-        ADMIN = DataModel,
-        OWNER = ModifiedApproveScripts,
-        MANAGE = ModifiedMarkAsOk,
-        EDIT = IssueGroupProperties
+        ADMIN,
+        OWNER,
+        MANAGE,
+        EDIT
     }
 }
