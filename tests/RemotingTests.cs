@@ -149,22 +149,22 @@ public class RemotingTests : IDisposable
         ProjectsDS.ProjectVersionsRow version = admin.RemoteDataProxy.GetProjectVersionsTable(admin.RemoteDataProxy.GetProjectsTable()[0].ProjectID)[0];
         Type type = typeof(ProjectsDS.ProjectVersionsRow);
 
-        Assert.True(ann.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.UserInputLock));
-        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.UserInputLock));
-        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.SelfDestructLock));
+        Assert.True(ann.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.Read));
+        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.Read));
+        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.Write));
         // the lock on the version marks its project as in use too
-        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(typeof(ProjectsDS.ProjectsRow), version.ProjectID, 0, ExclusiveItemLocksDS.ExclusiveLockType.Exclusive));
+        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(typeof(ProjectsDS.ProjectsRow), version.ProjectID, 0, ExclusiveItemLocksDS.ExclusiveLockType.Write));
 
         ann.RemoteDataProxy.ReleaseExclusiveLock();
-        Assert.True(admin.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.SelfDestructLock));
+        Assert.True(admin.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.Write));
         // a client that has signed out holds nothing
         admin.CloseConnection();
-        Assert.True(ann.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.SelfDestructLock));
+        Assert.True(ann.RemoteDataProxy.RequestExclusiveLock(type, versionID, version.ProjectID, ExclusiveItemLocksDS.ExclusiveLockType.Write));
         // a version locked for deletion lends none of its scripts to another client
         admin = server.Connect();
         int scriptID = admin.RemoteDataProxy.GetNextUniqueID();
         Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(typeof(ScriptItemsDS.ScriptItemsRow), scriptID, versionID, ExclusiveItemLocksDS.ExclusiveLockType.Delete));
-        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(typeof(ScriptItemsDS.ScriptItemsRow), scriptID, versionID, ExclusiveItemLocksDS.ExclusiveLockType.UserInputLock));
+        Assert.False(admin.RemoteDataProxy.RequestExclusiveLock(typeof(ScriptItemsDS.ScriptItemsRow), scriptID, versionID, ExclusiveItemLocksDS.ExclusiveLockType.Read));
     }
 
     [Fact]
@@ -181,7 +181,7 @@ public class RemotingTests : IDisposable
                 for (int n = 0; n < 500; n++) client.RemoteDataProxy.TestConnection();
                 for (int n = 0; n < 100; n++)
                 {
-                    Assert.True(client.RemoteDataProxy.RequestExclusiveLock(typeof(ProjectsDS.ProjectsRow), ids[i][0], 0, ExclusiveItemLocksDS.ExclusiveLockType.Exclusive));
+                    Assert.True(client.RemoteDataProxy.RequestExclusiveLock(typeof(ProjectsDS.ProjectsRow), ids[i][0], 0, ExclusiveItemLocksDS.ExclusiveLockType.Write));
                     client.RemoteDataProxy.ReleaseExclusiveLock();
                 }
             }

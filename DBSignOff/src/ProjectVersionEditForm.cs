@@ -176,7 +176,7 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
                 ((ProjectsDS.ProjectVersionsRow)(currentNode.Tag)).GetType(),
                 ((ProjectsDS.ProjectVersionsRow)(currentNode.Tag)).ProjectVersionID,
                 ((ProjectsDS.ProjectVersionsRow)(currentNode.Tag)).ProjectID, 
-                ExclusiveItemLocksDS.ExclusiveLockType.UserInputLock))
+                ExclusiveItemLocksDS.ExclusiveLockType.Read))
             {
                 // Without the lock the page closes before any field can be edited.
                 MessageBox.Show("You are unable to change this project version because another" +
@@ -281,7 +281,7 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
                 ((ProjectsDS.ProjectVersionsRow)projectVersion).GetType(),
                 projectVersion.ProjectVersionID,
                 projectVersion.ProjectID,
-                ExclusiveItemLocksDS.ExclusiveLockType.SelfDestructLock))
+                ExclusiveItemLocksDS.ExclusiveLockType.Write))
             {
                 MessageBox.Show("You are unable to delete this member because another member working" +
                     " on the client is currently using it. Our apology about that.", "", MessageBoxButtons.OK, 

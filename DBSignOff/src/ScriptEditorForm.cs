@@ -293,7 +293,7 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
         else { // Edit an existing script.
             // Editing requires an exclusive lock on the script row; if another session holds it,
             // the panel closes before any details are shown. Adding takes no lock here.
-            if (this.session.GetRemotingClient().RemoteDataProxy.RequestExclusiveLock(((this.currentNode.Tag as ScriptItemsDS.ScriptItemsRow).GetType()), (this.currentNode.Tag as ScriptItemsDS.ScriptItemsRow).ScriptID, (this.currentNode.Tag as ScriptItemsDS.ScriptItemsRow).ProjectVersionID, ObdeTra.DBSignOff.ScriptWarehouse.ExclusiveItemLocksDS.ExclusiveLockType.Normal) == false) {
+            if (this.session.GetRemotingClient().RemoteDataProxy.RequestExclusiveLock(((this.currentNode.Tag as ScriptItemsDS.ScriptItemsRow).GetType()), (this.currentNode.Tag as ScriptItemsDS.ScriptItemsRow).ScriptID, (this.currentNode.Tag as ScriptItemsDS.ScriptItemsRow).ProjectVersionID, ObdeTra.DBSignOff.ScriptWarehouse.ExclusiveItemLocksDS.ExclusiveLockType.Read) == false) {
                 MessageBox.Show("Script item is in use. Please try again later.", String.Empty, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 this.ParentForm.Close();
                 return;

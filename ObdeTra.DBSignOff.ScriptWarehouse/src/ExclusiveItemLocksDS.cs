@@ -14,18 +14,13 @@ namespace ObdeTra.DBSignOff.ScriptWarehouse
         /// <summary>
         /// Read is the lock taken while an item is being edited, Write the full lock taken to
         /// delete it, and Delete the mark the server leaves on an item (and its parents) that is
-        /// in use. The client names the same kinds after its screens.
+        /// in use.
         /// </summary>
         public enum ExclusiveLockType
         {
             Read = 1,
             Write = 2,
-            Delete = 3,
-            Normal = Read,
-            NonExclusive = Read,
-            UserInputLock = Read,
-            Exclusive = Write,
-            SelfDestructLock = Write
+            Delete = 3
         }
 
         private ItemLocksDataTable tableItemLocks;

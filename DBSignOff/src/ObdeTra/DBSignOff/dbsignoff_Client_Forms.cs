@@ -58,7 +58,7 @@ namespace ObdeTra.DBSignOff {
 					DialogResult answer = MessageBox.Show(String.Format(StringResources.GetString(-1782771311), project.ProjectName), String.Empty, MessageBoxButtons.YesNo);
 					if (answer == DialogResult.Yes)
 					{
-						if (session.GetRemotingClient().RemoteDataProxy.RequestExclusiveLock(project.GetType(), project.ProjectID, 0, ObdeTra.DBSignOff.ScriptWarehouse.ExclusiveItemLocksDS.ExclusiveLockType.Exclusive) == false)
+						if (session.GetRemotingClient().RemoteDataProxy.RequestExclusiveLock(project.GetType(), project.ProjectID, 0, ObdeTra.DBSignOff.ScriptWarehouse.ExclusiveItemLocksDS.ExclusiveLockType.Write) == false)
 						{
 							MessageBox.Show(StringResources.GetString(-1782771388), String.Empty, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 							return;
@@ -123,7 +123,7 @@ namespace ObdeTra.DBSignOff {
 					}
 					else if (currentNode.Tag is ObdeTra.DBSignOff.ScriptWarehouse.ProjectsDS.ProjectsRow)
 					{
-						if (session.GetRemotingClient().RemoteDataProxy.RequestExclusiveLock((currentNode.Tag as ObdeTra.DBSignOff.ScriptWarehouse.ProjectsDS.ProjectsRow).GetType(), (currentNode.Tag as ObdeTra.DBSignOff.ScriptWarehouse.ProjectsDS.ProjectsRow).ProjectID, 0, ObdeTra.DBSignOff.ScriptWarehouse.ExclusiveItemLocksDS.ExclusiveLockType.NonExclusive) == false)
+						if (session.GetRemotingClient().RemoteDataProxy.RequestExclusiveLock((currentNode.Tag as ObdeTra.DBSignOff.ScriptWarehouse.ProjectsDS.ProjectsRow).GetType(), (currentNode.Tag as ObdeTra.DBSignOff.ScriptWarehouse.ProjectsDS.ProjectsRow).ProjectID, 0, ObdeTra.DBSignOff.ScriptWarehouse.ExclusiveItemLocksDS.ExclusiveLockType.Read) == false)
 						{
 							MessageBox.Show(StringResources.GetString(-1782771142), String.Empty, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 							this.ParentForm.Close();
