@@ -41,7 +41,7 @@ public sealed class RoleChecker
 		bool value = false;
 		switch (mode)
 		{
-			// ADMIN access is Admin only here, although CanViewBasic also lets DBA view it.
+			// ADMIN level access is Admin only here, although CanViewBasic also lets DBA view it.
 			case AccessLevel.ADMIN:
 				if (_enum == AuthenticationDS.UserRoles.Admin)
 				{
