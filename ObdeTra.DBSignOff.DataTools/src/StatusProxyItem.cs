@@ -92,9 +92,9 @@ namespace ObdeTra.DBSignOff.DataTools
 
         public ScriptExecStatus PrevExecStatus
         {
-            // A missing previous row reads as Pending rather than throwing, so scripts never run
+            // A missing previous row reads as ExecutionDisabled rather than throwing, so scripts never run
             // before still show a status.
-            get { return (prevExecStatusRow == null) ? ScriptExecStatus.Pending : (ScriptExecStatus)prevExecStatusRow.ExecStatus; }
+            get { return (prevExecStatusRow == null) ? ScriptExecStatus.ExecutionDisabled : (ScriptExecStatus)prevExecStatusRow.ExecStatus; }
         }
 
         public string PrevExecStatusDesc
@@ -137,7 +137,7 @@ namespace ObdeTra.DBSignOff.DataTools
 
         public ScriptPersistence PrevPersistence
         {
-            // A missing previous row reads as None, matching the Pending fallback for
+            // A missing previous row reads as None, matching the ExecutionDisabled fallback for
             // PrevExecStatus.
             get { return (prevExecStatusRow == null) ? ScriptPersistence.None : (ScriptPersistence)prevExecStatusRow.Persistence; }
         }
@@ -166,9 +166,9 @@ namespace ObdeTra.DBSignOff.DataTools
 
         public string Duration
         {
-            // Only statuses ordered above NotRun show a duration; NotRun and anything below it
+            // Only statuses ordered above NotExecuted show a duration; NotExecuted and anything below it
             // show an empty cell.
-            get { return (curStatusRow.ExecStatus > (int)ScriptExecStatus.NotRun) ? curStatusRow.Duration.ToString() : String.Empty; }
+            get { return (curStatusRow.ExecStatus > (int)ScriptExecStatus.NotExecuted) ? curStatusRow.Duration.ToString() : String.Empty; }
             set 
             {
                 // Unparsable or empty text stores 0, for example "abc" or "" gives 0. Text such as

@@ -4,8 +4,8 @@ namespace ObdeTra.DBSignOff.ScriptWarehouse
 {
     /// <summary>
     /// Outcome of a script in a run, also kept as a script's sign-off state. Stored as its
-    /// integer value; ExecutionDisabled is 1, and the order from NotExecuted to ExecutionError is
-    /// relied on by comparisons.
+    /// integer value; ExecutionDisabled is 1 (a script disabled in its run, or with no earlier run),
+    /// and the order from NotExecuted to ExecutionError is relied on by comparisons.
     /// </summary>
     public enum ScriptExecStatus
     {
@@ -28,11 +28,7 @@ namespace ObdeTra.DBSignOff.ScriptWarehouse
         [Description("Not Signed Off")]
         UnSigned = -1,
         [Description("Inactive")]
-        Inactive = -2,
-        NotRun = NotExecuted,
-        // a script still waiting for its run, or with no run yet
-        Pending = ExecutionDisabled,
-        stPending = Pending
+        Inactive = -2
     }
 
     /// <summary>
