@@ -137,9 +137,9 @@ namespace ObdeTra.DBSignOff.DataTools
 
         public ScriptPersistence PrevPersistence
         {
-            // A missing previous row reads as None, matching the ExecutionDisabled fallback for
+            // A missing previous row reads as NotSaved, matching the ExecutionDisabled fallback for
             // PrevExecStatus.
-            get { return (prevExecStatusRow == null) ? ScriptPersistence.None : (ScriptPersistence)prevExecStatusRow.Persistence; }
+            get { return (prevExecStatusRow == null) ? ScriptPersistence.NotSaved : (ScriptPersistence)prevExecStatusRow.Persistence; }
         }
 
         public string PrevPersistenceDesc

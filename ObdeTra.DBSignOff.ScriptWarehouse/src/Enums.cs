@@ -43,8 +43,7 @@ namespace ObdeTra.DBSignOff.ScriptWarehouse
         [Description("Rolled Back")]
         RolledBack = 2,
         [Description("Committed")]
-        Commited = 3,
-        None = NotSaved
+        Commited = 3
     }
 
     /// <summary>
