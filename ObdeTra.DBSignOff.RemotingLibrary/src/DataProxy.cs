@@ -431,7 +431,7 @@ namespace ObdeTra.DBSignOff.RemotingLibrary
 
             lock(this)
             {
-                foreach (ExclusiveItemLocksDS.ItemLocksRow lockRow in _exclusiveItemLocksDataSet.ItemLocks.FindByItemToken(securityToken))
+                foreach (ExclusiveItemLocksDS.ItemLocksRow lockRow in _exclusiveItemLocksDataSet.ItemLocks.FindByLockingToken(securityToken))
                 {
                     lockRow.Delete();
                 }

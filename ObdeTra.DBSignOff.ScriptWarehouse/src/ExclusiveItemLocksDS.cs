@@ -90,7 +90,7 @@ namespace ObdeTra.DBSignOff.ScriptWarehouse
             /// <summary>
             /// Every lock held under one client's security token.
             /// </summary>
-            public IEnumerable<ItemLocksRow> FindByItemToken(string LockingToken)
+            public IEnumerable<ItemLocksRow> FindByLockingToken(string LockingToken)
             {
                 return this.FindAll(delegate(ItemLocksRow row) { return row.LockingToken == LockingToken; });
             }
