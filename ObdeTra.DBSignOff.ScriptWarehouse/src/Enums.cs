@@ -4,8 +4,8 @@ namespace ObdeTra.DBSignOff.ScriptWarehouse
 {
     /// <summary>
     /// Outcome of a script in a run, also kept as a script's sign-off state. Stored as its
-    /// integer value; ExecutionDisabled is 1, and the order from NotExecuted to ExecutionError is
-    /// relied on by comparisons.
+    /// integer value; ExecutionDisabled is 1 (a script disabled in its run, or with no earlier run),
+    /// and the order from NotExecuted to ExecutionError is relied on by comparisons.
     /// </summary>
     public enum ScriptExecStatus
     {
@@ -28,11 +28,7 @@ namespace ObdeTra.DBSignOff.ScriptWarehouse
         [Description("Not Signed Off")]
         UnSigned = -1,
         [Description("Inactive")]
-        Inactive = -2,
-        NotRun = NotExecuted,
-        // a script still waiting for its run, or with no run yet
-        Pending = ExecutionDisabled,
-        stPending = Pending
+        Inactive = -2
     }
 
     /// <summary>
@@ -47,23 +43,18 @@ namespace ObdeTra.DBSignOff.ScriptWarehouse
         [Description("Rolled Back")]
         RolledBack = 2,
         [Description("Committed")]
-        Commited = 3,
-        None = NotSaved
+        Commited = 3
     }
 
     /// <summary>
-    /// What a role may do. The tree asks by the level it guards (users, projects, versions,
-    /// scripts); RoleChecker answers by the older names that stand for the same levels.
+    /// What a role may do. The tree asks by the level it guards: ADMIN the users, OWNER the
+    /// projects, MANAGE the project versions, EDIT the scripts.
     /// </summary>
     public enum AccessLevel
     {
-        DataModel,
-        ModifiedApproveScripts,
-        ModifiedMarkAsOk,
-        IssueGroupProperties,
-        ADMIN = DataModel,
-        OWNER = ModifiedApproveScripts,
-        MANAGE = ModifiedMarkAsOk,
-        EDIT = IssueGroupProperties
+        ADMIN,
+        OWNER,
+        MANAGE,
+        EDIT
     }
 }
