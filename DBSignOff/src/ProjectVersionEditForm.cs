@@ -16,16 +16,16 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
 	/// Required designer variable.
 	/// </summary>
 	private System.ComponentModel.IContainer components = null;
-	private System.Windows.Forms.Button btnNewVersion;
-	private System.Windows.Forms.Button btnEditVersion;
-	private System.Windows.Forms.Button btnDeleteVersion;
+	private System.Windows.Forms.Button btnDelete;
+	private System.Windows.Forms.Button btnCancel;
+	private System.Windows.Forms.Button btnOk;
 	private System.Windows.Forms.Label label1;
 	private System.Windows.Forms.TextBox textVersion;
 
-	public ProjectVersionEditForm(AppSession hostWizard, TreeNode triggerNode) : this()
+	public ProjectVersionEditForm(AppSession appSession, TreeNode node) : this()
 	{
-		session = hostWizard;
-		currentNode = triggerNode;
+		session = appSession;
+		currentNode = node;
 	}
 
 	public ProjectVersionEditForm()
@@ -54,32 +54,32 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
 	/// </summary>
 	private void InitializeComponent()
 	{
-		this.btnNewVersion = new System.Windows.Forms.Button();
-		this.btnEditVersion = new System.Windows.Forms.Button();
-		this.btnDeleteVersion = new System.Windows.Forms.Button();
+		this.btnDelete = new System.Windows.Forms.Button();
+		this.btnCancel = new System.Windows.Forms.Button();
+		this.btnOk = new System.Windows.Forms.Button();
 		this.label1 = new System.Windows.Forms.Label();
 		this.textVersion = new System.Windows.Forms.TextBox();
 		this.SuspendLayout();
 		// 
-		// btnNewVersion
+		// btnDelete
 		// 
-		this.btnNewVersion.Location = new System.Drawing.Point(141, 60);
-		this.btnNewVersion.Name = "btnNewVersion";
-		this.btnNewVersion.Size = new System.Drawing.Size(75, 23);
-		this.btnNewVersion.TabIndex = 14;
-		this.btnNewVersion.Text = "&Delete";
-		this.btnNewVersion.UseVisualStyleBackColor = true;
-		this.btnNewVersion.Click += new System.EventHandler(this.btnDeleteVersion_Click);
+		this.btnDelete.Location = new System.Drawing.Point(141, 60);
+		this.btnDelete.Name = "btnDelete";
+		this.btnDelete.Size = new System.Drawing.Size(75, 23);
+		this.btnDelete.TabIndex = 14;
+		this.btnDelete.Text = "&Delete";
+		this.btnDelete.UseVisualStyleBackColor = true;
+		this.btnDelete.Click += new System.EventHandler(this.btnDelete_Click);
 		// 
-		// btnEditVersion
+		// btnCancel
 		// 
-		this.btnEditVersion.Location = new System.Drawing.Point(235, 60);
-		this.btnEditVersion.Name = "btnEditVersion";
-		this.btnEditVersion.Size = new System.Drawing.Size(75, 23);
-		this.btnEditVersion.TabIndex = 13;
-		this.btnEditVersion.Text = "&Cancel";
-		this.btnEditVersion.UseVisualStyleBackColor = true;
-		this.btnEditVersion.Click += new System.EventHandler(delegate(object sender, EventArgs e)
+		this.btnCancel.Location = new System.Drawing.Point(235, 60);
+		this.btnCancel.Name = "btnCancel";
+		this.btnCancel.Size = new System.Drawing.Size(75, 23);
+		this.btnCancel.TabIndex = 13;
+		this.btnCancel.Text = "&Cancel";
+		this.btnCancel.UseVisualStyleBackColor = true;
+		this.btnCancel.Click += new System.EventHandler(delegate(object sender, EventArgs e)
 		{
 			if (hasChanges)
 			{
@@ -103,15 +103,15 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
 			}
 		});
 		// 
-		// btnDeleteVersion
+		// btnOk
 		// 
-		this.btnDeleteVersion.Location = new System.Drawing.Point(316, 60);
-		this.btnDeleteVersion.Name = "btnDeleteVersion";
-		this.btnDeleteVersion.Size = new System.Drawing.Size(75, 23);
-		this.btnDeleteVersion.TabIndex = 12;
-		this.btnDeleteVersion.Text = "&OK";
-		this.btnDeleteVersion.UseVisualStyleBackColor = true;
-		this.btnDeleteVersion.Click += new System.EventHandler(this.btnOk_Click);
+		this.btnOk.Location = new System.Drawing.Point(316, 60);
+		this.btnOk.Name = "btnOk";
+		this.btnOk.Size = new System.Drawing.Size(75, 23);
+		this.btnOk.TabIndex = 12;
+		this.btnOk.Text = "&OK";
+		this.btnOk.UseVisualStyleBackColor = true;
+		this.btnOk.Click += new System.EventHandler(this.btnOk_Click);
 		// 
 		// label1
 		// 
@@ -136,9 +136,9 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
 		this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 		this.Controls.Add(this.textVersion);
 		this.Controls.Add(this.label1);
-		this.Controls.Add(this.btnNewVersion);
-		this.Controls.Add(this.btnEditVersion);
-		this.Controls.Add(this.btnDeleteVersion);
+		this.Controls.Add(this.btnDelete);
+		this.Controls.Add(this.btnCancel);
+		this.Controls.Add(this.btnOk);
 		this.Name = "ProjVersionsWizardPage";
 		this.Size = new System.Drawing.Size(411, 103);
 		this.Load += new System.EventHandler(this.ProjectVersionEditForm_Load);
@@ -165,7 +165,7 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
 			projectVersion.ProjectVersionID = -1;
 			projectVersion.VersionName = "(New Version Name)";
 			projectVersion.ProjectID = projectId;
-			btnNewVersion.Enabled = false;
+			btnDelete.Enabled = false;
 		}
 		else if (currentNode.Tag is ProjectsDS.ProjectVersionsRow)
 		{
@@ -191,14 +191,14 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
             {
                 return;
             }
-			btnDeleteVersion.Enabled = false;
+			btnOk.Enabled = false;
 		}
 		Populate(projectVersion);
 		// Follows the column's limit, so a name the text box accepts also fits the table column.
 		textVersion.MaxLength = projectVersions.VersionNameColumn.MaxLength;
 
 		isEditable = true;
-		saveButton = btnDeleteVersion;
+		saveButton = btnOk;
 
         hasChanges = false;
 		// Attached only after Populate, so loading the initial name does not count as a change.
@@ -260,8 +260,8 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
 		// Change state is reset only after a successful save.
 		if (SaveVersion())			
 		{
-			btnNewVersion.Enabled = true;
-			btnDeleteVersion.Enabled = false;
+			btnDelete.Enabled = true;
+			btnOk.Enabled = false;
 			hasChanges = false;
 		}
 	}
@@ -270,7 +270,7 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
 	/// Deleting needs a self destruct lock, which is stronger than the edit lock. The row is only
 	/// marked deleted here and is removed on the server by the save.
 	/// </summary>
-	private void btnDeleteVersion_Click(object sender, EventArgs e)
+	private void btnDelete_Click(object sender, EventArgs e)
 	{
 		DialogResult rs = MessageBox.Show(String.Format("Are you sure that you want to delete the version '{0}'?", projectVersion.VersionName), 
 			String.Empty, MessageBoxButtons.YesNo);
