@@ -278,7 +278,7 @@ public sealed class ProjectVersionEditForm : ScriptBrowserControl
 		{
             // We may not delete this row unless we acquire a full lock on it
             if (!session.GetRemotingClient().RemoteDataProxy.RequestExclusiveLock(
-                ((ProjectsDS.ProjectVersionsRow)projectVersion).GetType(),
+                projectVersion.GetType(),
                 projectVersion.ProjectVersionID,
                 projectVersion.ProjectID,
                 ExclusiveItemLocksDS.ExclusiveLockType.SelfDestructLock))
