@@ -138,7 +138,7 @@ public class ClientTests : IDisposable
         Assert.Equal(new object[] { ConnectionSettings.Protocol.Tcp, 11345, "localhost", "DBSignOff", false },
             new object[] { (ConnectionSettings.Protocol)row.ConnProtocol, row.CommPort, row.ServerName, row.ServiceName, row.IsEncryptedConn });
 
-        // as ConnectionSettingsForm2's OK does
+        // as ServerConnectionSettingsForm's OK does
         row.ConnProtocol = (int)ConnectionSettings.Protocol.Http;
         row.CommPort = 11346;
         session.SaveSettings();
@@ -311,7 +311,7 @@ public class ClientTests : IDisposable
         AnswerMessageBoxes();
         using (Form host = new Form())
         {
-            client::ConnectionSettingsForm2 screen = new client::ConnectionSettingsForm2(session);
+            client::ServerConnectionSettingsForm screen = new client::ServerConnectionSettingsForm(session);
             host.Controls.Add(screen);
             host.Show();
             ((RadioButton)screen.Controls["groupBox1"].Controls["radHTTP"]).Checked = true;

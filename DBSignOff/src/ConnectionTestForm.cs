@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using ObdeTra.DBSignOff.RemotingLibrary;
 
 /// <summary>
-/// Tests the server connection settings shown in ConnectionSettingsForm2 before they are saved:
+/// Tests the server connection settings shown in ServerConnectionSettingsForm before they are saved:
 /// signs in with them through the session's remoting client, asks the server whether it runs,
 /// and closes the connection again.
 /// </summary>

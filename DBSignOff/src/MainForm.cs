@@ -117,7 +117,7 @@ public sealed class MainForm : Form, IConnectionProvider
         this.serverEventLogMenuStripMenuItem.Text = StringResources.GetString(-1782768858);
         this.serverEventLogMenuStripMenuItem.Click += new EventHandler((clickSender, clickEventArgs) =>
         {
-            DialogHost dialogHost = new DialogHost(new ConnectionSettingsForm2(SignOffServices));
+            DialogHost dialogHost = new DialogHost(new ServerConnectionSettingsForm(SignOffServices));
             dialogHost.ShowDialog(this);
             dialogHost.Dispose();
         });

@@ -8,7 +8,7 @@ using ObdeTra.DBSignOff.RemotingLibrary;
 /// <summary>
 /// This class creates the custom dialog where users edit the server connection settings
 /// </summary>
-public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
+public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 {
 	private AppSession m_session;
 	private System.ComponentModel.IContainer components = null;
@@ -31,7 +31,7 @@ public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
 	/// <summary>
 	/// Constructor
 	/// </summary>
-	public ConnectionSettingsForm2(AppSession hostWizard) : this()
+	public ServerConnectionSettingsForm(AppSession hostWizard) : this()
 	{
 		// keep a reference to the session
 		m_session = hostWizard;
@@ -112,7 +112,7 @@ public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
 	/// <summary>
 	/// Creates an instance of the page
 	/// </summary>
-	public ConnectionSettingsForm2()
+	public ServerConnectionSettingsForm()
 	{
 		// This call is required by the Windows.Forms Designer.
 		InitializeComponent();
@@ -312,7 +312,7 @@ public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
 		this.chkEncryptConn.Text = "Encrypt connection";
 		this.chkEncryptConn.UseVisualStyleBackColor = true;
 		// 
-		// ConnectionSettingsForm2
+		// ServerConnectionSettingsForm
 		// 
 		this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 		this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -329,7 +329,7 @@ public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
 		this.Controls.Add(this.textPort);
 		this.Name = "ProjConnectionWizardPage";
 		this.Size = new System.Drawing.Size(381, 216);
-		this.Load += new System.EventHandler(this.ConnectionSettingsForm2_Load);
+		this.Load += new System.EventHandler(this.ServerConnectionSettingsForm_Load);
 		this.groupBox1.ResumeLayout(false);
 		this.groupBox1.PerformLayout();
 		((System.ComponentModel.ISupportInitialize)(this.m_dataSet)).EndInit();
@@ -339,7 +339,7 @@ public sealed class ConnectionSettingsForm2 : ScriptBrowserControl
 	}
 	#endregion
 
-	private void ConnectionSettingsForm2_Load(object sender, EventArgs e)
+	private void ServerConnectionSettingsForm_Load(object sender, EventArgs e)
 	{
 		ParentForm.FormClosing +=new FormClosingEventHandler(OnParentForm_Closing);
 	}
