@@ -316,7 +316,7 @@ public class ClientTests : IDisposable
             host.Show();
             ((RadioButton)screen.Controls["groupBox1"].Controls["radHTTP"]).Checked = true;
             screen.Controls["textPort"].Text = string.Empty;
-            ((Button)screen.Controls["btnConnect"]).PerformClick();
+            ((Button)screen.Controls["btnOk"]).PerformClick();
         }
 
         Assert.Contains("port number", shown.Single());

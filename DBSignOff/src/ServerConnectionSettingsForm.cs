@@ -19,22 +19,22 @@ public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 	private System.Windows.Forms.RadioButton radIPC;
 	private System.Windows.Forms.Label lblPort;
 	private System.Windows.Forms.TextBox textServer;
-	private System.Windows.Forms.Label lblIPC;
+	private System.Windows.Forms.Label lblServerName;
 	private System.Windows.Forms.TextBox textServiceName;
-	private System.Windows.Forms.Label lblIPC2;
+	private System.Windows.Forms.Label lblServiceName;
 	private System.Windows.Forms.Button btnDB;
 	private System.Windows.Forms.Button btnCancel;
-	private System.Windows.Forms.Button btnConnect;
+	private System.Windows.Forms.Button btnOk;
 	private ClientSettingsDataSet m_dataSet;
 	private System.Windows.Forms.CheckBox chkEncryptConn;
 
 	/// <summary>
 	/// Constructor
 	/// </summary>
-	public ServerConnectionSettingsForm(AppSession hostWizard) : this()
+	public ServerConnectionSettingsForm(AppSession appSession) : this()
 	{
 		// keep a reference to the session
-		m_session = hostWizard;
+		m_session = appSession;
 
 		// populate values
 		textServer.Text = m_session.GetServerConnectionRow().ServerName;
@@ -48,7 +48,7 @@ public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 		PopulateProtocolRadioButtons((ConnectionSettings.Protocol)m_session.GetServerConnectionRow().ConnProtocol);
 
 		isEditable = true;
-		saveButton = btnConnect;
+		saveButton = btnOk;
 
 		textPort.TextChanged +=new EventHandler(OnFieldChanged);
 		textServer.TextChanged +=new EventHandler(OnFieldChanged);
@@ -56,7 +56,7 @@ public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 		chkEncryptConn.CheckStateChanged +=new EventHandler(OnFieldChanged);
 		// Populating the radio buttons above raises change events. Disabling the button last keeps
 		// OK off until the user edits something.
-		btnConnect.Enabled = false;
+		btnOk.Enabled = false;
 	}
 
 	/// <summary>
@@ -85,7 +85,7 @@ public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 	/// <summary>
 	/// OK button
 	/// </summary>
-	private void btnConnect_Click(object sender, EventArgs e)
+	private void btnOk_Click(object sender, EventArgs e)
 	{
 		// A refused port is refused before any field is copied to the row.
 		ushort port;
@@ -106,7 +106,7 @@ public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 		// Settings are persisted only after every field has been copied to the row.
 		m_session.SaveSettings();
 
-		btnConnect.Enabled = false;
+		btnOk.Enabled = false;
 	}
 
 	/// <summary>
@@ -144,13 +144,13 @@ public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 		this.radIPC = new System.Windows.Forms.RadioButton();
 		this.textPort = new System.Windows.Forms.TextBox();
 		this.lblPort = new System.Windows.Forms.Label();
-		this.lblIPC = new System.Windows.Forms.Label();
+		this.lblServerName = new System.Windows.Forms.Label();
 		this.textServer = new System.Windows.Forms.TextBox();
-		this.lblIPC2 = new System.Windows.Forms.Label();
+		this.lblServiceName = new System.Windows.Forms.Label();
 		this.textServiceName = new System.Windows.Forms.TextBox();
 		this.btnDB = new System.Windows.Forms.Button();
 		this.btnCancel = new System.Windows.Forms.Button();
-		this.btnConnect = new System.Windows.Forms.Button();
+		this.btnOk = new System.Windows.Forms.Button();
 		this.m_dataSet = new ClientSettingsDataSet();
 		this.chkEncryptConn = new System.Windows.Forms.CheckBox();
 		this.groupBox1.SuspendLayout();
@@ -227,14 +227,14 @@ public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 		this.textServer.Size = new System.Drawing.Size(124, 20);
 		this.textServer.TabIndex = 1;
 		// 
-		// lblIPC
+		// lblServerName
 		// 
-		this.lblIPC.AutoSize = true;
-		this.lblIPC.Location = new System.Drawing.Point(162, 44);
-		this.lblIPC.Name = "lblIPC";
-		this.lblIPC.Size = new System.Drawing.Size(72, 13);
-		this.lblIPC.TabIndex = 4;
-		this.lblIPC.Text = "Server name";
+		this.lblServerName.AutoSize = true;
+		this.lblServerName.Location = new System.Drawing.Point(162, 44);
+		this.lblServerName.Name = "lblServerName";
+		this.lblServerName.Size = new System.Drawing.Size(72, 13);
+		this.lblServerName.TabIndex = 4;
+		this.lblServerName.Text = "Server name";
 		// 
 		// textServiceName
 		// 
@@ -244,14 +244,14 @@ public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 		this.textServiceName.Size = new System.Drawing.Size(124, 20);
 		this.textServiceName.TabIndex = 3;
 		// 
-		// lblIPC2
+		// lblServiceName
 		// 
-		this.lblIPC2.AutoSize = true;
-		this.lblIPC2.Location = new System.Drawing.Point(157, 96);
-		this.lblIPC2.Name = "lblIPC2";
-		this.lblIPC2.Size = new System.Drawing.Size(77, 13);
-		this.lblIPC2.TabIndex = 6;
-		this.lblIPC2.Text = "Service name";
+		this.lblServiceName.AutoSize = true;
+		this.lblServiceName.Location = new System.Drawing.Point(157, 96);
+		this.lblServiceName.Name = "lblServiceName";
+		this.lblServiceName.Size = new System.Drawing.Size(77, 13);
+		this.lblServiceName.TabIndex = 6;
+		this.lblServiceName.Text = "Service name";
 		// 
 		// btnDB
 		// 
@@ -286,15 +286,15 @@ public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 			ParentForm.Close();
 		});
 		// 
-		// btnConnect
+		// btnOk
 		// 
-		this.btnConnect.Location = new System.Drawing.Point(283, 190);
-		this.btnConnect.Name = "btnConnect";
-		this.btnConnect.Size = new System.Drawing.Size(75, 23);
-		this.btnConnect.TabIndex = 9;
-		this.btnConnect.Text = "&OK";
-		this.btnConnect.UseVisualStyleBackColor = true;
-		this.btnConnect.Click += new System.EventHandler(this.btnConnect_Click);
+		this.btnOk.Location = new System.Drawing.Point(283, 190);
+		this.btnOk.Name = "btnOk";
+		this.btnOk.Size = new System.Drawing.Size(75, 23);
+		this.btnOk.TabIndex = 9;
+		this.btnOk.Text = "&OK";
+		this.btnOk.UseVisualStyleBackColor = true;
+		this.btnOk.Click += new System.EventHandler(this.btnOk_Click);
 		// 
 		// m_dataSet
 		// 
@@ -317,12 +317,12 @@ public sealed class ServerConnectionSettingsForm : ScriptBrowserControl
 		this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 		this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 		this.Controls.Add(this.chkEncryptConn);
-		this.Controls.Add(this.btnConnect);
+		this.Controls.Add(this.btnOk);
 		this.Controls.Add(this.btnCancel);
 		this.Controls.Add(this.btnDB);
-		this.Controls.Add(this.lblIPC2);
+		this.Controls.Add(this.lblServiceName);
 		this.Controls.Add(this.textServiceName);
-		this.Controls.Add(this.lblIPC);
+		this.Controls.Add(this.lblServerName);
 		this.Controls.Add(this.textServer);
 		this.Controls.Add(this.lblPort);
 		this.Controls.Add(this.groupBox1);
