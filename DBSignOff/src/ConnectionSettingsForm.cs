@@ -44,9 +44,9 @@ public sealed class ConnectionSettingsForm : ScriptBrowserControl
         InitializeComponent();
     }
 
-    public ConnectionSettingsForm(AppSession parent): this( )
+    public ConnectionSettingsForm(AppSession appSession): this( )
     {
-        session = parent;
+        session = appSession;
     }
 
 
@@ -92,7 +92,7 @@ public sealed class ConnectionSettingsForm : ScriptBrowserControl
         btnSave.Enabled = true;
     }
 
-    private void lstConfigurations_SelectedIndexChanged(object sender, EventArgs e)
+    private void lstConfigurations_SelectedValueChanged(object sender, EventArgs e)
     {
         if (!isEditable) return;
         if (((ListBox)sender).SelectedIndex > -1)
@@ -153,8 +153,8 @@ public sealed class ConnectionSettingsForm : ScriptBrowserControl
             }
             else
             {
-                lstConfigurations.SelectedValueChanged -= this.lstConfigurations_SelectedIndexChanged;
-                lstConfigurations.SelectedValueChanged += this.lstConfigurations_SelectedIndexChanged;
+                lstConfigurations.SelectedValueChanged -= this.lstConfigurations_SelectedValueChanged;
+                lstConfigurations.SelectedValueChanged += this.lstConfigurations_SelectedValueChanged;
                 MessageBox.Show("Please save with a unique name.");
                 this.isEditable = true;
                 return;
@@ -505,7 +505,7 @@ public sealed class ConnectionSettingsForm : ScriptBrowserControl
         this.lstConfigurations.Name = StringResources.GetString(-1782764226);
         this.lstConfigurations.Size = new Size(178, 160);
         this.lstConfigurations.TabIndex = 0;
-        this.lstConfigurations.SelectedValueChanged += new EventHandler(this.lstConfigurations_SelectedIndexChanged);
+        this.lstConfigurations.SelectedValueChanged += new EventHandler(this.lstConfigurations_SelectedValueChanged);
         // 
         // lblConfigurations
         // 
