@@ -165,13 +165,13 @@ public class ClientTests : IDisposable
         // as ConnectionSettingsForm's New and Save do
         client::ClientSettingsDataSet.DbConnectionsRow first = session.GetConnectionTable().NewDbConnectionsRow();
         first.ConnectionName = "Test"; first.ConnectionDescription = string.Empty; first.Provider = 0; first.ConnectionString = "x";
-        session.GetConnectionTable().AddDbConnectionsRowObject(first);
+        session.GetConnectionTable().AddDbConnectionsRow(first);
         session.SaveSettings();
 
         session.LoadSettings();
         client::ClientSettingsDataSet.DbConnectionsRow second = session.GetConnectionTable().NewDbConnectionsRow();
         second.ConnectionName = "Live"; second.ConnectionDescription = string.Empty; second.Provider = 0; second.ConnectionString = "y";
-        session.GetConnectionTable().AddDbConnectionsRowObject(second);
+        session.GetConnectionTable().AddDbConnectionsRow(second);
 
         Assert.NotEqual(first.ConnectionID, second.ConnectionID);
         client::ClientSettingsDataSet.DbConnectionsRow[] found = (client::ClientSettingsDataSet.DbConnectionsRow[])session.GetConnectionTable().Select("ConnectionName='Test'");

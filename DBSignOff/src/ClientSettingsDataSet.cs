@@ -141,7 +141,7 @@ public class ClientSettingsDataSet : DataSet
             return (DbConnectionsRow)this.NewRow();
         }
 
-        public void AddDbConnectionsRowObject(DbConnectionsRow row)
+        public void AddDbConnectionsRow(DbConnectionsRow row)
         {
             this.Rows.Add(row);
         }

@@ -169,7 +169,7 @@ public sealed class ConnectionSettingsForm : ScriptBrowserControl
         
         if (lstConfigurations.SelectedIndex == -1)
         {
-            ConfigurationCollection.AddDbConnectionsRowObject(SelectedConfiguration);
+            ConfigurationCollection.AddDbConnectionsRow(SelectedConfiguration);
         }
 
         lstConfigurations.SelectedValue = SelectedConfiguration.ConnectionID;
