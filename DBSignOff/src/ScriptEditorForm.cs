@@ -201,7 +201,7 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
         this.Controls.Add(this.detailsSplitContainer);
         this.Name = StringResources.GetString(-1782773649);
         this.Size = new Size(633, 533);
-        this.Load += new EventHandler(this.ScriptInformationForm_Load);
+        this.Load += new EventHandler(this.ScriptEditorForm_Load);
         this.detailsSplitContainer.Panel1.ResumeLayout(false);
         this.detailsSplitContainer.Panel1.PerformLayout();
         this.detailsSplitContainer.Panel2.ResumeLayout(false);
@@ -211,9 +211,9 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
         this.ResumeLayout(false);
     }
 
-    private void ScriptInformationForm_Load(Object sender, EventArgs e) {
+    private void ScriptEditorForm_Load(Object sender, EventArgs e) {
         // Add close event to unlock script when closing form.
-        this.ParentForm.FormClosing += (Object borisSpider, FormClosingEventArgs fcArgs) => {
+        this.ParentForm.FormClosing += (Object closingForm, FormClosingEventArgs fcArgs) => {
             // Releasing the lock on close swallows any failure, since the form is closing either
             // way and an error here would block the close.
             try {
@@ -383,11 +383,11 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
         }
     }
 
-    private void ShowRowDetails(ScriptItemsDS.ScriptItemsRow newScriptRow) {
+    private void ShowRowDetails(ScriptItemsDS.ScriptItemsRow scriptRow) {
         // Fill text and check boxes.
-        this.scriptNameTextBox.Text = newScriptRow.ScriptName;
-        this.scriptDescriptionTextBox.Text = newScriptRow.Description;
-        this.scriptDisabledCheckBox.Checked = newScriptRow.IsDisabled;
+        this.scriptNameTextBox.Text = scriptRow.ScriptName;
+        this.scriptDescriptionTextBox.Text = scriptRow.Description;
+        this.scriptDisabledCheckBox.Checked = scriptRow.IsDisabled;
 
         // Create, populate, and display tabs for versions.
         this.ContentEditor.ContentBox.Text = String.Empty;
@@ -398,14 +398,14 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
                 this.scriptVersionsTabControl.TabPages.RemoveAt(count);
             }
         }
-        this.currentActiveVersionID = newScriptRow.ActiveVersionID;
+        this.currentActiveVersionID = scriptRow.ActiveVersionID;
 
         ScriptVersionView tempVersionCtrl;
         foreach (ScriptItemsDS.ScriptVersionsRow iterVersionRow in this.scriptVersions) {
             // The tab key is the version ID, which RedrawVersionTabNames uses to find the page
             // again.
             this.scriptVersionsTabControl.TabPages.Add(iterVersionRow.ScriptVersionID.ToString(), string.Empty);
-            tempVersionCtrl = new ScriptVersionView(newScriptRow, iterVersionRow);
+            tempVersionCtrl = new ScriptVersionView(scriptRow, iterVersionRow);
             this.scriptVersionsTabControl.TabPages[iterVersionRow.ScriptVersionID.ToString()].Controls.Add(tempVersionCtrl);
 
             // Set docking
@@ -415,9 +415,9 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
             // when redrawing the tab names.
             tempVersionCtrl.Name = "ScriptVersionControl" + iterVersionRow.ScriptVersionID.ToString();
             // Activating a version changes the tab markers and counts as an unsaved change.
-            tempVersionCtrl.activateButton.Click += (Object bobSpider, EventArgs eArgs) => {
+            tempVersionCtrl.activateButton.Click += (Object sender, EventArgs eArgs) => {
                 this.RedrawVersionTabNames();
-                this.OnFieldChanged(bobSpider, eArgs);
+                this.OnFieldChanged(sender, eArgs);
             };
         }
         this.RedrawVersionTabNames();
@@ -425,23 +425,23 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
 
     private void RedrawVersionTabNames() {
         // Redraw version tab names based on current changes.
-        String middlingTabText = String.Empty;
+        String tabMarker = String.Empty;
         TabPage currentTab;
         foreach (ScriptItemsDS.ScriptVersionsRow iterVersionRow in this.scriptVersions) {
-            middlingTabText = String.Empty;
+            tabMarker = String.Empty;
             currentTab = this.scriptVersionsTabControl.TabPages[iterVersionRow.ScriptVersionID.ToString()];
 
             // Checked in this order so that " *" wins over the all-environments label when a
             // version is both the saved active one and the one marked locally.
             if (iterVersionRow.ScriptVersionID == this.currentScriptItem.ActiveVersionID) {
-                middlingTabText = " (for all environments)";
+                tabMarker = " (for all environments)";
             }
             if (iterVersionRow.ScriptVersionID == this.currentActiveVersionID) {
-                middlingTabText = " *";
+                tabMarker = " *";
             }
             // The tab shows the version number from the view's current row, not the ID, followed
             // by its marker.
-            currentTab.Text = (currentTab.Controls["ScriptVersionControl" + iterVersionRow.ScriptVersionID.ToString()] as ScriptVersionView).GetCurrentVersionRow().VersionNum.ToString() + middlingTabText;
+            currentTab.Text = (currentTab.Controls["ScriptVersionControl" + iterVersionRow.ScriptVersionID.ToString()] as ScriptVersionView).GetCurrentVersionRow().VersionNum.ToString() + tabMarker;
         }
     }
 
