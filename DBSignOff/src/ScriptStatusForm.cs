@@ -47,7 +47,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
     private System.Windows.Forms.TreeNode _selectedNode;
     private ScriptItemsDS.ScriptItemsDataTable dtScriptItems = null;
     private ScriptItemsDS.ScriptVersionsDataTable dtScriptVersions = null;
-    private AppSession _statusInterface;
+    private AppSession _session;
     private int _projectVersionID;
     private StatusProxy _statusProxy;
 
@@ -66,11 +66,11 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
     /// Both arguments must be set before Load runs. The Load handler casts the node's Tag to a
     /// ProjectVersionsRow and reads the session's remoting client and statusMessage.
     /// </summary>
-    public ScriptStatusForm(AppSession st, System.Windows.Forms.TreeNode n)
+    public ScriptStatusForm(AppSession appSession, System.Windows.Forms.TreeNode node)
         : this()
     {
-        _statusInterface = st;
-        _selectedNode = n;
+        _session = appSession;
+        _selectedNode = node;
     }
 
     #endregion
@@ -307,7 +307,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         this.btnCancel.TabIndex = 1;
         this.btnCancel.Text = "Cancel";
         this.btnCancel.UseVisualStyleBackColor = true;
-        this.btnCancel.Click += new System.EventHandler(this.btnCancel_click);
+        this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
         // 
         // btnDelete
         // 
@@ -426,10 +426,10 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
             dgStatus.AutoGenerateColumns = false;
 
             _projectVersionID = (_selectedNode.Tag as ProjectsDS.ProjectVersionsRow).ProjectVersionID;
-            dtScriptItems = this._statusInterface.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(_projectVersionID);
-            dtScriptVersions = this._statusInterface.GetRemotingClient().RemoteDataProxy.GetActiveScriptVersionsTable(_projectVersionID);
-            string scriptVersionsLocalCache = string.Format(this._statusInterface.statusMessage, _projectVersionID);
-            this._scriptStatus = new ScriptStatusDS(scriptVersionsLocalCache, dtScriptItems, dtScriptVersions);
+            dtScriptItems = this._session.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(_projectVersionID);
+            dtScriptVersions = this._session.GetRemotingClient().RemoteDataProxy.GetActiveScriptVersionsTable(_projectVersionID);
+            string statusCacheFile = string.Format(this._session.statusMessage, _projectVersionID);
+            this._scriptStatus = new ScriptStatusDS(statusCacheFile, dtScriptItems, dtScriptVersions);
             this._scriptStatus.LoadScriptStatusDataSet();
 
             LoadBatches();
@@ -566,7 +566,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
     #endregion
 
     #region Private Data
-    private void btnCancel_click(object sender, System.EventArgs e)
+    private void btnCancel_Click(object sender, System.EventArgs e)
     {
         ParentForm.Close();
     }
