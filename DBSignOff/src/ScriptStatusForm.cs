@@ -34,8 +34,8 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
     private System.Windows.Forms.DataGridViewImageColumn dgStat_logViewer;
     private System.Windows.Forms.DataGridViewTextBoxColumn dgStat_PrevVer;
     private System.Windows.Forms.DataGridViewTextBoxColumn dgStat_ExecVer;
+    private System.Windows.Forms.DataGridViewTextBoxColumn dgStat_InstalledVer;
     private System.Windows.Forms.DataGridViewTextBoxColumn dgStat_ExecStatusDesc;
-    private System.Windows.Forms.DataGridViewTextBoxColumn dgStat_colMainstream;
     protected override void Dispose(bool disposing)
     {
         if (disposing && (components != null))
@@ -113,8 +113,8 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         this.dgStat_logViewer = new System.Windows.Forms.DataGridViewImageColumn();
         this.dgStat_PrevVer = new System.Windows.Forms.DataGridViewTextBoxColumn();
         this.dgStat_ExecVer = new System.Windows.Forms.DataGridViewTextBoxColumn();
+        this.dgStat_InstalledVer = new System.Windows.Forms.DataGridViewTextBoxColumn();
         this.dgStat_ExecStatusDesc = new System.Windows.Forms.DataGridViewTextBoxColumn();
-        this.dgStat_colMainstream = new System.Windows.Forms.DataGridViewTextBoxColumn();
         this.splitContainer1.Panel1.SuspendLayout();
         this.splitContainer1.Panel2.SuspendLayout();
         this.splitContainer1.SuspendLayout();
@@ -157,8 +157,8 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         this.dgStat_logViewer,
         this.dgStat_PrevVer,
         this.dgStat_ExecVer,
-        this.dgStat_ExecStatusDesc,
-        this.dgStat_colMainstream});
+        this.dgStat_InstalledVer,
+        this.dgStat_ExecStatusDesc});
         this.dgBatches.Dock = System.Windows.Forms.DockStyle.Fill;
         this.dgBatches.Location = new System.Drawing.Point(0, 0);
         this.dgBatches.Name = "dgBatches";
@@ -394,23 +394,23 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         this.dgStat_ExecVer.ReadOnly = true;
         this.dgStat_ExecVer.Width = 87;
         // 
+        // dgStat_InstalledVer
+        // 
+        this.dgStat_InstalledVer.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.AllCells;
+        this.dgStat_InstalledVer.DataPropertyName = "ActiveExecVerDesc";
+        dataGridViewCellStyle8.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight;
+        this.dgStat_InstalledVer.DefaultCellStyle = dataGridViewCellStyle8;
+        this.dgStat_InstalledVer.HeaderText = "Installed Ver";
+        this.dgStat_InstalledVer.Name = "dgStat_InstalledVer";
+        this.dgStat_InstalledVer.ReadOnly = true;
+        this.dgStat_InstalledVer.Width = 87;
+        // 
         // dgStat_ExecStatusDesc
         // 
-        this.dgStat_ExecStatusDesc.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.AllCells;
-        this.dgStat_ExecStatusDesc.DataPropertyName = "ActiveExecVerDesc";
-        dataGridViewCellStyle8.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight;
-        this.dgStat_ExecStatusDesc.DefaultCellStyle = dataGridViewCellStyle8;
-        this.dgStat_ExecStatusDesc.HeaderText = "Installed Ver";
+        this.dgStat_ExecStatusDesc.DataPropertyName = "ExecStatusDesc";
+        this.dgStat_ExecStatusDesc.HeaderText = "Installation Status";
         this.dgStat_ExecStatusDesc.Name = "dgStat_ExecStatusDesc";
         this.dgStat_ExecStatusDesc.ReadOnly = true;
-        this.dgStat_ExecStatusDesc.Width = 87;
-        // 
-        // dgStat_colMainstream
-        // 
-        this.dgStat_colMainstream.DataPropertyName = "ExecStatusDesc";
-        this.dgStat_colMainstream.HeaderText = "Installation Status";
-        this.dgStat_colMainstream.Name = "dgStat_colMainstream";
-        this.dgStat_colMainstream.ReadOnly = true;
         // 
         // SolutionStatus
         // 
