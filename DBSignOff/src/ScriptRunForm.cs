@@ -878,7 +878,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
         // prevFileStatus, previousFileOps and skipOps are passed by ref and carried from item to
         // item. The icons for one script can therefore depend on the scripts before it, so the
         // loop must keep the proxy's order.
-        ScriptExecStatus prevFileStatus = 0;
+        ScriptExecStatus prevFileStatus = ScriptExecStatus.NotExecuted;
         int previousFileOps = 0;
         int skipOps = 0;
         System.Drawing.Bitmap previousIcon;
@@ -902,7 +902,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
                     statusItem.ExecStatusRow.ScriptVersionID,
                     statusItem.PreviousExecStatusRow.ScriptVersionID,
                     statusItem.ExecStatusRow.VersionNum,
-                    (statusItem.PreviousExecStatusRow.ExecStatus > 1 ?
+                    (statusItem.PreviousExecStatusRow.ExecStatus > (int)ScriptExecStatus.ExecutionDisabled ?
                         statusItem.PreviousExecStatusRow.VersionNum : 0),
                     ref previousFileOps,
                     ref skipOps,
@@ -1089,7 +1089,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
                     dtSignOffs.AddScriptSignOffsRow(rowSignOff);
                 }
                 else if (m_individualSignOffRb.Checked ||
-                    (m_defaultCommitRb.Checked && rowStatus.ExecStatus != 1))
+                    (m_defaultCommitRb.Checked && rowStatus.ExecStatus != (int)ScriptExecStatus.ExecutionDisabled))
                 {
                     rowSignOff.ScriptVersionID = rowStatus.ScriptVersionID;
                     rowSignOff.RunOrder = rowStatus.RunOrder;

@@ -512,8 +512,8 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         foreach (StatusProxyItem item in _statusProxy)
         {
             // The previous version number is passed only when the previous status is above
-            // stPending; otherwise 0 goes in its place.
-            StatusProxy.GetStatusImages(item.ScriptID, EnumConverter.Int32ToEnum<ScriptExecStatus>(item.PreviousExecStatusRow.ExecStatus), ref execStatusPrevious, item.ExecStatusRow.RunOrder, item.PreviousExecStatusRow.RunOrder, item.ExecStatusRow.ScriptVersionID, item.PreviousExecStatusRow.ScriptVersionID, item.ExecStatusRow.VersionNum, item.PreviousExecStatusRow.ExecStatus > (int)ScriptExecStatus.stPending ? item.PreviousExecStatusRow.VersionNum : 0, ref iWarn, ref iKick, out curIcon, out prevIcon, out strStatus, out strDesc);
+            // ExecutionDisabled; otherwise 0 goes in its place.
+            StatusProxy.GetStatusImages(item.ScriptID, EnumConverter.Int32ToEnum<ScriptExecStatus>(item.PreviousExecStatusRow.ExecStatus), ref execStatusPrevious, item.ExecStatusRow.RunOrder, item.PreviousExecStatusRow.RunOrder, item.ExecStatusRow.ScriptVersionID, item.PreviousExecStatusRow.ScriptVersionID, item.ExecStatusRow.VersionNum, item.PreviousExecStatusRow.ExecStatus > (int)ScriptExecStatus.ExecutionDisabled ? item.PreviousExecStatusRow.VersionNum : 0, ref iWarn, ref iKick, out curIcon, out prevIcon, out strStatus, out strDesc);
 
             item.CurIcon = curIcon;
             item.PrevIcon = prevIcon;
