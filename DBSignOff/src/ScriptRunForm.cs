@@ -436,7 +436,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
         this.m_startExecBtn.TabIndex = 1;
         this.m_startExecBtn.Text = StringResources.GetString(-1782775447);
         this.m_startExecBtn.UseVisualStyleBackColor = true;
-        this.m_startExecBtn.Click += new System.EventHandler(this.m_launchExecutionBtn_Click);
+        this.m_startExecBtn.Click += new System.EventHandler(this.m_startExecBtn_Click);
         //
         // m_globalLogTextBox
         //
@@ -503,7 +503,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
         this.m_saveBtn.TabIndex = 9;
         this.m_saveBtn.Text = StringResources.GetString(-1782772341);
         this.m_saveBtn.UseVisualStyleBackColor = true;
-        this.m_saveBtn.Click += new System.EventHandler(this.m_saveSignOffCb_Click);
+        this.m_saveBtn.Click += new System.EventHandler(this.m_saveBtn_Click);
         //
         // m_runParamsGb
         //
@@ -605,7 +605,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
         this.Controls.Add(this.m_splitContainer);
         this.Name = StringResources.GetString(-1782772633);
         this.Size = new System.Drawing.Size(823, 378);
-        this.Load += new System.EventHandler(this.myInit);
+        this.Load += new System.EventHandler(this.ScriptRunForm_Load);
         ((System.ComponentModel.ISupportInitialize)(this.m_existingStatusDataGrid)).EndInit();
         this.m_statusContextMenu.ResumeLayout(false);
         this.m_splitContainer.Panel1.ResumeLayout(false);
@@ -632,7 +632,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
     /// <param name="e">
     /// Argument passed by the caller.
     /// </param>
-    private void myInit(object sender, EventArgs e)
+    private void ScriptRunForm_Load(object sender, EventArgs e)
     {
         m_stopOnErrorCb.Checked = true;
         m_existingStatusDataGrid.AutoGenerateColumns = false;
@@ -748,7 +748,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
     /// <param name="e">
     /// Argument passed by the caller.
     /// </param>
-    private void m_selectigSingleExecClickHandler(object sender, EventArgs e)
+    private void m_selectSingleExecClickHandler(object sender, EventArgs e)
     {
         foreach (DataGridViewRow dataGridRow in m_existingStatusDataGrid.Rows)
             dataGridRow.Cells[m_fpExec.Name].Value = false;
@@ -817,7 +817,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
                 tsi = m_statusContextMenu.Items.Add(
                 StringResources.GetString(-1782772691),
                 null,
-                new EventHandler(m_selectigSingleExecClickHandler));
+                new EventHandler(m_selectSingleExecClickHandler));
                 tsi.Tag = m_existingStatusDataGrid.Rows[hitTest.RowIndex];
 
                 tsi = m_statusContextMenu.Items.Add(
@@ -959,7 +959,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
     /// <param name="e">
     /// Argument passed by the caller.
     /// </param>
-    private void m_launchExecutionBtn_Click(object sender, EventArgs e)
+    private void m_startExecBtn_Click(object sender, EventArgs e)
     {
         RunParameters runParam = new RunParameters();
 
@@ -1054,7 +1054,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
     /// <param name="e">
     /// Argument passed by the caller.
     /// </param>
-    private void m_saveSignOffCb_Click(object sender, EventArgs e)
+    private void m_saveBtn_Click(object sender, EventArgs e)
     {
         // Save is disabled before the work starts and is not re-enabled if the save fails. A
         // second save needs another run.
@@ -1348,7 +1348,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
             MessageBoxIcon.Question);
 
             if (doLeave == DialogResult.Yes)
-                m_saveSignOffCb_Click(sender, e);
+                m_saveBtn_Click(sender, e);
             else if (doLeave == DialogResult.Cancel)
                 return;
         }
