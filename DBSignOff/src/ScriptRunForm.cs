@@ -712,9 +712,9 @@ public sealed class ScriptRunForm : ScriptBrowserControl
     /// </summary>
     private void LoadStatusDataSet()
     {
-        string projCache = string.Format(session.statusMessage,
+        string statusCacheFile = string.Format(session.statusMessage,
             activeProjectVersionId);
-        m_dsScriptStatus = new ScriptStatusDS(projCache, cachedScriptItems, cachedScriptVersions);
+        m_dsScriptStatus = new ScriptStatusDS(statusCacheFile, cachedScriptItems, cachedScriptVersions);
         m_dsScriptStatus.LoadScriptStatusDataSet();
     }
 
@@ -851,15 +851,15 @@ public sealed class ScriptRunForm : ScriptBrowserControl
     /// <param name="refresh">
     /// Pass "true" in this parameter to refresh the status information.
     /// </param>
-    /// <param name="sConx">
+    /// <param name="connectionName">
     /// The active connection name.
     /// </param>
     /// <returns>
     /// <see cref="ObdeTra.DBSignOff.DataTools.StatusProxy"/>
     /// </returns>
-    public StatusProxy LoadStatusProxy(bool refresh, string sConx)
+    public StatusProxy LoadStatusProxy(bool refresh, string connectionName)
     {
-        StatusProxy retVal = new StatusProxy(m_dsScriptStatus, sConx, refresh);
+        StatusProxy retVal = new StatusProxy(m_dsScriptStatus, connectionName, refresh);
 
         // The Execute flags are copied from the grid by position, so row i of the grid must match
         // item i of the new proxy. An empty grid, as on the first load, leaves the proxy's own
