@@ -875,12 +875,12 @@ public sealed class ScriptRunForm : ScriptBrowserControl
             }
         }
 
-        // prevFileStatus, previousFileOps and skipOps are passed by ref and carried from item to
+        // prevFileStatus, versionChangedScriptID and runOrderChangedScriptID are passed by ref and carried from item to
         // item. The icons for one script can therefore depend on the scripts before it, so the
         // loop must keep the proxy's order.
         ScriptExecStatus prevFileStatus = ScriptExecStatus.NotExecuted;
-        int previousFileOps = 0;
-        int skipOps = 0;
+        int versionChangedScriptID = 0;
+        int runOrderChangedScriptID = 0;
         System.Drawing.Bitmap previousIcon;
         System.Drawing.Bitmap icon;
         string activeExecVerDesc;
@@ -904,8 +904,8 @@ public sealed class ScriptRunForm : ScriptBrowserControl
                     statusItem.ExecStatusRow.VersionNum,
                     (statusItem.PreviousExecStatusRow.ExecStatus > (int)ScriptExecStatus.ExecutionDisabled ?
                         statusItem.PreviousExecStatusRow.VersionNum : 0),
-                    ref previousFileOps,
-                    ref skipOps,
+                    ref versionChangedScriptID,
+                    ref runOrderChangedScriptID,
                     out icon,
                     out previousIcon,
                     out activeExecVerDesc,
@@ -927,8 +927,8 @@ public sealed class ScriptRunForm : ScriptBrowserControl
                     statusItem.ExecStatusRow.ScriptVersionID,
                     statusItem.ExecStatusRow.VersionNum,
                     0,
-                    ref previousFileOps,
-                    ref skipOps,
+                    ref versionChangedScriptID,
+                    ref runOrderChangedScriptID,
                     out icon,
                     out previousIcon,
                     out activeExecVerDesc,

@@ -504,21 +504,21 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         // depend on the items before it. Their order in the proxy matters, and they start fresh on
         // each call.
         ScriptExecStatus execStatusPrevious = default(ScriptExecStatus);
-        int iWarn = 0;
-        int iKick = 0;
+        int versionChangedScriptID = 0;
+        int runOrderChangedScriptID = 0;
         Bitmap prevIcon, curIcon;
-        string strStatus, strDesc;
+        string activeExecVerDesc, execStatusDesc;
 
         foreach (StatusProxyItem item in _statusProxy)
         {
             // The previous version number is passed only when the previous status is above
             // ExecutionDisabled; otherwise 0 goes in its place.
-            StatusProxy.GetStatusImages(item.ScriptID, EnumConverter.Int32ToEnum<ScriptExecStatus>(item.PreviousExecStatusRow.ExecStatus), ref execStatusPrevious, item.ExecStatusRow.RunOrder, item.PreviousExecStatusRow.RunOrder, item.ExecStatusRow.ScriptVersionID, item.PreviousExecStatusRow.ScriptVersionID, item.ExecStatusRow.VersionNum, item.PreviousExecStatusRow.ExecStatus > (int)ScriptExecStatus.ExecutionDisabled ? item.PreviousExecStatusRow.VersionNum : 0, ref iWarn, ref iKick, out curIcon, out prevIcon, out strStatus, out strDesc);
+            StatusProxy.GetStatusImages(item.ScriptID, EnumConverter.Int32ToEnum<ScriptExecStatus>(item.PreviousExecStatusRow.ExecStatus), ref execStatusPrevious, item.ExecStatusRow.RunOrder, item.PreviousExecStatusRow.RunOrder, item.ExecStatusRow.ScriptVersionID, item.PreviousExecStatusRow.ScriptVersionID, item.ExecStatusRow.VersionNum, item.PreviousExecStatusRow.ExecStatus > (int)ScriptExecStatus.ExecutionDisabled ? item.PreviousExecStatusRow.VersionNum : 0, ref versionChangedScriptID, ref runOrderChangedScriptID, out curIcon, out prevIcon, out activeExecVerDesc, out execStatusDesc);
 
             item.CurIcon = curIcon;
             item.PrevIcon = prevIcon;
             item.ActiveExecVerDesc = item.ExecStatusRow.VersionNum.ToString();
-            item.ExecStatusDesc = strDesc;
+            item.ExecStatusDesc = execStatusDesc;
         }
 
         this.dgStatus.DataSource = _statusProxy;
