@@ -465,9 +465,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
 
             BatchStatusProxyItem batch = (BatchStatusProxyItem)thisRow.DataBoundItem;
 
-            ScriptStatusDS.ScriptStatusRow[] aScriptStatusRows = batch.BatchStatusRow.GetScriptStatusRows();
-
-            this.LoadScriptStatuses(aScriptStatusRows);
+            this.LoadScriptStatuses(batch.BatchStatusRow.GetScriptStatusRows());
         }
     }
     
@@ -476,8 +474,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
     /// </summary>
     private void dgStatus_SelectionChanged(object sender, EventArgs e)
     {
-        DataGridView thisDataGridView = (DataGridView)sender;
-        thisDataGridView.ClearSelection();
+        ((DataGridView)sender).ClearSelection();
     }
 
     #endregion
