@@ -138,7 +138,7 @@ public class ClientTests : IDisposable
         Assert.Equal(new object[] { ConnectionSettings.Protocol.Tcp, 11345, "localhost", "DBSignOff", false },
             new object[] { (ConnectionSettings.Protocol)row.ConnProtocol, row.CommPort, row.ServerName, row.ServiceName, row.IsEncryptedConn });
 
-        // as ConnectionSettingsForm2's OK does
+        // as ServerConnectionSettingsForm's OK does
         row.ConnProtocol = (int)ConnectionSettings.Protocol.Http;
         row.CommPort = 11346;
         session.SaveSettings();
@@ -165,13 +165,13 @@ public class ClientTests : IDisposable
         // as ConnectionSettingsForm's New and Save do
         client::ClientSettingsDataSet.DbConnectionsRow first = session.GetConnectionTable().NewDbConnectionsRow();
         first.ConnectionName = "Test"; first.ConnectionDescription = string.Empty; first.Provider = 0; first.ConnectionString = "x";
-        session.GetConnectionTable().AddDbConnectionsRowObject(first);
+        session.GetConnectionTable().AddDbConnectionsRow(first);
         session.SaveSettings();
 
         session.LoadSettings();
         client::ClientSettingsDataSet.DbConnectionsRow second = session.GetConnectionTable().NewDbConnectionsRow();
         second.ConnectionName = "Live"; second.ConnectionDescription = string.Empty; second.Provider = 0; second.ConnectionString = "y";
-        session.GetConnectionTable().AddDbConnectionsRowObject(second);
+        session.GetConnectionTable().AddDbConnectionsRow(second);
 
         Assert.NotEqual(first.ConnectionID, second.ConnectionID);
         client::ClientSettingsDataSet.DbConnectionsRow[] found = (client::ClientSettingsDataSet.DbConnectionsRow[])session.GetConnectionTable().Select("ConnectionName='Test'");
@@ -311,12 +311,12 @@ public class ClientTests : IDisposable
         AnswerMessageBoxes();
         using (Form host = new Form())
         {
-            client::ConnectionSettingsForm2 screen = new client::ConnectionSettingsForm2(session);
+            client::ServerConnectionSettingsForm screen = new client::ServerConnectionSettingsForm(session);
             host.Controls.Add(screen);
             host.Show();
             ((RadioButton)screen.Controls["groupBox1"].Controls["radHTTP"]).Checked = true;
             screen.Controls["textPort"].Text = string.Empty;
-            ((Button)screen.Controls["btnConnect"]).PerformClick();
+            ((Button)screen.Controls["btnOk"]).PerformClick();
         }
 
         Assert.Contains("port number", shown.Single());

@@ -34,8 +34,8 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
     private System.Windows.Forms.DataGridViewImageColumn dgStat_logViewer;
     private System.Windows.Forms.DataGridViewTextBoxColumn dgStat_PrevVer;
     private System.Windows.Forms.DataGridViewTextBoxColumn dgStat_ExecVer;
+    private System.Windows.Forms.DataGridViewTextBoxColumn dgStat_InstalledVer;
     private System.Windows.Forms.DataGridViewTextBoxColumn dgStat_ExecStatusDesc;
-    private System.Windows.Forms.DataGridViewTextBoxColumn dgStat_colMainstream;
     protected override void Dispose(bool disposing)
     {
         if (disposing && (components != null))
@@ -47,7 +47,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
     private System.Windows.Forms.TreeNode _selectedNode;
     private ScriptItemsDS.ScriptItemsDataTable dtScriptItems = null;
     private ScriptItemsDS.ScriptVersionsDataTable dtScriptVersions = null;
-    private AppSession _statusInterface;
+    private AppSession _session;
     private int _projectVersionID;
     private StatusProxy _statusProxy;
 
@@ -66,11 +66,11 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
     /// Both arguments must be set before Load runs. The Load handler casts the node's Tag to a
     /// ProjectVersionsRow and reads the session's remoting client and statusMessage.
     /// </summary>
-    public ScriptStatusForm(AppSession st, System.Windows.Forms.TreeNode n)
+    public ScriptStatusForm(AppSession appSession, System.Windows.Forms.TreeNode node)
         : this()
     {
-        _statusInterface = st;
-        _selectedNode = n;
+        _session = appSession;
+        _selectedNode = node;
     }
 
     #endregion
@@ -113,8 +113,8 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         this.dgStat_logViewer = new System.Windows.Forms.DataGridViewImageColumn();
         this.dgStat_PrevVer = new System.Windows.Forms.DataGridViewTextBoxColumn();
         this.dgStat_ExecVer = new System.Windows.Forms.DataGridViewTextBoxColumn();
+        this.dgStat_InstalledVer = new System.Windows.Forms.DataGridViewTextBoxColumn();
         this.dgStat_ExecStatusDesc = new System.Windows.Forms.DataGridViewTextBoxColumn();
-        this.dgStat_colMainstream = new System.Windows.Forms.DataGridViewTextBoxColumn();
         this.splitContainer1.Panel1.SuspendLayout();
         this.splitContainer1.Panel2.SuspendLayout();
         this.splitContainer1.SuspendLayout();
@@ -157,8 +157,8 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         this.dgStat_logViewer,
         this.dgStat_PrevVer,
         this.dgStat_ExecVer,
-        this.dgStat_ExecStatusDesc,
-        this.dgStat_colMainstream});
+        this.dgStat_InstalledVer,
+        this.dgStat_ExecStatusDesc});
         this.dgBatches.Dock = System.Windows.Forms.DockStyle.Fill;
         this.dgBatches.Location = new System.Drawing.Point(0, 0);
         this.dgBatches.Name = "dgBatches";
@@ -307,7 +307,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         this.btnCancel.TabIndex = 1;
         this.btnCancel.Text = "Cancel";
         this.btnCancel.UseVisualStyleBackColor = true;
-        this.btnCancel.Click += new System.EventHandler(this.btnCancel_click);
+        this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
         // 
         // btnDelete
         // 
@@ -394,23 +394,23 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         this.dgStat_ExecVer.ReadOnly = true;
         this.dgStat_ExecVer.Width = 87;
         // 
+        // dgStat_InstalledVer
+        // 
+        this.dgStat_InstalledVer.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.AllCells;
+        this.dgStat_InstalledVer.DataPropertyName = "ActiveExecVerDesc";
+        dataGridViewCellStyle8.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight;
+        this.dgStat_InstalledVer.DefaultCellStyle = dataGridViewCellStyle8;
+        this.dgStat_InstalledVer.HeaderText = "Installed Ver";
+        this.dgStat_InstalledVer.Name = "dgStat_InstalledVer";
+        this.dgStat_InstalledVer.ReadOnly = true;
+        this.dgStat_InstalledVer.Width = 87;
+        // 
         // dgStat_ExecStatusDesc
         // 
-        this.dgStat_ExecStatusDesc.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.AllCells;
-        this.dgStat_ExecStatusDesc.DataPropertyName = "ActiveExecVerDesc";
-        dataGridViewCellStyle8.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight;
-        this.dgStat_ExecStatusDesc.DefaultCellStyle = dataGridViewCellStyle8;
-        this.dgStat_ExecStatusDesc.HeaderText = "Installed Ver";
+        this.dgStat_ExecStatusDesc.DataPropertyName = "ExecStatusDesc";
+        this.dgStat_ExecStatusDesc.HeaderText = "Installation Status";
         this.dgStat_ExecStatusDesc.Name = "dgStat_ExecStatusDesc";
         this.dgStat_ExecStatusDesc.ReadOnly = true;
-        this.dgStat_ExecStatusDesc.Width = 87;
-        // 
-        // dgStat_colMainstream
-        // 
-        this.dgStat_colMainstream.DataPropertyName = "ExecStatusDesc";
-        this.dgStat_colMainstream.HeaderText = "Installation Status";
-        this.dgStat_colMainstream.Name = "dgStat_colMainstream";
-        this.dgStat_colMainstream.ReadOnly = true;
         // 
         // SolutionStatus
         // 
@@ -426,10 +426,10 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
             dgStatus.AutoGenerateColumns = false;
 
             _projectVersionID = (_selectedNode.Tag as ProjectsDS.ProjectVersionsRow).ProjectVersionID;
-            dtScriptItems = this._statusInterface.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(_projectVersionID);
-            dtScriptVersions = this._statusInterface.GetRemotingClient().RemoteDataProxy.GetActiveScriptVersionsTable(_projectVersionID);
-            string scriptVersionsLocalCache = string.Format(this._statusInterface.statusMessage, _projectVersionID);
-            this._scriptStatus = new ScriptStatusDS(scriptVersionsLocalCache, dtScriptItems, dtScriptVersions);
+            dtScriptItems = this._session.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(_projectVersionID);
+            dtScriptVersions = this._session.GetRemotingClient().RemoteDataProxy.GetActiveScriptVersionsTable(_projectVersionID);
+            string statusCacheFile = string.Format(this._session.statusMessage, _projectVersionID);
+            this._scriptStatus = new ScriptStatusDS(statusCacheFile, dtScriptItems, dtScriptVersions);
             this._scriptStatus.LoadScriptStatusDataSet();
 
             LoadBatches();
@@ -465,9 +465,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
 
             BatchStatusProxyItem batch = (BatchStatusProxyItem)thisRow.DataBoundItem;
 
-            ScriptStatusDS.ScriptStatusRow[] aScriptStatusRows = batch.BatchStatusRow.GetScriptStatusRows();
-
-            this.LoadScriptStatuses(aScriptStatusRows);
+            this.LoadScriptStatuses(batch.BatchStatusRow.GetScriptStatusRows());
         }
     }
     
@@ -476,8 +474,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
     /// </summary>
     private void dgStatus_SelectionChanged(object sender, EventArgs e)
     {
-        DataGridView thisDataGridView = (DataGridView)sender;
-        thisDataGridView.ClearSelection();
+        ((DataGridView)sender).ClearSelection();
     }
 
     #endregion
@@ -504,21 +501,21 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
         // depend on the items before it. Their order in the proxy matters, and they start fresh on
         // each call.
         ScriptExecStatus execStatusPrevious = default(ScriptExecStatus);
-        int iWarn = 0;
-        int iKick = 0;
+        int versionChangedScriptID = 0;
+        int runOrderChangedScriptID = 0;
         Bitmap prevIcon, curIcon;
-        string strStatus, strDesc;
+        string activeExecVerDesc, execStatusDesc;
 
         foreach (StatusProxyItem item in _statusProxy)
         {
             // The previous version number is passed only when the previous status is above
             // ExecutionDisabled; otherwise 0 goes in its place.
-            StatusProxy.GetStatusImages(item.ScriptID, EnumConverter.Int32ToEnum<ScriptExecStatus>(item.PreviousExecStatusRow.ExecStatus), ref execStatusPrevious, item.ExecStatusRow.RunOrder, item.PreviousExecStatusRow.RunOrder, item.ExecStatusRow.ScriptVersionID, item.PreviousExecStatusRow.ScriptVersionID, item.ExecStatusRow.VersionNum, item.PreviousExecStatusRow.ExecStatus > (int)ScriptExecStatus.ExecutionDisabled ? item.PreviousExecStatusRow.VersionNum : 0, ref iWarn, ref iKick, out curIcon, out prevIcon, out strStatus, out strDesc);
+            StatusProxy.GetStatusImages(item.ScriptID, EnumConverter.Int32ToEnum<ScriptExecStatus>(item.PreviousExecStatusRow.ExecStatus), ref execStatusPrevious, item.ExecStatusRow.RunOrder, item.PreviousExecStatusRow.RunOrder, item.ExecStatusRow.ScriptVersionID, item.PreviousExecStatusRow.ScriptVersionID, item.ExecStatusRow.VersionNum, item.PreviousExecStatusRow.ExecStatus > (int)ScriptExecStatus.ExecutionDisabled ? item.PreviousExecStatusRow.VersionNum : 0, ref versionChangedScriptID, ref runOrderChangedScriptID, out curIcon, out prevIcon, out activeExecVerDesc, out execStatusDesc);
 
             item.CurIcon = curIcon;
             item.PrevIcon = prevIcon;
             item.ActiveExecVerDesc = item.ExecStatusRow.VersionNum.ToString();
-            item.ExecStatusDesc = strDesc;
+            item.ExecStatusDesc = execStatusDesc;
         }
 
         this.dgStatus.DataSource = _statusProxy;
@@ -566,7 +563,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
     #endregion
 
     #region Private Data
-    private void btnCancel_click(object sender, System.EventArgs e)
+    private void btnCancel_Click(object sender, System.EventArgs e)
     {
         ParentForm.Close();
     }
