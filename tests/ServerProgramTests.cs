@@ -98,7 +98,7 @@ public class ServerProgramTests : IDisposable
         settings.SaveServerSettings();
         Show(LaunchMode.Server);
 
-        Assert.Equal(server.TcpPort.ToString(), Field<TextBox>("server_port_txt_box").Text);
+        Assert.Equal(server.TcpPort.ToString(), Field<TextBox>("tcp_port_txt_box").Text);
         RemotingTests.AddProjectVersion(server.Connect(protocol: ConnectionSettings.Protocol.Tcp).RemoteDataProxy);
         Assert.Equal("Billing", server.Connect("ann", "ann-pw").RemoteDataProxy.GetProjectsTable().Single().ProjectName);
         Assert.ThrowsAny<Exception>(() => server.Connect(protocol: ConnectionSettings.Protocol.Http));
@@ -147,12 +147,12 @@ public class ServerProgramTests : IDisposable
     {
         Show(LaunchMode.Config);
         Assert.True(Field<CheckBox>("http_enabled_chk").Checked);
-        Assert.Equal(server.HttpPort.ToString(), Field<TextBox>("uri_port_txt_box").Text);
+        Assert.Equal(server.HttpPort.ToString(), Field<TextBox>("http_port_txt_box").Text);
         Assert.Equal(TestServer.ServiceName, Field<TextBox>("uri_txt_box").Text);
         Assert.Equal(server.Root, Field<TextBox>("location_txt_box").Text);
 
         Field<CheckBox>("http_enabled_chk").Checked = false;
-        Field<TextBox>("server_port_txt_box").Text = "12001";
+        Field<TextBox>("tcp_port_txt_box").Text = "12001";
         Field<TextBox>("uri_txt_box").Text = "Warehouse2";
         Field<Button>("save_btn").PerformClick();
         ServerSettingsDS.ServerSettingsRow saved = Settings().ServerSettings[0];
@@ -195,8 +195,8 @@ public class ServerProgramTests : IDisposable
     public void APortOutside0To65535OrAnEmptyUriIsRefusedAndTheSavedValueReturns()
     {
         Show(LaunchMode.Config);
-        TextBox tcp = Field<TextBox>("server_port_txt_box");
-        TextBox http = Field<TextBox>("uri_port_txt_box");
+        TextBox tcp = Field<TextBox>("tcp_port_txt_box");
+        TextBox http = Field<TextBox>("http_port_txt_box");
         TextBox uri = Field<TextBox>("uri_txt_box");
         tcp.Text = "65535";
         Leave(tcp);

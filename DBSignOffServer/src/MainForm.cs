@@ -27,8 +27,8 @@ public sealed partial class MainForm : Form
     private TabPage server_tab;
     private TabPage security_tab;
     private Button stop_btn;
-    private Label server_port_lbl;
-    private TextBox server_port_txt_box;
+    private Label tcp_port_lbl;
+    private TextBox tcp_port_txt_box;
     private TextBox location_txt_box;
     private FolderBrowserDialog folder_browser_dlg;
     private Button browse_btn;
@@ -36,8 +36,8 @@ public sealed partial class MainForm : Form
     private Button save_btn;
     private Button restart_btn;
     private CheckBox http_enabled_chk;
-    private Label uri_port_lbl;
-    private TextBox uri_port_txt_box;
+    private Label http_port_lbl;
+    private TextBox http_port_txt_box;
     private CheckBox tcp_enabled_chk;
     private Label uri_lbl;
     private TextBox uri_txt_box;
@@ -129,10 +129,10 @@ public sealed partial class MainForm : Form
             }
 
             tcp_enabled_chk.Checked = serverLib.ServerSettingsDataRow.TcpEnabled;
-            server_port_txt_box.Text = serverLib.ServerSettingsDataRow.TcpPort.ToString();
+            tcp_port_txt_box.Text = serverLib.ServerSettingsDataRow.TcpPort.ToString();
 
             http_enabled_chk.Checked = serverLib.ServerSettingsDataRow.HttpEnabled;
-            uri_port_txt_box.Text = serverLib.ServerSettingsDataRow.HttpPort.ToString();
+            http_port_txt_box.Text = serverLib.ServerSettingsDataRow.HttpPort.ToString();
 
             uri_txt_box.Text = serverLib.ServerSettingsDataRow.ServerUri;
             location_txt_box.Text = serverLib.ServerSettingsDataRow.ProjectRootDir;
@@ -157,18 +157,18 @@ public sealed partial class MainForm : Form
 
         notify_icon.Text = this.Text;
 
-        server_port_txt_box.Leave += new EventHandler(TcpLostFocus);
-        uri_port_txt_box.Leave += new EventHandler((object sender, EventArgs args) =>
+        tcp_port_txt_box.Leave += new EventHandler(TcpLostFocus);
+        http_port_txt_box.Leave += new EventHandler((object sender, EventArgs args) =>
         {
             ushort port;
 
             // TryParse into ushort accepts exactly 0 to 65535. Any other text, including an empty
             // box, is replaced by the stored HTTP port. SaveButton_Click relies on this, because
             // its ushort.Parse call would throw on invalid text.
-            if (!ushort.TryParse(this.uri_port_txt_box.Text, out port))
+            if (!ushort.TryParse(this.http_port_txt_box.Text, out port))
             {
                 MessageBox.Show(string.Format(ResourceText.PORT_MESSAGE, (ushort)0, (ushort)65535));
-                this.uri_port_txt_box.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
+                this.http_port_txt_box.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
             }
 
         });
@@ -370,10 +370,10 @@ public sealed partial class MainForm : Form
         PasswordConfirmLostFocus(sender, e);
 
         serverLib.ServerSettingsDataRow.TcpEnabled = tcp_enabled_chk.Checked;
-        serverLib.ServerSettingsDataRow.TcpPort = ushort.Parse(server_port_txt_box.Text);
+        serverLib.ServerSettingsDataRow.TcpPort = ushort.Parse(tcp_port_txt_box.Text);
 
         serverLib.ServerSettingsDataRow.HttpEnabled = http_enabled_chk.Checked;
-        serverLib.ServerSettingsDataRow.HttpPort = ushort.Parse(uri_port_txt_box.Text);
+        serverLib.ServerSettingsDataRow.HttpPort = ushort.Parse(http_port_txt_box.Text);
         serverLib.ServerSettingsDataRow.ServerUri = uri_txt_box.Text;
 
         serverLib.ServerSettingsDataRow.ProjectRootDir = location_txt_box.Text;
@@ -515,10 +515,10 @@ public sealed partial class MainForm : Form
     {
         ushort port;
 
-        if (!ushort.TryParse(server_port_txt_box.Text, out port))
+        if (!ushort.TryParse(tcp_port_txt_box.Text, out port))
         {
             MessageBox.Show(string.Format(ResourceText.PORT_MESSAGE, (ushort)0, (ushort)65535));
-            server_port_txt_box.Text = serverLib.ServerSettingsDataRow.TcpPort.ToString();
+            tcp_port_txt_box.Text = serverLib.ServerSettingsDataRow.TcpPort.ToString();
         }
     }
 
@@ -626,15 +626,15 @@ public sealed partial class MainForm : Form
         this.server_tab = new System.Windows.Forms.TabPage();
         this.uri_lbl = new System.Windows.Forms.Label();
         this.uri_txt_box = new System.Windows.Forms.TextBox();
-        this.uri_port_lbl = new System.Windows.Forms.Label();
-        this.uri_port_txt_box = new System.Windows.Forms.TextBox();
+        this.http_port_lbl = new System.Windows.Forms.Label();
+        this.http_port_txt_box = new System.Windows.Forms.TextBox();
         this.http_enabled_chk = new System.Windows.Forms.CheckBox();
         this.tcp_enabled_chk = new System.Windows.Forms.CheckBox();
         this.path_lbl = new System.Windows.Forms.Label();
         this.browse_btn = new System.Windows.Forms.Button();
         this.location_txt_box = new System.Windows.Forms.TextBox();
-        this.server_port_lbl = new System.Windows.Forms.Label();
-        this.server_port_txt_box = new System.Windows.Forms.TextBox();
+        this.tcp_port_lbl = new System.Windows.Forms.Label();
+        this.tcp_port_txt_box = new System.Windows.Forms.TextBox();
         this.security_tab = new System.Windows.Forms.TabPage();
         this.label3 = new System.Windows.Forms.Label();
         this.confirm_password_txt_box = new System.Windows.Forms.TextBox();
@@ -858,15 +858,15 @@ public sealed partial class MainForm : Form
         // 
         this.server_tab.Controls.Add(this.uri_lbl);
         this.server_tab.Controls.Add(this.uri_txt_box);
-        this.server_tab.Controls.Add(this.uri_port_lbl);
-        this.server_tab.Controls.Add(this.uri_port_txt_box);
+        this.server_tab.Controls.Add(this.http_port_lbl);
+        this.server_tab.Controls.Add(this.http_port_txt_box);
         this.server_tab.Controls.Add(this.tcp_enabled_chk);
         this.server_tab.Controls.Add(this.http_enabled_chk);
         this.server_tab.Controls.Add(this.path_lbl);
         this.server_tab.Controls.Add(this.browse_btn);
         this.server_tab.Controls.Add(this.location_txt_box);
-        this.server_tab.Controls.Add(this.server_port_lbl);
-        this.server_tab.Controls.Add(this.server_port_txt_box);
+        this.server_tab.Controls.Add(this.tcp_port_lbl);
+        this.server_tab.Controls.Add(this.tcp_port_txt_box);
         this.server_tab.Location = new System.Drawing.Point(4, 22);
         this.server_tab.Name = "tabPage2";
         this.server_tab.Padding = new System.Windows.Forms.Padding(3);
@@ -896,21 +896,21 @@ public sealed partial class MainForm : Form
         // 
         // label6
         // 
-        this.uri_port_lbl.AutoSize = true;
-        this.uri_port_lbl.Location = new System.Drawing.Point(159, 31);
-        this.uri_port_lbl.Name = "label6";
-        this.uri_port_lbl.Size = new System.Drawing.Size(58, 13);
-        this.uri_port_lbl.TabIndex = 8;
-        this.uri_port_lbl.Text = "HTTP Port:";
+        this.http_port_lbl.AutoSize = true;
+        this.http_port_lbl.Location = new System.Drawing.Point(159, 31);
+        this.http_port_lbl.Name = "label6";
+        this.http_port_lbl.Size = new System.Drawing.Size(58, 13);
+        this.http_port_lbl.TabIndex = 8;
+        this.http_port_lbl.Text = "HTTP Port:";
         // 
         // textBox4
         // 
-        this.uri_port_txt_box.Location = new System.Drawing.Point(223, 28);
-        this.uri_port_txt_box.MaxLength = 5;
-        this.uri_port_txt_box.Name = "textBox4";
-        this.uri_port_txt_box.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.uri_port_txt_box.Size = new System.Drawing.Size(68, 20);
-        this.uri_port_txt_box.TabIndex = 7;
+        this.http_port_txt_box.Location = new System.Drawing.Point(223, 28);
+        this.http_port_txt_box.MaxLength = 5;
+        this.http_port_txt_box.Name = "textBox4";
+        this.http_port_txt_box.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.http_port_txt_box.Size = new System.Drawing.Size(68, 20);
+        this.http_port_txt_box.TabIndex = 7;
         // 
         // checkBox2
         // 
@@ -966,23 +966,23 @@ public sealed partial class MainForm : Form
         // 
         // label1
         // 
-        this.server_port_lbl.AutoSize = true;
-        this.server_port_lbl.Location = new System.Drawing.Point(167, 57);
-        this.server_port_lbl.Name = "label1";
-        this.server_port_lbl.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.server_port_lbl.Size = new System.Drawing.Size(50, 13);
-        this.server_port_lbl.TabIndex = 1;
-        this.server_port_lbl.Text = "Remoting:";
-        this.server_port_lbl.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+        this.tcp_port_lbl.AutoSize = true;
+        this.tcp_port_lbl.Location = new System.Drawing.Point(167, 57);
+        this.tcp_port_lbl.Name = "label1";
+        this.tcp_port_lbl.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.tcp_port_lbl.Size = new System.Drawing.Size(50, 13);
+        this.tcp_port_lbl.TabIndex = 1;
+        this.tcp_port_lbl.Text = "Remoting:";
+        this.tcp_port_lbl.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
         // 
         // textBox1
         // 
-        this.server_port_txt_box.Location = new System.Drawing.Point(223, 54);
-        this.server_port_txt_box.MaxLength = 5;
-        this.server_port_txt_box.Name = "textBox1";
-        this.server_port_txt_box.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.server_port_txt_box.Size = new System.Drawing.Size(68, 20);
-        this.server_port_txt_box.TabIndex = 0;
+        this.tcp_port_txt_box.Location = new System.Drawing.Point(223, 54);
+        this.tcp_port_txt_box.MaxLength = 5;
+        this.tcp_port_txt_box.Name = "textBox1";
+        this.tcp_port_txt_box.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.tcp_port_txt_box.Size = new System.Drawing.Size(68, 20);
+        this.tcp_port_txt_box.TabIndex = 0;
         // 
         // tabPage4
         // 
