@@ -45,17 +45,17 @@ public sealed partial class MainForm : Form
     private Label password_lbl;
     private TextBox confirm_password_txt_box;
     private Button broadcast_btn;
-    private Label label3;
+    private Label confirm_password_lbl;
     private TabPage application_tab;
     private Button start_btn;
     private System.Windows.Forms.Timer timer;
     private TextBox broadcast_txt_box;
     private Label broadcast_lbl;
-    private Label label1;
+    private Label status_caption_lbl;
     private Label remoting_status;
     private Button restart_app_btn;
     private Button close_app_btn;
-    private Label server_running_lbl;
+    private Label app_broadcast_lbl;
     private TextBox app_broadcast_txt_box;
     private Button app_broadcast_btn;
 
@@ -610,7 +610,7 @@ public sealed partial class MainForm : Form
         this.tab_control = new System.Windows.Forms.TabControl();
         this.service_tab = new System.Windows.Forms.TabPage();
         this.remoting_status = new System.Windows.Forms.Label();
-        this.label1 = new System.Windows.Forms.Label();
+        this.status_caption_lbl = new System.Windows.Forms.Label();
         this.broadcast_lbl = new System.Windows.Forms.Label();
         this.broadcast_txt_box = new System.Windows.Forms.TextBox();
         this.broadcast_btn = new System.Windows.Forms.Button();
@@ -618,7 +618,7 @@ public sealed partial class MainForm : Form
         this.restart_btn = new System.Windows.Forms.Button();
         this.stop_btn = new System.Windows.Forms.Button();
         this.application_tab = new System.Windows.Forms.TabPage();
-        this.server_running_lbl = new System.Windows.Forms.Label();
+        this.app_broadcast_lbl = new System.Windows.Forms.Label();
         this.app_broadcast_txt_box = new System.Windows.Forms.TextBox();
         this.app_broadcast_btn = new System.Windows.Forms.Button();
         this.restart_app_btn = new System.Windows.Forms.Button();
@@ -636,7 +636,7 @@ public sealed partial class MainForm : Form
         this.tcp_port_lbl = new System.Windows.Forms.Label();
         this.tcp_port_txt_box = new System.Windows.Forms.TextBox();
         this.security_tab = new System.Windows.Forms.TabPage();
-        this.label3 = new System.Windows.Forms.Label();
+        this.confirm_password_lbl = new System.Windows.Forms.Label();
         this.confirm_password_txt_box = new System.Windows.Forms.TextBox();
         this.password_txt_box = new System.Windows.Forms.TextBox();
         this.password_lbl = new System.Windows.Forms.Label();
@@ -690,7 +690,7 @@ public sealed partial class MainForm : Form
         // tabPage1
         // 
         this.service_tab.Controls.Add(this.remoting_status);
-        this.service_tab.Controls.Add(this.label1);
+        this.service_tab.Controls.Add(this.status_caption_lbl);
         this.service_tab.Controls.Add(this.broadcast_lbl);
         this.service_tab.Controls.Add(this.broadcast_txt_box);
         this.service_tab.Controls.Add(this.broadcast_btn);
@@ -717,12 +717,12 @@ public sealed partial class MainForm : Form
         // 
         // label3
         // 
-        this.label1.AutoSize = true;
-        this.label1.Location = new System.Drawing.Point(13, 26);
-        this.label1.Name = "label3";
-        this.label1.Size = new System.Drawing.Size(79, 13);
-        this.label1.TabIndex = 6;
-        this.label1.Text = "Server Status, Is :";
+        this.status_caption_lbl.AutoSize = true;
+        this.status_caption_lbl.Location = new System.Drawing.Point(13, 26);
+        this.status_caption_lbl.Name = "label3";
+        this.status_caption_lbl.Size = new System.Drawing.Size(79, 13);
+        this.status_caption_lbl.TabIndex = 6;
+        this.status_caption_lbl.Text = "Server Status, Is :";
         // 
         // label2
         // 
@@ -786,7 +786,7 @@ public sealed partial class MainForm : Form
         // 
         // tabPage3
         // 
-        this.application_tab.Controls.Add(this.server_running_lbl);
+        this.application_tab.Controls.Add(this.app_broadcast_lbl);
         this.application_tab.Controls.Add(this.app_broadcast_txt_box);
         this.application_tab.Controls.Add(this.app_broadcast_btn);
         this.application_tab.Controls.Add(this.restart_app_btn);
@@ -800,13 +800,13 @@ public sealed partial class MainForm : Form
         // 
         // label5
         // 
-        this.server_running_lbl.AutoSize = true;
-        this.server_running_lbl.Location = new System.Drawing.Point(12, 174);
-        this.server_running_lbl.Name = "label5";
-        this.server_running_lbl.Size = new System.Drawing.Size(96, 13);
-        this.server_running_lbl.TabIndex = 8;
-        this.server_running_lbl.Text = "Broadcast Network Packet";
-        this.server_running_lbl.Visible = false;
+        this.app_broadcast_lbl.AutoSize = true;
+        this.app_broadcast_lbl.Location = new System.Drawing.Point(12, 174);
+        this.app_broadcast_lbl.Name = "label5";
+        this.app_broadcast_lbl.Size = new System.Drawing.Size(96, 13);
+        this.app_broadcast_lbl.TabIndex = 8;
+        this.app_broadcast_lbl.Text = "Broadcast Network Packet";
+        this.app_broadcast_lbl.Visible = false;
         // 
         // textBox3
         // 
@@ -986,7 +986,7 @@ public sealed partial class MainForm : Form
         // 
         // tabPage4
         // 
-        this.security_tab.Controls.Add(this.label3);
+        this.security_tab.Controls.Add(this.confirm_password_lbl);
         this.security_tab.Controls.Add(this.confirm_password_txt_box);
         this.security_tab.Controls.Add(this.password_txt_box);
         this.security_tab.Controls.Add(this.password_lbl);
@@ -999,12 +999,12 @@ public sealed partial class MainForm : Form
         // 
         // label3
         // 
-        this.label3.AutoSize = true;
-        this.label3.Location = new System.Drawing.Point(3, 56);
-        this.label3.Name = "label3";
-        this.label3.Size = new System.Drawing.Size(93, 13);
-        this.label3.TabIndex = 3;
-        this.label3.Text = "Confirm Password:";
+        this.confirm_password_lbl.AutoSize = true;
+        this.confirm_password_lbl.Location = new System.Drawing.Point(3, 56);
+        this.confirm_password_lbl.Name = "label3";
+        this.confirm_password_lbl.Size = new System.Drawing.Size(93, 13);
+        this.confirm_password_lbl.TabIndex = 3;
+        this.confirm_password_lbl.Text = "Confirm Password:";
         // 
         // textBox3
         // 
