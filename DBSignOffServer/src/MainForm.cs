@@ -100,16 +100,16 @@ public sealed partial class MainForm : Form
 
                 serverLib.RegisterServerListeners();
 
-                // ShutdownReady lets the hosted server ask the panel to close. Form_OnClose
+                // ShutdownReady lets the hosted server ask the panel to close. Its handler
                 // marshals that request onto the UI thread.
-                serverLib.ShutdownReady += new EventHandler(Form_OnClose);
+                serverLib.ShutdownReady += new EventHandler(ServerLib_ShutdownReady);
 
                 // Mono leaves hidden the page it selects when the selected page is removed, so the
                 // page that stays is selected first.
                 tab_control.SelectedTab = application_tab;
                 tab_control.TabPages.Remove(this.service_tab);
 
-                StartUpdatingServerSettings();
+                StartCheckingRegistration();
 
                 tab_control.TabPages.Remove(security_tab);
                 tab_control.TabPages.Remove(server_tab);
@@ -211,7 +211,7 @@ public sealed partial class MainForm : Form
     /// Invoke runs CloseFromEvents synchronously on the UI thread. That lets Close be called safely
     /// when the event is raised from another thread, and the caller blocks until the close has run.
     /// </summary>
-    void Form_OnClose(object sender, EventArgs e)
+    void ServerLib_ShutdownReady(object sender, EventArgs e)
 	{
 		CloseHandler invoker = new CloseHandler(CloseFromEvents);
 
@@ -219,7 +219,7 @@ public sealed partial class MainForm : Form
         this.Invoke(invoker, args);
 	}
 
-    void StartUpdatingServerSettings()
+    void StartCheckingRegistration()
     {
         // 300000 ms is 5 minutes. The registration check repeats at that interval for as long as
         // the form lives.
