@@ -575,13 +575,13 @@ public sealed partial class MainForm : Form
     /// </summary>
     void HandleException(Exception e)
     {
-        bool isHandled = false;
+        bool rethrow = false;
 
         try
         {
-            isHandled = ExceptionPolicy.HandleException(e, ResourceText.ERROR_STRING_UNHANDLED_EXCEPTION);
+            rethrow = ExceptionPolicy.HandleException(e, ResourceText.ERROR_STRING_UNHANDLED_EXCEPTION);
         }
-        catch (Exception) { if (isHandled) throw; }
+        catch (Exception) { if (rethrow) throw; }
 
         Close();
     }
