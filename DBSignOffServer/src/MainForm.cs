@@ -167,7 +167,7 @@ public sealed partial class MainForm : Form
             // its ushort.Parse call would throw on invalid text.
             if (!ushort.TryParse(this.http_port_txt_box.Text, out port))
             {
-                MessageBox.Show(string.Format(ResourceText.PORT_MESSAGE, (ushort)0, (ushort)65535));
+                MessageBox.Show(string.Format(ResourceText.PORT_MESSAGE, ushort.MinValue, ushort.MaxValue));
                 this.http_port_txt_box.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
             }
 
@@ -517,7 +517,7 @@ public sealed partial class MainForm : Form
 
         if (!ushort.TryParse(tcp_port_txt_box.Text, out port))
         {
-            MessageBox.Show(string.Format(ResourceText.PORT_MESSAGE, (ushort)0, (ushort)65535));
+            MessageBox.Show(string.Format(ResourceText.PORT_MESSAGE, ushort.MinValue, ushort.MaxValue));
             tcp_port_txt_box.Text = serverLib.ServerSettingsDataRow.TcpPort.ToString();
         }
     }
