@@ -213,10 +213,7 @@ public sealed partial class MainForm : Form
     /// </summary>
     void ServerLib_ShutdownReady(object sender, EventArgs e)
 	{
-		CloseHandler invoker = new CloseHandler(CloseFromEvents);
-
-		object[] args = { sender, e };
-        this.Invoke(invoker, args);
+        this.Invoke(new CloseHandler(CloseFromEvents), new object[] { sender, e });
 	}
 
     void StartCheckingRegistration()
