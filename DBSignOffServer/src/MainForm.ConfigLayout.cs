@@ -19,7 +19,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private System.Windows.Forms.TabPage tabPageAdministrator;
     private System.Windows.Forms.Button buttonStopService;
     private System.Windows.Forms.Label labelTcpPort;
-    private System.Windows.Forms.TextBox numTcpPort;
+    private System.Windows.Forms.TextBox txtTcpPort;
     private System.Windows.Forms.TextBox txtAdminCatalog;
     private System.Windows.Forms.FolderBrowserDialog folderBrowserDialogCatalog;
     private System.Windows.Forms.Button buttonBrowseCatalog;
@@ -28,7 +28,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private System.Windows.Forms.Button buttonRestartService;
     private System.Windows.Forms.CheckBox chckHttpEnabled;
     private System.Windows.Forms.Label labelHttpPort;
-    private System.Windows.Forms.TextBox numHttpPort;
+    private System.Windows.Forms.TextBox txtHttpPort;
     private System.Windows.Forms.CheckBox chckTcpEnabled;
     private System.Windows.Forms.Label labelServerUri;
     private System.Windows.Forms.TextBox txtServerUri;
@@ -55,8 +55,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     public MainForm()
     {
         InitializeConfigComponent();
-        this.numTcpPort.Leave += new EventHandler(textboxNumTcpPort_Leave);
-        this.numHttpPort.Leave += new EventHandler(textboxNumHttpPort_Leave);
+        this.txtTcpPort.Leave += new EventHandler(txtTcpPort_Leave);
+        this.txtHttpPort.Leave += new EventHandler(txtHttpPort_Leave);
         // An empty server address is not allowed; it is replaced by the saved value.
         this.txtServerUri.Leave += new EventHandler(delegate(object sender, EventArgs e)
             {
@@ -88,8 +88,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
                     this.txtAdminPasswordRetype.Text = string.Empty;
                 }
             });
-        this.numTcpPort.TextChanged += new EventHandler(settings_Changed);
-        this.numHttpPort.TextChanged += new EventHandler(settings_Changed);
+        this.txtTcpPort.TextChanged += new EventHandler(settings_Changed);
+        this.txtHttpPort.TextChanged += new EventHandler(settings_Changed);
         this.txtServerUri.TextChanged += new EventHandler(settings_Changed);
         this.txtAdminCatalog.TextChanged += new EventHandler(settings_Changed);
         this.txtAdminPassword.TextChanged += new EventHandler(settings_Changed);
@@ -124,14 +124,14 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.labelServerUri = new System.Windows.Forms.Label();
         this.txtServerUri = new System.Windows.Forms.TextBox();
         this.labelHttpPort = new System.Windows.Forms.Label();
-        this.numHttpPort = new System.Windows.Forms.TextBox();
+        this.txtHttpPort = new System.Windows.Forms.TextBox();
         this.chckTcpEnabled = new System.Windows.Forms.CheckBox();
         this.chckHttpEnabled = new System.Windows.Forms.CheckBox();
         this.labelAdminCatalog = new System.Windows.Forms.Label();
         this.buttonBrowseCatalog = new System.Windows.Forms.Button();
         this.txtAdminCatalog = new System.Windows.Forms.TextBox();
         this.labelTcpPort = new System.Windows.Forms.Label();
-        this.numTcpPort = new System.Windows.Forms.TextBox();
+        this.txtTcpPort = new System.Windows.Forms.TextBox();
         this.tabPageAdministrator = new System.Windows.Forms.TabPage();
         this.labelPasswordNote = new System.Windows.Forms.Label();
         this.labelAdminPasswordRetype = new System.Windows.Forms.Label();
@@ -295,14 +295,14 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.tabPageSecurity.Controls.Add(this.labelServerUri);
         this.tabPageSecurity.Controls.Add(this.txtServerUri);
         this.tabPageSecurity.Controls.Add(this.labelHttpPort);
-        this.tabPageSecurity.Controls.Add(this.numHttpPort);
+        this.tabPageSecurity.Controls.Add(this.txtHttpPort);
         this.tabPageSecurity.Controls.Add(this.chckTcpEnabled);
         this.tabPageSecurity.Controls.Add(this.chckHttpEnabled);
         this.tabPageSecurity.Controls.Add(this.labelAdminCatalog);
         this.tabPageSecurity.Controls.Add(this.buttonBrowseCatalog);
         this.tabPageSecurity.Controls.Add(this.txtAdminCatalog);
         this.tabPageSecurity.Controls.Add(this.labelTcpPort);
-        this.tabPageSecurity.Controls.Add(this.numTcpPort);
+        this.tabPageSecurity.Controls.Add(this.txtTcpPort);
         this.tabPageSecurity.Location = new System.Drawing.Point(4, 22);
         this.tabPageSecurity.Name = StringTable.GetString(1084313437);
         this.tabPageSecurity.Padding = new System.Windows.Forms.Padding(3);
@@ -339,14 +339,14 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.labelHttpPort.TabIndex = 8;
         this.labelHttpPort.Text = StringTable.GetString(1084313332);
         // 
-        // numHttpPort
+        // txtHttpPort
         // 
-        this.numHttpPort.Location = new System.Drawing.Point(223, 28);
-        this.numHttpPort.MaxLength = 5;
-        this.numHttpPort.Name = StringTable.GetString(1084313316);
-        this.numHttpPort.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.numHttpPort.Size = new System.Drawing.Size(68, 20);
-        this.numHttpPort.TabIndex = 7;
+        this.txtHttpPort.Location = new System.Drawing.Point(223, 28);
+        this.txtHttpPort.MaxLength = 5;
+        this.txtHttpPort.Name = StringTable.GetString(1084313316);
+        this.txtHttpPort.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.txtHttpPort.Size = new System.Drawing.Size(68, 20);
+        this.txtHttpPort.TabIndex = 7;
         // 
         // chckTcpEnabled
         // 
@@ -418,14 +418,14 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.labelTcpPort.Text = StringTable.GetString(1084313131);
         this.labelTcpPort.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
         // 
-        // numTcpPort
+        // txtTcpPort
         // 
-        this.numTcpPort.Location = new System.Drawing.Point(223, 54);
-        this.numTcpPort.MaxLength = 5;
-        this.numTcpPort.Name = StringTable.GetString(1084313114);
-        this.numTcpPort.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.numTcpPort.Size = new System.Drawing.Size(68, 20);
-        this.numTcpPort.TabIndex = 0;
+        this.txtTcpPort.Location = new System.Drawing.Point(223, 54);
+        this.txtTcpPort.MaxLength = 5;
+        this.txtTcpPort.Name = StringTable.GetString(1084313114);
+        this.txtTcpPort.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.txtTcpPort.Size = new System.Drawing.Size(68, 20);
+        this.txtTcpPort.TabIndex = 0;
         // 
         // tabPageAdministrator
         // 
@@ -549,9 +549,9 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.StartRefreshServiceStatusTimer();
         this.DisableServiceControl();
         this.chckTcpEnabled.Checked = this.serverLib.ServerSettingsDataRow.TcpEnabled;
-        this.numTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
+        this.txtTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
         this.chckHttpEnabled.Checked = this.serverLib.ServerSettingsDataRow.HttpEnabled;
-        this.numHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
+        this.txtHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
         this.txtServerUri.Text = this.serverLib.ServerSettingsDataRow.ServerUri;
         this.txtAdminCatalog.Text = this.serverLib.ServerSettingsDataRow.ProjectRootDir;
         // Filling the controls above raises TextChanged and CheckedChanged, which enable Apply and
@@ -734,8 +734,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// </summary>
     private void Apply(object sender, EventArgs e)
     {
-        this.textboxNumTcpPort_Leave(sender, e);
-        this.textboxNumHttpPort_Leave(sender, e);
+        this.txtTcpPort_Leave(sender, e);
+        this.txtHttpPort_Leave(sender, e);
         if (this.txtAdminPasswordRetype.Text.CompareTo(this.txtAdminPassword.Text) != 0)
         {
             MessageBox.Show(StringTable.GetString(1084310881));
@@ -743,9 +743,9 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             this.txtAdminPasswordRetype.Text = string.Empty;
         }
         this.serverLib.ServerSettingsDataRow.TcpEnabled = this.chckTcpEnabled.Checked;
-        this.serverLib.ServerSettingsDataRow.TcpPort = ushort.Parse(this.numTcpPort.Text);
+        this.serverLib.ServerSettingsDataRow.TcpPort = ushort.Parse(this.txtTcpPort.Text);
         this.serverLib.ServerSettingsDataRow.HttpEnabled = this.chckHttpEnabled.Checked;
-        this.serverLib.ServerSettingsDataRow.HttpPort = ushort.Parse(this.numHttpPort.Text);
+        this.serverLib.ServerSettingsDataRow.HttpPort = ushort.Parse(this.txtHttpPort.Text);
         this.serverLib.ServerSettingsDataRow.ServerUri = this.txtServerUri.Text;
         this.serverLib.ServerSettingsDataRow.ProjectRootDir = this.txtAdminCatalog.Text;
         // An empty password box keeps the stored password; only a non-empty entry replaces it, and
@@ -770,9 +770,9 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private void Cancel(object sender, EventArgs e)
     {
         this.chckTcpEnabled.Checked = this.serverLib.ServerSettingsDataRow.TcpEnabled;
-        this.numTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
+        this.txtTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
         this.chckHttpEnabled.Checked = this.serverLib.ServerSettingsDataRow.HttpEnabled;
-        this.numHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
+        this.txtHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
         this.txtServerUri.Text = this.serverLib.ServerSettingsDataRow.ServerUri;
         this.txtAdminCatalog.Text = this.serverLib.ServerSettingsDataRow.ProjectRootDir;
         this.buttonApply.Enabled = false;
@@ -912,22 +912,22 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// Anything that is not a whole number from 0 to 65535 is rejected and replaced by the saved
     /// port; for example "70000" or an empty box falls back to the stored value.
     /// </summary>
-    private void textboxNumTcpPort_Leave(object sender, EventArgs e)
+    private void txtTcpPort_Leave(object sender, EventArgs e)
     {
         ushort checkPort;
-        if (!ushort.TryParse (this.numTcpPort.Text, out checkPort))
+        if (!ushort.TryParse (this.txtTcpPort.Text, out checkPort))
         {
             MessageBox.Show (string.Format (StringTable.GetString(1084312136), ushort.MinValue, ushort.MaxValue));
-            this.numTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
+            this.txtTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
         }
     }
-    private void textboxNumHttpPort_Leave(object sender, EventArgs e)
+    private void txtHttpPort_Leave(object sender, EventArgs e)
     {
         ushort checkPort;
-        if (!ushort.TryParse (this.numHttpPort.Text, out checkPort))
+        if (!ushort.TryParse (this.txtHttpPort.Text, out checkPort))
         {
             MessageBox.Show (string.Format (StringTable.GetString(1084312136), ushort.MinValue, ushort.MaxValue));
-            this.numHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
+            this.txtHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
         }
     }
     /// <summary>
