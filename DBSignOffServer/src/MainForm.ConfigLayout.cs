@@ -15,7 +15,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemShow;
     private System.Windows.Forms.TabControl tabControlSettings;
     private System.Windows.Forms.TabPage tabPageService;
-    private System.Windows.Forms.TabPage tabPageSecurity;
+    private System.Windows.Forms.TabPage tabPageServer;
     private System.Windows.Forms.TabPage tabPageAdministrator;
     private System.Windows.Forms.Button buttonStopService;
     private System.Windows.Forms.Label labelTcpPort;
@@ -120,7 +120,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.buttonResumeService = new System.Windows.Forms.Button();
         this.buttonRestartService = new System.Windows.Forms.Button();
         this.buttonStopService = new System.Windows.Forms.Button();
-        this.tabPageSecurity = new System.Windows.Forms.TabPage();
+        this.tabPageServer = new System.Windows.Forms.TabPage();
         this.labelServerUri = new System.Windows.Forms.Label();
         this.txtServerUri = new System.Windows.Forms.TextBox();
         this.labelHttpPort = new System.Windows.Forms.Label();
@@ -145,7 +145,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.contextMenuStripTray.SuspendLayout();
         this.tabControlSettings.SuspendLayout();
         this.tabPageService.SuspendLayout();
-        this.tabPageSecurity.SuspendLayout();
+        this.tabPageServer.SuspendLayout();
         this.tabPageAdministrator.SuspendLayout();
         this.SuspendLayout();
         // 
@@ -176,7 +176,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         // tabControlSettings
         // 
         this.tabControlSettings.Controls.Add(this.tabPageService);
-        this.tabControlSettings.Controls.Add(this.tabPageSecurity);
+        this.tabControlSettings.Controls.Add(this.tabPageServer);
         this.tabControlSettings.Controls.Add(this.tabPageAdministrator);
         this.tabControlSettings.Location = new System.Drawing.Point(12, 12);
         this.tabControlSettings.Name = StringTable.GetString(1084312784);
@@ -290,27 +290,27 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.buttonStopService.UseVisualStyleBackColor = true;
         this.buttonStopService.Click += new System.EventHandler(this.Stop);
         // 
-        // tabPageSecurity
+        // tabPageServer
         // 
-        this.tabPageSecurity.Controls.Add(this.labelServerUri);
-        this.tabPageSecurity.Controls.Add(this.txtServerUri);
-        this.tabPageSecurity.Controls.Add(this.labelHttpPort);
-        this.tabPageSecurity.Controls.Add(this.txtHttpPort);
-        this.tabPageSecurity.Controls.Add(this.chckTcpEnabled);
-        this.tabPageSecurity.Controls.Add(this.chckHttpEnabled);
-        this.tabPageSecurity.Controls.Add(this.labelAdminCatalog);
-        this.tabPageSecurity.Controls.Add(this.buttonBrowseCatalog);
-        this.tabPageSecurity.Controls.Add(this.txtAdminCatalog);
-        this.tabPageSecurity.Controls.Add(this.labelTcpPort);
-        this.tabPageSecurity.Controls.Add(this.txtTcpPort);
-        this.tabPageSecurity.Location = new System.Drawing.Point(4, 22);
-        this.tabPageSecurity.Name = StringTable.GetString(1084313437);
-        this.tabPageSecurity.Padding = new System.Windows.Forms.Padding(3);
-        this.tabPageSecurity.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-        this.tabPageSecurity.Size = new System.Drawing.Size(472, 223);
-        this.tabPageSecurity.TabIndex = 1;
-        this.tabPageSecurity.Text = StringTable.GetString(1084313411);
-        this.tabPageSecurity.UseVisualStyleBackColor = true;
+        this.tabPageServer.Controls.Add(this.labelServerUri);
+        this.tabPageServer.Controls.Add(this.txtServerUri);
+        this.tabPageServer.Controls.Add(this.labelHttpPort);
+        this.tabPageServer.Controls.Add(this.txtHttpPort);
+        this.tabPageServer.Controls.Add(this.chckTcpEnabled);
+        this.tabPageServer.Controls.Add(this.chckHttpEnabled);
+        this.tabPageServer.Controls.Add(this.labelAdminCatalog);
+        this.tabPageServer.Controls.Add(this.buttonBrowseCatalog);
+        this.tabPageServer.Controls.Add(this.txtAdminCatalog);
+        this.tabPageServer.Controls.Add(this.labelTcpPort);
+        this.tabPageServer.Controls.Add(this.txtTcpPort);
+        this.tabPageServer.Location = new System.Drawing.Point(4, 22);
+        this.tabPageServer.Name = StringTable.GetString(1084313437);
+        this.tabPageServer.Padding = new System.Windows.Forms.Padding(3);
+        this.tabPageServer.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+        this.tabPageServer.Size = new System.Drawing.Size(472, 223);
+        this.tabPageServer.TabIndex = 1;
+        this.tabPageServer.Text = StringTable.GetString(1084313411);
+        this.tabPageServer.UseVisualStyleBackColor = true;
         // 
         // labelServerUri
         // 
@@ -519,8 +519,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.tabControlSettings.ResumeLayout(false);
         this.tabPageService.ResumeLayout(false);
         this.tabPageService.PerformLayout();
-        this.tabPageSecurity.ResumeLayout(false);
-        this.tabPageSecurity.PerformLayout();
+        this.tabPageServer.ResumeLayout(false);
+        this.tabPageServer.PerformLayout();
         this.tabPageAdministrator.ResumeLayout(false);
         this.tabPageAdministrator.PerformLayout();
         this.ResumeLayout(false);
@@ -562,7 +562,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         // one.
         if (this.serverLib.ServerSettingsDataRow.ProjectRootDir.Length == 0)
         {
-            this.tabControlSettings.SelectedTab = this.tabPageSecurity;
+            this.tabControlSettings.SelectedTab = this.tabPageServer;
             MessageBox.Show (StringTable.GetString(1084311774), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
     }
