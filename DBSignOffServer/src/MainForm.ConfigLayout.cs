@@ -41,8 +41,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private System.Windows.Forms.Timer timerRefreshServiceStatus;
     private System.Windows.Forms.TextBox txtBroadcastMessage;
     private System.Windows.Forms.Label labelBroadcastMessage;
+    private System.Windows.Forms.Label labelServiceStatusCaption;
     private System.Windows.Forms.Label labelServiceStatus;
-    private System.Windows.Forms.Label lblServiceStatusHeader;
     private System.Windows.Forms.Button buttonCancel;
     private System.Windows.Forms.Label labelPasswordNote;
     ServiceController serverServiceController;
@@ -112,8 +112,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.toolStripMenuItemShow = new System.Windows.Forms.ToolStripMenuItem();
         this.tabControlSettings = new System.Windows.Forms.TabControl();
         this.tabPageService = new System.Windows.Forms.TabPage();
-        this.lblServiceStatusHeader = new System.Windows.Forms.Label();
         this.labelServiceStatus = new System.Windows.Forms.Label();
+        this.labelServiceStatusCaption = new System.Windows.Forms.Label();
         this.labelBroadcastMessage = new System.Windows.Forms.Label();
         this.txtBroadcastMessage = new System.Windows.Forms.TextBox();
         this.buttonSendMessage = new System.Windows.Forms.Button();
@@ -186,8 +186,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         // 
         // tabPageService
         // 
-        this.tabPageService.Controls.Add(this.lblServiceStatusHeader);
         this.tabPageService.Controls.Add(this.labelServiceStatus);
+        this.tabPageService.Controls.Add(this.labelServiceStatusCaption);
         this.tabPageService.Controls.Add(this.labelBroadcastMessage);
         this.tabPageService.Controls.Add(this.txtBroadcastMessage);
         this.tabPageService.Controls.Add(this.buttonSendMessage);
@@ -202,24 +202,24 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.tabPageService.Text = StringTable.GetString(1084312745);
         this.tabPageService.UseVisualStyleBackColor = true;
         // 
-        // lblServiceStatusHeader
-        // 
-        this.lblServiceStatusHeader.AutoSize = true;
-        this.lblServiceStatusHeader.Font = new System.Drawing.Font(StringTable.GetString(1084312734), 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-        this.lblServiceStatusHeader.Location = new System.Drawing.Point(93, 26);
-        this.lblServiceStatusHeader.Name = StringTable.GetString(1084312697);
-        this.lblServiceStatusHeader.Size = new System.Drawing.Size(72, 13);
-        this.lblServiceStatusHeader.TabIndex = 7;
-        this.lblServiceStatusHeader.Text = StringTable.GetString(1084312687);
-        // 
         // labelServiceStatus
         // 
         this.labelServiceStatus.AutoSize = true;
-        this.labelServiceStatus.Location = new System.Drawing.Point(13, 26);
-        this.labelServiceStatus.Name = StringTable.GetString(1084312657);
-        this.labelServiceStatus.Size = new System.Drawing.Size(79, 13);
-        this.labelServiceStatus.TabIndex = 6;
-        this.labelServiceStatus.Text = StringTable.GetString(1084312654);
+        this.labelServiceStatus.Font = new System.Drawing.Font(StringTable.GetString(1084312734), 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+        this.labelServiceStatus.Location = new System.Drawing.Point(93, 26);
+        this.labelServiceStatus.Name = StringTable.GetString(1084312697);
+        this.labelServiceStatus.Size = new System.Drawing.Size(72, 13);
+        this.labelServiceStatus.TabIndex = 7;
+        this.labelServiceStatus.Text = StringTable.GetString(1084312687);
+        // 
+        // labelServiceStatusCaption
+        // 
+        this.labelServiceStatusCaption.AutoSize = true;
+        this.labelServiceStatusCaption.Location = new System.Drawing.Point(13, 26);
+        this.labelServiceStatusCaption.Name = StringTable.GetString(1084312657);
+        this.labelServiceStatusCaption.Size = new System.Drawing.Size(79, 13);
+        this.labelServiceStatusCaption.TabIndex = 6;
+        this.labelServiceStatusCaption.Text = StringTable.GetString(1084312654);
         // 
         // labelBroadcastMessage
         // 
@@ -650,12 +650,12 @@ public sealed partial class MainForm : System.Windows.Forms.Form
                     this.buttonRestartService.Enabled = false;
                     break;
             }
-            DisplayServiceStatus(this.serverServiceController.Status, this.lblServiceStatusHeader);
+            DisplayServiceStatus(this.serverServiceController.Status, this.labelServiceStatus);
         }
         catch (Exception)
         {
-            this.lblServiceStatusHeader.Text = StringTable.GetString(1084311676);
-            this.lblServiceStatusHeader.ForeColor = Color.Red;
+            this.labelServiceStatus.Text = StringTable.GetString(1084311676);
+            this.labelServiceStatus.ForeColor = Color.Red;
         }
     }
     #endregion
@@ -667,37 +667,37 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.buttonStopService.Enabled = false;
         this.buttonRestartService.Enabled = false;
     }
-    private void DisplayServiceStatus(ServiceControllerStatus status, Label lblServiceStatusHeader)
+    private void DisplayServiceStatus(ServiceControllerStatus status, Label statusLabel)
     {
         switch (status)
         {
             case ServiceControllerStatus.ContinuePending:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084311617);
-                lblServiceStatusHeader.ForeColor = Color.Green;
+                statusLabel.Text = StringTable.GetString(1084311617);
+                statusLabel.ForeColor = Color.Green;
                 break;
             case ServiceControllerStatus.Paused:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084311578);
-                lblServiceStatusHeader.ForeColor = Color.GreenYellow;
+                statusLabel.Text = StringTable.GetString(1084311578);
+                statusLabel.ForeColor = Color.GreenYellow;
                 break;
             case ServiceControllerStatus.PausePending:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084311559);
-                lblServiceStatusHeader.ForeColor = Color.GreenYellow;
+                statusLabel.Text = StringTable.GetString(1084311559);
+                statusLabel.ForeColor = Color.GreenYellow;
                 break;
             case ServiceControllerStatus.Running:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084312541);
-                lblServiceStatusHeader.ForeColor = Color.Green;
+                statusLabel.Text = StringTable.GetString(1084312541);
+                statusLabel.ForeColor = Color.Green;
                 break;
             case ServiceControllerStatus.StartPending:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084312507);
-                lblServiceStatusHeader.ForeColor = Color.Green;
+                statusLabel.Text = StringTable.GetString(1084312507);
+                statusLabel.ForeColor = Color.Green;
                 break;
             case ServiceControllerStatus.Stopped:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084312476);
-                lblServiceStatusHeader.ForeColor = Color.Red;
+                statusLabel.Text = StringTable.GetString(1084312476);
+                statusLabel.ForeColor = Color.Red;
                 break;
             case ServiceControllerStatus.StopPending:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084312446);
-                lblServiceStatusHeader.ForeColor = Color.Red;
+                statusLabel.Text = StringTable.GetString(1084312446);
+                statusLabel.ForeColor = Color.Red;
                 break;
         }
     }
