@@ -37,7 +37,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private System.Windows.Forms.TextBox txtAdminPasswordRetype;
     private System.Windows.Forms.Button buttonSendMessage;
     private System.Windows.Forms.Label labelAdminPasswordRetype;
-    private System.Windows.Forms.Button buttonResumeService;
+    private System.Windows.Forms.Button buttonStartService;
     private System.Windows.Forms.Timer timerRefreshServiceStatus;
     private System.Windows.Forms.TextBox txtBroadcastMessage;
     private System.Windows.Forms.Label labelBroadcastMessage;
@@ -117,7 +117,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.labelBroadcastMessage = new System.Windows.Forms.Label();
         this.txtBroadcastMessage = new System.Windows.Forms.TextBox();
         this.buttonSendMessage = new System.Windows.Forms.Button();
-        this.buttonResumeService = new System.Windows.Forms.Button();
+        this.buttonStartService = new System.Windows.Forms.Button();
         this.buttonRestartService = new System.Windows.Forms.Button();
         this.buttonStopService = new System.Windows.Forms.Button();
         this.tabPageServer = new System.Windows.Forms.TabPage();
@@ -191,7 +191,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.tabPageService.Controls.Add(this.labelBroadcastMessage);
         this.tabPageService.Controls.Add(this.txtBroadcastMessage);
         this.tabPageService.Controls.Add(this.buttonSendMessage);
-        this.tabPageService.Controls.Add(this.buttonResumeService);
+        this.tabPageService.Controls.Add(this.buttonStartService);
         this.tabPageService.Controls.Add(this.buttonRestartService);
         this.tabPageService.Controls.Add(this.buttonStopService);
         this.tabPageService.Location = new System.Drawing.Point(4, 22);
@@ -260,15 +260,15 @@ public sealed partial class MainForm : System.Windows.Forms.Form
                 this.remotingClient.CloseConnection();
             });
         // 
-        // buttonResumeService
+        // buttonStartService
         // 
-        this.buttonResumeService.Location = new System.Drawing.Point(361, 26);
-        this.buttonResumeService.Name = StringTable.GetString(1084313565);
-        this.buttonResumeService.Size = new System.Drawing.Size(96, 23);
-        this.buttonResumeService.TabIndex = 3;
-        this.buttonResumeService.Text = StringTable.GetString(1084313539);
-        this.buttonResumeService.UseVisualStyleBackColor = true;
-        this.buttonResumeService.Click += new System.EventHandler(this.Start);
+        this.buttonStartService.Location = new System.Drawing.Point(361, 26);
+        this.buttonStartService.Name = StringTable.GetString(1084313565);
+        this.buttonStartService.Size = new System.Drawing.Size(96, 23);
+        this.buttonStartService.TabIndex = 3;
+        this.buttonStartService.Text = StringTable.GetString(1084313539);
+        this.buttonStartService.UseVisualStyleBackColor = true;
+        this.buttonStartService.Click += new System.EventHandler(this.Start);
         // 
         // buttonRestartService
         // 
@@ -621,18 +621,18 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.serverServiceController.Refresh();
         try
         {
-            // The button states follow the service state: Resume is offered for Paused and
+            // The button states follow the service state: Start is offered for Paused and
             // Stopped, Stop and Restart for Paused and Running, and nothing while any transition
             // is pending.
             switch (this.serverServiceController.Status)
             {
                 case ServiceControllerStatus.Paused:
-                    this.buttonResumeService.Enabled = true;
+                    this.buttonStartService.Enabled = true;
                     this.buttonStopService.Enabled = true;
                     this.buttonRestartService.Enabled = true;
                     break;
                 case ServiceControllerStatus.Running:
-                    this.buttonResumeService.Enabled = false;
+                    this.buttonStartService.Enabled = false;
                     this.buttonStopService.Enabled = true;
                     this.buttonRestartService.Enabled = true;
                     break;
@@ -640,12 +640,12 @@ public sealed partial class MainForm : System.Windows.Forms.Form
                 case ServiceControllerStatus.StopPending:
                 case ServiceControllerStatus.ContinuePending:
                 case ServiceControllerStatus.PausePending:
-                    this.buttonResumeService.Enabled = false;
+                    this.buttonStartService.Enabled = false;
                     this.buttonStopService.Enabled = false;
                     this.buttonRestartService.Enabled = false;
                     break;
                 case ServiceControllerStatus.Stopped:
-                    this.buttonResumeService.Enabled = true;
+                    this.buttonStartService.Enabled = true;
                     this.buttonStopService.Enabled = false;
                     this.buttonRestartService.Enabled = false;
                     break;
@@ -663,7 +663,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     #region ServiceControl
     private void DisableServiceControl()
     {
-        this.buttonResumeService.Enabled = false;
+        this.buttonStartService.Enabled = false;
         this.buttonStopService.Enabled = false;
         this.buttonRestartService.Enabled = false;
     }
