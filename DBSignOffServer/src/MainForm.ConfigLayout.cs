@@ -584,10 +584,10 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// Sets the same timer to five minutes with a different Tick handler; if both methods were used
     /// they would share one interval.
     /// </summary>
-    private void InitializeRefreshTimer()
+    private void StartRegistrationCheckTimer()
     {
         timerRefreshServiceStatus.Interval = 300000;
-        timerRefreshServiceStatus.Tick += new EventHandler(timerCallServerTasksRefresh_Tick);
+        timerRefreshServiceStatus.Tick += new EventHandler(CheckRegistration_Tick);
         timerRefreshServiceStatus.Enabled = true;
         timerRefreshServiceStatus.Start();
     }
@@ -608,7 +608,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.timerRefreshServiceStatus.Enabled = true;
         this.timerRefreshServiceStatus.Start();
     }
-    private void timerCallServerTasksRefresh_Tick(object sender, EventArgs e)
+    private void CheckRegistration_Tick(object sender, EventArgs e)
     {
         StartupController.CheckRegistration(LaunchMode.Config);
     }
