@@ -20,10 +20,10 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private System.Windows.Forms.Button buttonStopService;
     private System.Windows.Forms.Label labelTcpPort;
     private System.Windows.Forms.TextBox txtTcpPort;
-    private System.Windows.Forms.TextBox txtAdminCatalog;
-    private System.Windows.Forms.FolderBrowserDialog folderBrowserDialogCatalog;
-    private System.Windows.Forms.Button buttonBrowseCatalog;
-    private System.Windows.Forms.Label labelAdminCatalog;
+    private System.Windows.Forms.TextBox txtProjectRootDir;
+    private System.Windows.Forms.FolderBrowserDialog folderBrowserDialogProjectRootDir;
+    private System.Windows.Forms.Button buttonBrowseProjectRootDir;
+    private System.Windows.Forms.Label labelProjectRootDir;
     private System.Windows.Forms.Button buttonApply;
     private System.Windows.Forms.Button buttonRestartService;
     private System.Windows.Forms.CheckBox chckHttpEnabled;
@@ -66,7 +66,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
                     this.txtServerUri.Text = this.serverLib.ServerSettingsDataRow.ServerUri;
                 }
             });
-        this.txtAdminCatalog.Leave += new EventHandler(delegate(object sender, EventArgs e)
+        this.txtProjectRootDir.Leave += new EventHandler(delegate(object sender, EventArgs e)
             {
             });
         this.txtAdminPassword.Leave += new EventHandler(delegate(object sender, EventArgs e)
@@ -91,7 +91,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.txtTcpPort.TextChanged += new EventHandler(settings_Changed);
         this.txtHttpPort.TextChanged += new EventHandler(settings_Changed);
         this.txtServerUri.TextChanged += new EventHandler(settings_Changed);
-        this.txtAdminCatalog.TextChanged += new EventHandler(settings_Changed);
+        this.txtProjectRootDir.TextChanged += new EventHandler(settings_Changed);
         this.txtAdminPassword.TextChanged += new EventHandler(settings_Changed);
         this.txtAdminPasswordRetype.TextChanged += new EventHandler(settings_Changed);
         this.chckTcpEnabled.CheckedChanged += new EventHandler(settings_Changed);
@@ -127,9 +127,9 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.txtHttpPort = new System.Windows.Forms.TextBox();
         this.chckTcpEnabled = new System.Windows.Forms.CheckBox();
         this.chckHttpEnabled = new System.Windows.Forms.CheckBox();
-        this.labelAdminCatalog = new System.Windows.Forms.Label();
-        this.buttonBrowseCatalog = new System.Windows.Forms.Button();
-        this.txtAdminCatalog = new System.Windows.Forms.TextBox();
+        this.labelProjectRootDir = new System.Windows.Forms.Label();
+        this.buttonBrowseProjectRootDir = new System.Windows.Forms.Button();
+        this.txtProjectRootDir = new System.Windows.Forms.TextBox();
         this.labelTcpPort = new System.Windows.Forms.Label();
         this.txtTcpPort = new System.Windows.Forms.TextBox();
         this.tabPageAdministrator = new System.Windows.Forms.TabPage();
@@ -138,7 +138,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.txtAdminPasswordRetype = new System.Windows.Forms.TextBox();
         this.txtAdminPassword = new System.Windows.Forms.TextBox();
         this.labelAdminPassword = new System.Windows.Forms.Label();
-        this.folderBrowserDialogCatalog = new System.Windows.Forms.FolderBrowserDialog();
+        this.folderBrowserDialogProjectRootDir = new System.Windows.Forms.FolderBrowserDialog();
         this.buttonApply = new System.Windows.Forms.Button();
         this.timerRefreshServiceStatus = new System.Windows.Forms.Timer(this.components);
         this.buttonCancel = new System.Windows.Forms.Button();
@@ -298,9 +298,9 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.tabPageServer.Controls.Add(this.txtHttpPort);
         this.tabPageServer.Controls.Add(this.chckTcpEnabled);
         this.tabPageServer.Controls.Add(this.chckHttpEnabled);
-        this.tabPageServer.Controls.Add(this.labelAdminCatalog);
-        this.tabPageServer.Controls.Add(this.buttonBrowseCatalog);
-        this.tabPageServer.Controls.Add(this.txtAdminCatalog);
+        this.tabPageServer.Controls.Add(this.labelProjectRootDir);
+        this.tabPageServer.Controls.Add(this.buttonBrowseProjectRootDir);
+        this.tabPageServer.Controls.Add(this.txtProjectRootDir);
         this.tabPageServer.Controls.Add(this.labelTcpPort);
         this.tabPageServer.Controls.Add(this.txtTcpPort);
         this.tabPageServer.Location = new System.Drawing.Point(4, 22);
@@ -368,44 +368,44 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.chckHttpEnabled.Text = StringTable.GetString(1084313249);
         this.chckHttpEnabled.UseVisualStyleBackColor = true;
         // 
-        // labelAdminCatalog
+        // labelProjectRootDir
         // 
-        this.labelAdminCatalog.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-        this.labelAdminCatalog.AutoSize = true;
-        this.labelAdminCatalog.Location = new System.Drawing.Point(6, 174);
-        this.labelAdminCatalog.Name = StringTable.GetString(1084313235);
-        this.labelAdminCatalog.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.labelAdminCatalog.Size = new System.Drawing.Size(111, 13);
-        this.labelAdminCatalog.TabIndex = 4;
-        this.labelAdminCatalog.Text = StringTable.GetString(1084313216);
-        this.labelAdminCatalog.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+        this.labelProjectRootDir.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+        this.labelProjectRootDir.AutoSize = true;
+        this.labelProjectRootDir.Location = new System.Drawing.Point(6, 174);
+        this.labelProjectRootDir.Name = StringTable.GetString(1084313235);
+        this.labelProjectRootDir.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.labelProjectRootDir.Size = new System.Drawing.Size(111, 13);
+        this.labelProjectRootDir.TabIndex = 4;
+        this.labelProjectRootDir.Text = StringTable.GetString(1084313216);
+        this.labelProjectRootDir.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
         // 
-        // buttonBrowseCatalog
+        // buttonBrowseProjectRootDir
         // 
-        this.buttonBrowseCatalog.Location = new System.Drawing.Point(382, 169);
-        this.buttonBrowseCatalog.Name = StringTable.GetString(1084313197);
-        this.buttonBrowseCatalog.Size = new System.Drawing.Size(75, 23);
-        this.buttonBrowseCatalog.TabIndex = 3;
-        this.buttonBrowseCatalog.Text = StringTable.GetString(1084313181);
-        this.buttonBrowseCatalog.UseVisualStyleBackColor = true;
-        this.buttonBrowseCatalog.Click += new EventHandler(delegate(object sender, EventArgs e)
+        this.buttonBrowseProjectRootDir.Location = new System.Drawing.Point(382, 169);
+        this.buttonBrowseProjectRootDir.Name = StringTable.GetString(1084313197);
+        this.buttonBrowseProjectRootDir.Size = new System.Drawing.Size(75, 23);
+        this.buttonBrowseProjectRootDir.TabIndex = 3;
+        this.buttonBrowseProjectRootDir.Text = StringTable.GetString(1084313181);
+        this.buttonBrowseProjectRootDir.UseVisualStyleBackColor = true;
+        this.buttonBrowseProjectRootDir.Click += new EventHandler(delegate(object sender, EventArgs e)
             {
-                this.folderBrowserDialogCatalog.ShowDialog();
-                if (!string.IsNullOrEmpty(this.folderBrowserDialogCatalog.SelectedPath))
+                this.folderBrowserDialogProjectRootDir.ShowDialog();
+                if (!string.IsNullOrEmpty(this.folderBrowserDialogProjectRootDir.SelectedPath))
                 {
-                    this.txtAdminCatalog.Text = this.folderBrowserDialogCatalog.SelectedPath;
+                    this.txtProjectRootDir.Text = this.folderBrowserDialogProjectRootDir.SelectedPath;
                 }
             });
         // 
-        // txtAdminCatalog
+        // txtProjectRootDir
         // 
-        this.txtAdminCatalog.Location = new System.Drawing.Point(123, 171);
-        this.txtAdminCatalog.MaxLength = 1000;
-        this.txtAdminCatalog.Name = StringTable.GetString(1084313162);
-        this.txtAdminCatalog.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.txtAdminCatalog.Size = new System.Drawing.Size(253, 20);
-        this.txtAdminCatalog.TabIndex = 2;
-        this.txtAdminCatalog.WordWrap = false;
+        this.txtProjectRootDir.Location = new System.Drawing.Point(123, 171);
+        this.txtProjectRootDir.MaxLength = 1000;
+        this.txtProjectRootDir.Name = StringTable.GetString(1084313162);
+        this.txtProjectRootDir.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.txtProjectRootDir.Size = new System.Drawing.Size(253, 20);
+        this.txtProjectRootDir.TabIndex = 2;
+        this.txtProjectRootDir.WordWrap = false;
         // 
         // labelTcpPort
         // 
@@ -553,7 +553,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.chckHttpEnabled.Checked = this.serverLib.ServerSettingsDataRow.HttpEnabled;
         this.txtHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
         this.txtServerUri.Text = this.serverLib.ServerSettingsDataRow.ServerUri;
-        this.txtAdminCatalog.Text = this.serverLib.ServerSettingsDataRow.ProjectRootDir;
+        this.txtProjectRootDir.Text = this.serverLib.ServerSettingsDataRow.ProjectRootDir;
         // Filling the controls above raises TextChanged and CheckedChanged, which enable Apply and
         // Cancel, so they are turned off again only after every value is loaded.
         this.buttonApply.Enabled = false;
@@ -747,7 +747,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.serverLib.ServerSettingsDataRow.HttpEnabled = this.chckHttpEnabled.Checked;
         this.serverLib.ServerSettingsDataRow.HttpPort = ushort.Parse(this.txtHttpPort.Text);
         this.serverLib.ServerSettingsDataRow.ServerUri = this.txtServerUri.Text;
-        this.serverLib.ServerSettingsDataRow.ProjectRootDir = this.txtAdminCatalog.Text;
+        this.serverLib.ServerSettingsDataRow.ProjectRootDir = this.txtProjectRootDir.Text;
         // An empty password box keeps the stored password; only a non-empty entry replaces it, and
         // the boxes are cleared so the plain text does not stay in the form.
         if (this.txtAdminPassword.Text.Length > 0)
@@ -756,10 +756,10 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             this.txtAdminPassword.Text = string.Empty;
             this.txtAdminPasswordRetype.Text = string.Empty;
         }
-        // The folder warning runs after saving, so a path that WarnAboutAdminCatalog rewrites to
+        // The folder warning runs after saving, so a path that WarnAboutProjectRootDir rewrites to
         // its full form is shown in the box but not in the saved settings until the next Apply.
         this.serverLib.ServerSettingsDataSet.SaveServerSettings();
-        this.WarnAboutAdminCatalog();
+        this.WarnAboutProjectRootDir();
         MessageBox.Show (StringTable.GetString(1084312415), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Information);
         this.buttonApply.Enabled = false;
         this.buttonCancel.Enabled = false;
@@ -774,7 +774,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.chckHttpEnabled.Checked = this.serverLib.ServerSettingsDataRow.HttpEnabled;
         this.txtHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
         this.txtServerUri.Text = this.serverLib.ServerSettingsDataRow.ServerUri;
-        this.txtAdminCatalog.Text = this.serverLib.ServerSettingsDataRow.ProjectRootDir;
+        this.txtProjectRootDir.Text = this.serverLib.ServerSettingsDataRow.ProjectRootDir;
         this.buttonApply.Enabled = false;
         this.buttonCancel.Enabled = false;
     }
@@ -934,18 +934,18 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// The prompt appears only for an absolute path that does not exist; relative paths and
     /// existing folders are left alone without asking.
     /// </summary>
-    private void WarnAboutAdminCatalog()
+    private void WarnAboutProjectRootDir()
     {
-        if (!Directory.Exists (this.txtAdminCatalog.Text) && Path.IsPathRooted (this.txtAdminCatalog.Text) &&
-            MessageBox.Show(string.Format(StringTable.GetString(1084311038), Path.GetFullPath(this.txtAdminCatalog.Text)), StringTable.GetString(1084310938), 
+        if (!Directory.Exists (this.txtProjectRootDir.Text) && Path.IsPathRooted (this.txtProjectRootDir.Text) &&
+            MessageBox.Show(string.Format(StringTable.GetString(1084311038), Path.GetFullPath(this.txtProjectRootDir.Text)), StringTable.GetString(1084310938), 
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
         {
             try
             {
-                Directory.CreateDirectory(this.txtAdminCatalog.Text);
+                Directory.CreateDirectory(this.txtProjectRootDir.Text);
                 // After creating the folder the box is rewritten to the full path, which raises
                 // TextChanged and enables Apply again.
-                this.txtAdminCatalog.Text = Path.GetFullPath(this.txtAdminCatalog.Text);
+                this.txtProjectRootDir.Text = Path.GetFullPath(this.txtProjectRootDir.Text);
             }
             catch (Exception)
             {
