@@ -572,7 +572,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// </summary>
     private void delegateMethod_FormClose(object sender, EventArgs e)
     {
-        CloseDelegate closeDelegate = new CloseDelegate(delegate(object s, EventArgs args)
+        CloseHandler closeDelegate = new CloseHandler(delegate(object s, EventArgs args)
             {
                 this.Close();
             });
@@ -961,6 +961,4 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.HandleException(e.ExceptionObject as Exception);
     }
     #endregion
-
-    private delegate void CloseDelegate(object sender, EventArgs e);
 }
