@@ -45,7 +45,6 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private System.Windows.Forms.Label labelServiceStatus;
     private System.Windows.Forms.Button buttonCancel;
     private System.Windows.Forms.Label labelPasswordNote;
-    ServiceController serverServiceController;
 
     #region Constructor, dispose, load, close
     /// <summary>
@@ -597,9 +596,9 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// </summary>
     private void StartRefreshServiceStatusTimer()
     {
-        this.serverServiceController = new ServiceController();
-        this.serverServiceController.MachineName = StringTable.GetString(1084311684);
-        this.serverServiceController.ServiceName = this.serverLib.WindowsServiceName;
+        this.serviceController = new ServiceController();
+        this.serviceController.MachineName = StringTable.GetString(1084311684);
+        this.serviceController.ServiceName = this.serverLib.WindowsServiceName;
 
         // Handlers are added with +=, so calling this twice would double the Tick handler and
         // create a second controller.
@@ -618,13 +617,13 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// </summary>
     private void timerRefreshServiceStatus_Tick(object sender, EventArgs e)
     {
-        this.serverServiceController.Refresh();
+        this.serviceController.Refresh();
         try
         {
             // The button states follow the service state: Start is offered for Paused and
             // Stopped, Stop and Restart for Paused and Running, and nothing while any transition
             // is pending.
-            switch (this.serverServiceController.Status)
+            switch (this.serviceController.Status)
             {
                 case ServiceControllerStatus.Paused:
                     this.buttonStartService.Enabled = true;
@@ -650,7 +649,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
                     this.buttonRestartService.Enabled = false;
                     break;
             }
-            DisplayServiceStatus(this.serverServiceController.Status, this.labelServiceStatus);
+            DisplayServiceStatus(this.serviceController.Status, this.labelServiceStatus);
         }
         catch (Exception)
         {
@@ -793,8 +792,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             {
                 try
                 {
-                    this.serverServiceController.Start();
-                    this.serverServiceController.WaitForStatus (ServiceControllerStatus.Running, TimeSpan.FromSeconds (2));
+                    this.serviceController.Start();
+                    this.serviceController.WaitForStatus (ServiceControllerStatus.Running, TimeSpan.FromSeconds (2));
                     completed = true;
                     break;
                 }
@@ -812,7 +811,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             // not caught here.
             if (!completed)
             {
-                this.serverServiceController.WaitForStatus (ServiceControllerStatus.Running, TimeSpan.FromSeconds (2));
+                this.serviceController.WaitForStatus (ServiceControllerStatus.Running, TimeSpan.FromSeconds (2));
             }
         }
         catch (System.ServiceProcess.TimeoutException)
@@ -830,8 +829,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             {
                 try
                 {
-                    this.serverServiceController.Stop();
-                    this.serverServiceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
+                    this.serviceController.Stop();
+                    this.serviceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
                     completed = true;
                     break;
                 }
@@ -846,7 +845,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             }
             if (!completed)
             {
-                this.serverServiceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
+                this.serviceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
             }
         }
         catch (System.ServiceProcess.TimeoutException)
@@ -866,9 +865,9 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             {
                 try
                 {
-                    this.serverServiceController.Stop();
-                    this.serverServiceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
-                    this.serverServiceController.Start();
+                    this.serviceController.Stop();
+                    this.serviceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
+                    this.serviceController.Start();
                     completed = true;
                     break;
                 }
@@ -886,8 +885,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             // separate messages.
             if (!completed)
             {
-                this.serverServiceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
-                this.serverServiceController.Start();
+                this.serviceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
+                this.serviceController.Start();
             }
         }
         catch (InvalidOperationException)
