@@ -15,20 +15,20 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemShow;
     private System.Windows.Forms.TabControl tabControlSettings;
     private System.Windows.Forms.TabPage tabPageService;
-    private System.Windows.Forms.TabPage tabPageSecurity;
+    private System.Windows.Forms.TabPage tabPageServer;
     private System.Windows.Forms.TabPage tabPageAdministrator;
     private System.Windows.Forms.Button buttonStopService;
     private System.Windows.Forms.Label labelTcpPort;
-    private System.Windows.Forms.TextBox numTcpPort;
-    private System.Windows.Forms.TextBox txtAdminCatalog;
-    private System.Windows.Forms.FolderBrowserDialog folderBrowserDialogCatalog;
-    private System.Windows.Forms.Button buttonBrowseCatalog;
-    private System.Windows.Forms.Label labelAdminCatalog;
+    private System.Windows.Forms.TextBox txtTcpPort;
+    private System.Windows.Forms.TextBox txtProjectRootDir;
+    private System.Windows.Forms.FolderBrowserDialog folderBrowserDialogProjectRootDir;
+    private System.Windows.Forms.Button buttonBrowseProjectRootDir;
+    private System.Windows.Forms.Label labelProjectRootDir;
     private System.Windows.Forms.Button buttonApply;
     private System.Windows.Forms.Button buttonRestartService;
     private System.Windows.Forms.CheckBox chckHttpEnabled;
     private System.Windows.Forms.Label labelHttpPort;
-    private System.Windows.Forms.TextBox numHttpPort;
+    private System.Windows.Forms.TextBox txtHttpPort;
     private System.Windows.Forms.CheckBox chckTcpEnabled;
     private System.Windows.Forms.Label labelServerUri;
     private System.Windows.Forms.TextBox txtServerUri;
@@ -37,15 +37,14 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private System.Windows.Forms.TextBox txtAdminPasswordRetype;
     private System.Windows.Forms.Button buttonSendMessage;
     private System.Windows.Forms.Label labelAdminPasswordRetype;
-    private System.Windows.Forms.Button buttonResumeService;
+    private System.Windows.Forms.Button buttonStartService;
     private System.Windows.Forms.Timer timerRefreshServiceStatus;
     private System.Windows.Forms.TextBox txtBroadcastMessage;
     private System.Windows.Forms.Label labelBroadcastMessage;
+    private System.Windows.Forms.Label labelServiceStatusCaption;
     private System.Windows.Forms.Label labelServiceStatus;
-    private System.Windows.Forms.Label lblServiceStatusHeader;
     private System.Windows.Forms.Button buttonCancel;
     private System.Windows.Forms.Label labelPasswordNote;
-    ServiceController serverServiceController;
 
     #region Constructor, dispose, load, close
     /// <summary>
@@ -55,8 +54,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     public MainForm()
     {
         InitializeConfigComponent();
-        this.numTcpPort.Leave += new EventHandler(textboxNumTcpPort_Leave);
-        this.numHttpPort.Leave += new EventHandler(textboxNumHttpPort_Leave);
+        this.txtTcpPort.Leave += new EventHandler(txtTcpPort_Leave);
+        this.txtHttpPort.Leave += new EventHandler(txtHttpPort_Leave);
         // An empty server address is not allowed; it is replaced by the saved value.
         this.txtServerUri.Leave += new EventHandler(delegate(object sender, EventArgs e)
             {
@@ -66,7 +65,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
                     this.txtServerUri.Text = this.serverLib.ServerSettingsDataRow.ServerUri;
                 }
             });
-        this.txtAdminCatalog.Leave += new EventHandler(delegate(object sender, EventArgs e)
+        this.txtProjectRootDir.Leave += new EventHandler(delegate(object sender, EventArgs e)
             {
             });
         this.txtAdminPassword.Leave += new EventHandler(delegate(object sender, EventArgs e)
@@ -88,10 +87,10 @@ public sealed partial class MainForm : System.Windows.Forms.Form
                     this.txtAdminPasswordRetype.Text = string.Empty;
                 }
             });
-        this.numTcpPort.TextChanged += new EventHandler(settings_Changed);
-        this.numHttpPort.TextChanged += new EventHandler(settings_Changed);
+        this.txtTcpPort.TextChanged += new EventHandler(settings_Changed);
+        this.txtHttpPort.TextChanged += new EventHandler(settings_Changed);
         this.txtServerUri.TextChanged += new EventHandler(settings_Changed);
-        this.txtAdminCatalog.TextChanged += new EventHandler(settings_Changed);
+        this.txtProjectRootDir.TextChanged += new EventHandler(settings_Changed);
         this.txtAdminPassword.TextChanged += new EventHandler(settings_Changed);
         this.txtAdminPasswordRetype.TextChanged += new EventHandler(settings_Changed);
         this.chckTcpEnabled.CheckedChanged += new EventHandler(settings_Changed);
@@ -112,40 +111,40 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.toolStripMenuItemShow = new System.Windows.Forms.ToolStripMenuItem();
         this.tabControlSettings = new System.Windows.Forms.TabControl();
         this.tabPageService = new System.Windows.Forms.TabPage();
-        this.lblServiceStatusHeader = new System.Windows.Forms.Label();
         this.labelServiceStatus = new System.Windows.Forms.Label();
+        this.labelServiceStatusCaption = new System.Windows.Forms.Label();
         this.labelBroadcastMessage = new System.Windows.Forms.Label();
         this.txtBroadcastMessage = new System.Windows.Forms.TextBox();
         this.buttonSendMessage = new System.Windows.Forms.Button();
-        this.buttonResumeService = new System.Windows.Forms.Button();
+        this.buttonStartService = new System.Windows.Forms.Button();
         this.buttonRestartService = new System.Windows.Forms.Button();
         this.buttonStopService = new System.Windows.Forms.Button();
-        this.tabPageSecurity = new System.Windows.Forms.TabPage();
+        this.tabPageServer = new System.Windows.Forms.TabPage();
         this.labelServerUri = new System.Windows.Forms.Label();
         this.txtServerUri = new System.Windows.Forms.TextBox();
         this.labelHttpPort = new System.Windows.Forms.Label();
-        this.numHttpPort = new System.Windows.Forms.TextBox();
+        this.txtHttpPort = new System.Windows.Forms.TextBox();
         this.chckTcpEnabled = new System.Windows.Forms.CheckBox();
         this.chckHttpEnabled = new System.Windows.Forms.CheckBox();
-        this.labelAdminCatalog = new System.Windows.Forms.Label();
-        this.buttonBrowseCatalog = new System.Windows.Forms.Button();
-        this.txtAdminCatalog = new System.Windows.Forms.TextBox();
+        this.labelProjectRootDir = new System.Windows.Forms.Label();
+        this.buttonBrowseProjectRootDir = new System.Windows.Forms.Button();
+        this.txtProjectRootDir = new System.Windows.Forms.TextBox();
         this.labelTcpPort = new System.Windows.Forms.Label();
-        this.numTcpPort = new System.Windows.Forms.TextBox();
+        this.txtTcpPort = new System.Windows.Forms.TextBox();
         this.tabPageAdministrator = new System.Windows.Forms.TabPage();
         this.labelPasswordNote = new System.Windows.Forms.Label();
         this.labelAdminPasswordRetype = new System.Windows.Forms.Label();
         this.txtAdminPasswordRetype = new System.Windows.Forms.TextBox();
         this.txtAdminPassword = new System.Windows.Forms.TextBox();
         this.labelAdminPassword = new System.Windows.Forms.Label();
-        this.folderBrowserDialogCatalog = new System.Windows.Forms.FolderBrowserDialog();
+        this.folderBrowserDialogProjectRootDir = new System.Windows.Forms.FolderBrowserDialog();
         this.buttonApply = new System.Windows.Forms.Button();
         this.timerRefreshServiceStatus = new System.Windows.Forms.Timer(this.components);
         this.buttonCancel = new System.Windows.Forms.Button();
         this.contextMenuStripTray.SuspendLayout();
         this.tabControlSettings.SuspendLayout();
         this.tabPageService.SuspendLayout();
-        this.tabPageSecurity.SuspendLayout();
+        this.tabPageServer.SuspendLayout();
         this.tabPageAdministrator.SuspendLayout();
         this.SuspendLayout();
         // 
@@ -176,7 +175,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         // tabControlSettings
         // 
         this.tabControlSettings.Controls.Add(this.tabPageService);
-        this.tabControlSettings.Controls.Add(this.tabPageSecurity);
+        this.tabControlSettings.Controls.Add(this.tabPageServer);
         this.tabControlSettings.Controls.Add(this.tabPageAdministrator);
         this.tabControlSettings.Location = new System.Drawing.Point(12, 12);
         this.tabControlSettings.Name = StringTable.GetString(1084312784);
@@ -186,12 +185,12 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         // 
         // tabPageService
         // 
-        this.tabPageService.Controls.Add(this.lblServiceStatusHeader);
         this.tabPageService.Controls.Add(this.labelServiceStatus);
+        this.tabPageService.Controls.Add(this.labelServiceStatusCaption);
         this.tabPageService.Controls.Add(this.labelBroadcastMessage);
         this.tabPageService.Controls.Add(this.txtBroadcastMessage);
         this.tabPageService.Controls.Add(this.buttonSendMessage);
-        this.tabPageService.Controls.Add(this.buttonResumeService);
+        this.tabPageService.Controls.Add(this.buttonStartService);
         this.tabPageService.Controls.Add(this.buttonRestartService);
         this.tabPageService.Controls.Add(this.buttonStopService);
         this.tabPageService.Location = new System.Drawing.Point(4, 22);
@@ -202,24 +201,24 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.tabPageService.Text = StringTable.GetString(1084312745);
         this.tabPageService.UseVisualStyleBackColor = true;
         // 
-        // lblServiceStatusHeader
-        // 
-        this.lblServiceStatusHeader.AutoSize = true;
-        this.lblServiceStatusHeader.Font = new System.Drawing.Font(StringTable.GetString(1084312734), 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-        this.lblServiceStatusHeader.Location = new System.Drawing.Point(93, 26);
-        this.lblServiceStatusHeader.Name = StringTable.GetString(1084312697);
-        this.lblServiceStatusHeader.Size = new System.Drawing.Size(72, 13);
-        this.lblServiceStatusHeader.TabIndex = 7;
-        this.lblServiceStatusHeader.Text = StringTable.GetString(1084312687);
-        // 
         // labelServiceStatus
         // 
         this.labelServiceStatus.AutoSize = true;
-        this.labelServiceStatus.Location = new System.Drawing.Point(13, 26);
-        this.labelServiceStatus.Name = StringTable.GetString(1084312657);
-        this.labelServiceStatus.Size = new System.Drawing.Size(79, 13);
-        this.labelServiceStatus.TabIndex = 6;
-        this.labelServiceStatus.Text = StringTable.GetString(1084312654);
+        this.labelServiceStatus.Font = new System.Drawing.Font(StringTable.GetString(1084312734), 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+        this.labelServiceStatus.Location = new System.Drawing.Point(93, 26);
+        this.labelServiceStatus.Name = StringTable.GetString(1084312697);
+        this.labelServiceStatus.Size = new System.Drawing.Size(72, 13);
+        this.labelServiceStatus.TabIndex = 7;
+        this.labelServiceStatus.Text = StringTable.GetString(1084312687);
+        // 
+        // labelServiceStatusCaption
+        // 
+        this.labelServiceStatusCaption.AutoSize = true;
+        this.labelServiceStatusCaption.Location = new System.Drawing.Point(13, 26);
+        this.labelServiceStatusCaption.Name = StringTable.GetString(1084312657);
+        this.labelServiceStatusCaption.Size = new System.Drawing.Size(79, 13);
+        this.labelServiceStatusCaption.TabIndex = 6;
+        this.labelServiceStatusCaption.Text = StringTable.GetString(1084312654);
         // 
         // labelBroadcastMessage
         // 
@@ -260,15 +259,15 @@ public sealed partial class MainForm : System.Windows.Forms.Form
                 this.remotingClient.CloseConnection();
             });
         // 
-        // buttonResumeService
+        // buttonStartService
         // 
-        this.buttonResumeService.Location = new System.Drawing.Point(361, 26);
-        this.buttonResumeService.Name = StringTable.GetString(1084313565);
-        this.buttonResumeService.Size = new System.Drawing.Size(96, 23);
-        this.buttonResumeService.TabIndex = 3;
-        this.buttonResumeService.Text = StringTable.GetString(1084313539);
-        this.buttonResumeService.UseVisualStyleBackColor = true;
-        this.buttonResumeService.Click += new System.EventHandler(this.Start);
+        this.buttonStartService.Location = new System.Drawing.Point(361, 26);
+        this.buttonStartService.Name = StringTable.GetString(1084313565);
+        this.buttonStartService.Size = new System.Drawing.Size(96, 23);
+        this.buttonStartService.TabIndex = 3;
+        this.buttonStartService.Text = StringTable.GetString(1084313539);
+        this.buttonStartService.UseVisualStyleBackColor = true;
+        this.buttonStartService.Click += new System.EventHandler(this.Start);
         // 
         // buttonRestartService
         // 
@@ -290,27 +289,27 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.buttonStopService.UseVisualStyleBackColor = true;
         this.buttonStopService.Click += new System.EventHandler(this.Stop);
         // 
-        // tabPageSecurity
+        // tabPageServer
         // 
-        this.tabPageSecurity.Controls.Add(this.labelServerUri);
-        this.tabPageSecurity.Controls.Add(this.txtServerUri);
-        this.tabPageSecurity.Controls.Add(this.labelHttpPort);
-        this.tabPageSecurity.Controls.Add(this.numHttpPort);
-        this.tabPageSecurity.Controls.Add(this.chckTcpEnabled);
-        this.tabPageSecurity.Controls.Add(this.chckHttpEnabled);
-        this.tabPageSecurity.Controls.Add(this.labelAdminCatalog);
-        this.tabPageSecurity.Controls.Add(this.buttonBrowseCatalog);
-        this.tabPageSecurity.Controls.Add(this.txtAdminCatalog);
-        this.tabPageSecurity.Controls.Add(this.labelTcpPort);
-        this.tabPageSecurity.Controls.Add(this.numTcpPort);
-        this.tabPageSecurity.Location = new System.Drawing.Point(4, 22);
-        this.tabPageSecurity.Name = StringTable.GetString(1084313437);
-        this.tabPageSecurity.Padding = new System.Windows.Forms.Padding(3);
-        this.tabPageSecurity.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-        this.tabPageSecurity.Size = new System.Drawing.Size(472, 223);
-        this.tabPageSecurity.TabIndex = 1;
-        this.tabPageSecurity.Text = StringTable.GetString(1084313411);
-        this.tabPageSecurity.UseVisualStyleBackColor = true;
+        this.tabPageServer.Controls.Add(this.labelServerUri);
+        this.tabPageServer.Controls.Add(this.txtServerUri);
+        this.tabPageServer.Controls.Add(this.labelHttpPort);
+        this.tabPageServer.Controls.Add(this.txtHttpPort);
+        this.tabPageServer.Controls.Add(this.chckTcpEnabled);
+        this.tabPageServer.Controls.Add(this.chckHttpEnabled);
+        this.tabPageServer.Controls.Add(this.labelProjectRootDir);
+        this.tabPageServer.Controls.Add(this.buttonBrowseProjectRootDir);
+        this.tabPageServer.Controls.Add(this.txtProjectRootDir);
+        this.tabPageServer.Controls.Add(this.labelTcpPort);
+        this.tabPageServer.Controls.Add(this.txtTcpPort);
+        this.tabPageServer.Location = new System.Drawing.Point(4, 22);
+        this.tabPageServer.Name = StringTable.GetString(1084313437);
+        this.tabPageServer.Padding = new System.Windows.Forms.Padding(3);
+        this.tabPageServer.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+        this.tabPageServer.Size = new System.Drawing.Size(472, 223);
+        this.tabPageServer.TabIndex = 1;
+        this.tabPageServer.Text = StringTable.GetString(1084313411);
+        this.tabPageServer.UseVisualStyleBackColor = true;
         // 
         // labelServerUri
         // 
@@ -339,14 +338,14 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.labelHttpPort.TabIndex = 8;
         this.labelHttpPort.Text = StringTable.GetString(1084313332);
         // 
-        // numHttpPort
+        // txtHttpPort
         // 
-        this.numHttpPort.Location = new System.Drawing.Point(223, 28);
-        this.numHttpPort.MaxLength = 5;
-        this.numHttpPort.Name = StringTable.GetString(1084313316);
-        this.numHttpPort.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.numHttpPort.Size = new System.Drawing.Size(68, 20);
-        this.numHttpPort.TabIndex = 7;
+        this.txtHttpPort.Location = new System.Drawing.Point(223, 28);
+        this.txtHttpPort.MaxLength = 5;
+        this.txtHttpPort.Name = StringTable.GetString(1084313316);
+        this.txtHttpPort.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.txtHttpPort.Size = new System.Drawing.Size(68, 20);
+        this.txtHttpPort.TabIndex = 7;
         // 
         // chckTcpEnabled
         // 
@@ -368,44 +367,44 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.chckHttpEnabled.Text = StringTable.GetString(1084313249);
         this.chckHttpEnabled.UseVisualStyleBackColor = true;
         // 
-        // labelAdminCatalog
+        // labelProjectRootDir
         // 
-        this.labelAdminCatalog.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-        this.labelAdminCatalog.AutoSize = true;
-        this.labelAdminCatalog.Location = new System.Drawing.Point(6, 174);
-        this.labelAdminCatalog.Name = StringTable.GetString(1084313235);
-        this.labelAdminCatalog.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.labelAdminCatalog.Size = new System.Drawing.Size(111, 13);
-        this.labelAdminCatalog.TabIndex = 4;
-        this.labelAdminCatalog.Text = StringTable.GetString(1084313216);
-        this.labelAdminCatalog.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+        this.labelProjectRootDir.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+        this.labelProjectRootDir.AutoSize = true;
+        this.labelProjectRootDir.Location = new System.Drawing.Point(6, 174);
+        this.labelProjectRootDir.Name = StringTable.GetString(1084313235);
+        this.labelProjectRootDir.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.labelProjectRootDir.Size = new System.Drawing.Size(111, 13);
+        this.labelProjectRootDir.TabIndex = 4;
+        this.labelProjectRootDir.Text = StringTable.GetString(1084313216);
+        this.labelProjectRootDir.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
         // 
-        // buttonBrowseCatalog
+        // buttonBrowseProjectRootDir
         // 
-        this.buttonBrowseCatalog.Location = new System.Drawing.Point(382, 169);
-        this.buttonBrowseCatalog.Name = StringTable.GetString(1084313197);
-        this.buttonBrowseCatalog.Size = new System.Drawing.Size(75, 23);
-        this.buttonBrowseCatalog.TabIndex = 3;
-        this.buttonBrowseCatalog.Text = StringTable.GetString(1084313181);
-        this.buttonBrowseCatalog.UseVisualStyleBackColor = true;
-        this.buttonBrowseCatalog.Click += new EventHandler(delegate(object sender, EventArgs e)
+        this.buttonBrowseProjectRootDir.Location = new System.Drawing.Point(382, 169);
+        this.buttonBrowseProjectRootDir.Name = StringTable.GetString(1084313197);
+        this.buttonBrowseProjectRootDir.Size = new System.Drawing.Size(75, 23);
+        this.buttonBrowseProjectRootDir.TabIndex = 3;
+        this.buttonBrowseProjectRootDir.Text = StringTable.GetString(1084313181);
+        this.buttonBrowseProjectRootDir.UseVisualStyleBackColor = true;
+        this.buttonBrowseProjectRootDir.Click += new EventHandler(delegate(object sender, EventArgs e)
             {
-                this.folderBrowserDialogCatalog.ShowDialog();
-                if (!string.IsNullOrEmpty(this.folderBrowserDialogCatalog.SelectedPath))
+                this.folderBrowserDialogProjectRootDir.ShowDialog();
+                if (!string.IsNullOrEmpty(this.folderBrowserDialogProjectRootDir.SelectedPath))
                 {
-                    this.txtAdminCatalog.Text = this.folderBrowserDialogCatalog.SelectedPath;
+                    this.txtProjectRootDir.Text = this.folderBrowserDialogProjectRootDir.SelectedPath;
                 }
             });
         // 
-        // txtAdminCatalog
+        // txtProjectRootDir
         // 
-        this.txtAdminCatalog.Location = new System.Drawing.Point(123, 171);
-        this.txtAdminCatalog.MaxLength = 1000;
-        this.txtAdminCatalog.Name = StringTable.GetString(1084313162);
-        this.txtAdminCatalog.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.txtAdminCatalog.Size = new System.Drawing.Size(253, 20);
-        this.txtAdminCatalog.TabIndex = 2;
-        this.txtAdminCatalog.WordWrap = false;
+        this.txtProjectRootDir.Location = new System.Drawing.Point(123, 171);
+        this.txtProjectRootDir.MaxLength = 1000;
+        this.txtProjectRootDir.Name = StringTable.GetString(1084313162);
+        this.txtProjectRootDir.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.txtProjectRootDir.Size = new System.Drawing.Size(253, 20);
+        this.txtProjectRootDir.TabIndex = 2;
+        this.txtProjectRootDir.WordWrap = false;
         // 
         // labelTcpPort
         // 
@@ -418,14 +417,14 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.labelTcpPort.Text = StringTable.GetString(1084313131);
         this.labelTcpPort.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
         // 
-        // numTcpPort
+        // txtTcpPort
         // 
-        this.numTcpPort.Location = new System.Drawing.Point(223, 54);
-        this.numTcpPort.MaxLength = 5;
-        this.numTcpPort.Name = StringTable.GetString(1084313114);
-        this.numTcpPort.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.numTcpPort.Size = new System.Drawing.Size(68, 20);
-        this.numTcpPort.TabIndex = 0;
+        this.txtTcpPort.Location = new System.Drawing.Point(223, 54);
+        this.txtTcpPort.MaxLength = 5;
+        this.txtTcpPort.Name = StringTable.GetString(1084313114);
+        this.txtTcpPort.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.txtTcpPort.Size = new System.Drawing.Size(68, 20);
+        this.txtTcpPort.TabIndex = 0;
         // 
         // tabPageAdministrator
         // 
@@ -519,8 +518,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.tabControlSettings.ResumeLayout(false);
         this.tabPageService.ResumeLayout(false);
         this.tabPageService.PerformLayout();
-        this.tabPageSecurity.ResumeLayout(false);
-        this.tabPageSecurity.PerformLayout();
+        this.tabPageServer.ResumeLayout(false);
+        this.tabPageServer.PerformLayout();
         this.tabPageAdministrator.ResumeLayout(false);
         this.tabPageAdministrator.PerformLayout();
         this.ResumeLayout(false);
@@ -549,11 +548,11 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.StartRefreshServiceStatusTimer();
         this.DisableServiceControl();
         this.chckTcpEnabled.Checked = this.serverLib.ServerSettingsDataRow.TcpEnabled;
-        this.numTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
+        this.txtTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
         this.chckHttpEnabled.Checked = this.serverLib.ServerSettingsDataRow.HttpEnabled;
-        this.numHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
+        this.txtHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
         this.txtServerUri.Text = this.serverLib.ServerSettingsDataRow.ServerUri;
-        this.txtAdminCatalog.Text = this.serverLib.ServerSettingsDataRow.ProjectRootDir;
+        this.txtProjectRootDir.Text = this.serverLib.ServerSettingsDataRow.ProjectRootDir;
         // Filling the controls above raises TextChanged and CheckedChanged, which enable Apply and
         // Cancel, so they are turned off again only after every value is loaded.
         this.buttonApply.Enabled = false;
@@ -562,7 +561,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         // one.
         if (this.serverLib.ServerSettingsDataRow.ProjectRootDir.Length == 0)
         {
-            this.tabControlSettings.SelectedTab = this.tabPageSecurity;
+            this.tabControlSettings.SelectedTab = this.tabPageServer;
             MessageBox.Show (StringTable.GetString(1084311774), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
     }
@@ -572,7 +571,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// </summary>
     private void delegateMethod_FormClose(object sender, EventArgs e)
     {
-        CloseDelegate closeDelegate = new CloseDelegate(delegate(object s, EventArgs args)
+        CloseHandler closeDelegate = new CloseHandler(delegate(object s, EventArgs args)
             {
                 this.Close();
             });
@@ -584,10 +583,10 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// Sets the same timer to five minutes with a different Tick handler; if both methods were used
     /// they would share one interval.
     /// </summary>
-    private void InitializeRefreshTimer()
+    private void StartRegistrationCheckTimer()
     {
         timerRefreshServiceStatus.Interval = 300000;
-        timerRefreshServiceStatus.Tick += new EventHandler(timerCallServerTasksRefresh_Tick);
+        timerRefreshServiceStatus.Tick += new EventHandler(CheckRegistration_Tick);
         timerRefreshServiceStatus.Enabled = true;
         timerRefreshServiceStatus.Start();
     }
@@ -597,9 +596,9 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// </summary>
     private void StartRefreshServiceStatusTimer()
     {
-        this.serverServiceController = new ServiceController();
-        this.serverServiceController.MachineName = StringTable.GetString(1084311684);
-        this.serverServiceController.ServiceName = this.serverLib.WindowsServiceName;
+        this.serviceController = new ServiceController();
+        this.serviceController.MachineName = StringTable.GetString(1084311684);
+        this.serviceController.ServiceName = this.serverLib.WindowsServiceName;
 
         // Handlers are added with +=, so calling this twice would double the Tick handler and
         // create a second controller.
@@ -608,7 +607,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.timerRefreshServiceStatus.Enabled = true;
         this.timerRefreshServiceStatus.Start();
     }
-    private void timerCallServerTasksRefresh_Tick(object sender, EventArgs e)
+    private void CheckRegistration_Tick(object sender, EventArgs e)
     {
         StartupController.CheckRegistration(LaunchMode.Config);
     }
@@ -618,21 +617,21 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// </summary>
     private void timerRefreshServiceStatus_Tick(object sender, EventArgs e)
     {
-        this.serverServiceController.Refresh();
+        this.serviceController.Refresh();
         try
         {
-            // The button states follow the service state: Resume is offered for Paused and
+            // The button states follow the service state: Start is offered for Paused and
             // Stopped, Stop and Restart for Paused and Running, and nothing while any transition
             // is pending.
-            switch (this.serverServiceController.Status)
+            switch (this.serviceController.Status)
             {
                 case ServiceControllerStatus.Paused:
-                    this.buttonResumeService.Enabled = true;
+                    this.buttonStartService.Enabled = true;
                     this.buttonStopService.Enabled = true;
                     this.buttonRestartService.Enabled = true;
                     break;
                 case ServiceControllerStatus.Running:
-                    this.buttonResumeService.Enabled = false;
+                    this.buttonStartService.Enabled = false;
                     this.buttonStopService.Enabled = true;
                     this.buttonRestartService.Enabled = true;
                     break;
@@ -640,22 +639,22 @@ public sealed partial class MainForm : System.Windows.Forms.Form
                 case ServiceControllerStatus.StopPending:
                 case ServiceControllerStatus.ContinuePending:
                 case ServiceControllerStatus.PausePending:
-                    this.buttonResumeService.Enabled = false;
+                    this.buttonStartService.Enabled = false;
                     this.buttonStopService.Enabled = false;
                     this.buttonRestartService.Enabled = false;
                     break;
                 case ServiceControllerStatus.Stopped:
-                    this.buttonResumeService.Enabled = true;
+                    this.buttonStartService.Enabled = true;
                     this.buttonStopService.Enabled = false;
                     this.buttonRestartService.Enabled = false;
                     break;
             }
-            DisplayServiceStatus(this.serverServiceController.Status, this.lblServiceStatusHeader);
+            DisplayServiceStatus(this.serviceController.Status, this.labelServiceStatus);
         }
         catch (Exception)
         {
-            this.lblServiceStatusHeader.Text = StringTable.GetString(1084311676);
-            this.lblServiceStatusHeader.ForeColor = Color.Red;
+            this.labelServiceStatus.Text = StringTable.GetString(1084311676);
+            this.labelServiceStatus.ForeColor = Color.Red;
         }
     }
     #endregion
@@ -663,41 +662,41 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     #region ServiceControl
     private void DisableServiceControl()
     {
-        this.buttonResumeService.Enabled = false;
+        this.buttonStartService.Enabled = false;
         this.buttonStopService.Enabled = false;
         this.buttonRestartService.Enabled = false;
     }
-    private void DisplayServiceStatus(ServiceControllerStatus status, Label lblServiceStatusHeader)
+    private void DisplayServiceStatus(ServiceControllerStatus status, Label statusLabel)
     {
         switch (status)
         {
             case ServiceControllerStatus.ContinuePending:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084311617);
-                lblServiceStatusHeader.ForeColor = Color.Green;
+                statusLabel.Text = StringTable.GetString(1084311617);
+                statusLabel.ForeColor = Color.Green;
                 break;
             case ServiceControllerStatus.Paused:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084311578);
-                lblServiceStatusHeader.ForeColor = Color.GreenYellow;
+                statusLabel.Text = StringTable.GetString(1084311578);
+                statusLabel.ForeColor = Color.GreenYellow;
                 break;
             case ServiceControllerStatus.PausePending:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084311559);
-                lblServiceStatusHeader.ForeColor = Color.GreenYellow;
+                statusLabel.Text = StringTable.GetString(1084311559);
+                statusLabel.ForeColor = Color.GreenYellow;
                 break;
             case ServiceControllerStatus.Running:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084312541);
-                lblServiceStatusHeader.ForeColor = Color.Green;
+                statusLabel.Text = StringTable.GetString(1084312541);
+                statusLabel.ForeColor = Color.Green;
                 break;
             case ServiceControllerStatus.StartPending:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084312507);
-                lblServiceStatusHeader.ForeColor = Color.Green;
+                statusLabel.Text = StringTable.GetString(1084312507);
+                statusLabel.ForeColor = Color.Green;
                 break;
             case ServiceControllerStatus.Stopped:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084312476);
-                lblServiceStatusHeader.ForeColor = Color.Red;
+                statusLabel.Text = StringTable.GetString(1084312476);
+                statusLabel.ForeColor = Color.Red;
                 break;
             case ServiceControllerStatus.StopPending:
-                lblServiceStatusHeader.Text = StringTable.GetString(1084312446);
-                lblServiceStatusHeader.ForeColor = Color.Red;
+                statusLabel.Text = StringTable.GetString(1084312446);
+                statusLabel.ForeColor = Color.Red;
                 break;
         }
     }
@@ -734,8 +733,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// </summary>
     private void Apply(object sender, EventArgs e)
     {
-        this.textboxNumTcpPort_Leave(sender, e);
-        this.textboxNumHttpPort_Leave(sender, e);
+        this.txtTcpPort_Leave(sender, e);
+        this.txtHttpPort_Leave(sender, e);
         if (this.txtAdminPasswordRetype.Text.CompareTo(this.txtAdminPassword.Text) != 0)
         {
             MessageBox.Show(StringTable.GetString(1084310881));
@@ -743,11 +742,11 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             this.txtAdminPasswordRetype.Text = string.Empty;
         }
         this.serverLib.ServerSettingsDataRow.TcpEnabled = this.chckTcpEnabled.Checked;
-        this.serverLib.ServerSettingsDataRow.TcpPort = ushort.Parse(this.numTcpPort.Text);
+        this.serverLib.ServerSettingsDataRow.TcpPort = ushort.Parse(this.txtTcpPort.Text);
         this.serverLib.ServerSettingsDataRow.HttpEnabled = this.chckHttpEnabled.Checked;
-        this.serverLib.ServerSettingsDataRow.HttpPort = ushort.Parse(this.numHttpPort.Text);
+        this.serverLib.ServerSettingsDataRow.HttpPort = ushort.Parse(this.txtHttpPort.Text);
         this.serverLib.ServerSettingsDataRow.ServerUri = this.txtServerUri.Text;
-        this.serverLib.ServerSettingsDataRow.ProjectRootDir = this.txtAdminCatalog.Text;
+        this.serverLib.ServerSettingsDataRow.ProjectRootDir = this.txtProjectRootDir.Text;
         // An empty password box keeps the stored password; only a non-empty entry replaces it, and
         // the boxes are cleared so the plain text does not stay in the form.
         if (this.txtAdminPassword.Text.Length > 0)
@@ -756,10 +755,10 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             this.txtAdminPassword.Text = string.Empty;
             this.txtAdminPasswordRetype.Text = string.Empty;
         }
-        // The folder warning runs after saving, so a path that WarnAboutAdminCatalog rewrites to
+        // The folder warning runs after saving, so a path that WarnAboutProjectRootDir rewrites to
         // its full form is shown in the box but not in the saved settings until the next Apply.
         this.serverLib.ServerSettingsDataSet.SaveServerSettings();
-        this.WarnAboutAdminCatalog();
+        this.WarnAboutProjectRootDir();
         MessageBox.Show (StringTable.GetString(1084312415), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Information);
         this.buttonApply.Enabled = false;
         this.buttonCancel.Enabled = false;
@@ -770,11 +769,11 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     private void Cancel(object sender, EventArgs e)
     {
         this.chckTcpEnabled.Checked = this.serverLib.ServerSettingsDataRow.TcpEnabled;
-        this.numTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
+        this.txtTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
         this.chckHttpEnabled.Checked = this.serverLib.ServerSettingsDataRow.HttpEnabled;
-        this.numHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
+        this.txtHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
         this.txtServerUri.Text = this.serverLib.ServerSettingsDataRow.ServerUri;
-        this.txtAdminCatalog.Text = this.serverLib.ServerSettingsDataRow.ProjectRootDir;
+        this.txtProjectRootDir.Text = this.serverLib.ServerSettingsDataRow.ProjectRootDir;
         this.buttonApply.Enabled = false;
         this.buttonCancel.Enabled = false;
     }
@@ -793,8 +792,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             {
                 try
                 {
-                    this.serverServiceController.Start();
-                    this.serverServiceController.WaitForStatus (ServiceControllerStatus.Running, TimeSpan.FromSeconds (2));
+                    this.serviceController.Start();
+                    this.serviceController.WaitForStatus (ServiceControllerStatus.Running, TimeSpan.FromSeconds (2));
                     completed = true;
                     break;
                 }
@@ -812,7 +811,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             // not caught here.
             if (!completed)
             {
-                this.serverServiceController.WaitForStatus (ServiceControllerStatus.Running, TimeSpan.FromSeconds (2));
+                this.serviceController.WaitForStatus (ServiceControllerStatus.Running, TimeSpan.FromSeconds (2));
             }
         }
         catch (System.ServiceProcess.TimeoutException)
@@ -830,8 +829,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             {
                 try
                 {
-                    this.serverServiceController.Stop();
-                    this.serverServiceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
+                    this.serviceController.Stop();
+                    this.serviceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
                     completed = true;
                     break;
                 }
@@ -846,7 +845,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             }
             if (!completed)
             {
-                this.serverServiceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
+                this.serviceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
             }
         }
         catch (System.ServiceProcess.TimeoutException)
@@ -866,9 +865,9 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             {
                 try
                 {
-                    this.serverServiceController.Stop();
-                    this.serverServiceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
-                    this.serverServiceController.Start();
+                    this.serviceController.Stop();
+                    this.serviceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
+                    this.serviceController.Start();
                     completed = true;
                     break;
                 }
@@ -886,8 +885,8 @@ public sealed partial class MainForm : System.Windows.Forms.Form
             // separate messages.
             if (!completed)
             {
-                this.serverServiceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
-                this.serverServiceController.Start();
+                this.serviceController.WaitForStatus (ServiceControllerStatus.Stopped, TimeSpan.FromSeconds (2));
+                this.serviceController.Start();
             }
         }
         catch (InvalidOperationException)
@@ -912,40 +911,40 @@ public sealed partial class MainForm : System.Windows.Forms.Form
     /// Anything that is not a whole number from 0 to 65535 is rejected and replaced by the saved
     /// port; for example "70000" or an empty box falls back to the stored value.
     /// </summary>
-    private void textboxNumTcpPort_Leave(object sender, EventArgs e)
+    private void txtTcpPort_Leave(object sender, EventArgs e)
     {
         ushort checkPort;
-        if (!ushort.TryParse (this.numTcpPort.Text, out checkPort))
+        if (!ushort.TryParse (this.txtTcpPort.Text, out checkPort))
         {
             MessageBox.Show (string.Format (StringTable.GetString(1084312136), ushort.MinValue, ushort.MaxValue));
-            this.numTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
+            this.txtTcpPort.Text = this.serverLib.ServerSettingsDataRow.TcpPort.ToString();
         }
     }
-    private void textboxNumHttpPort_Leave(object sender, EventArgs e)
+    private void txtHttpPort_Leave(object sender, EventArgs e)
     {
         ushort checkPort;
-        if (!ushort.TryParse (this.numHttpPort.Text, out checkPort))
+        if (!ushort.TryParse (this.txtHttpPort.Text, out checkPort))
         {
             MessageBox.Show (string.Format (StringTable.GetString(1084312136), ushort.MinValue, ushort.MaxValue));
-            this.numHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
+            this.txtHttpPort.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
         }
     }
     /// <summary>
     /// The prompt appears only for an absolute path that does not exist; relative paths and
     /// existing folders are left alone without asking.
     /// </summary>
-    private void WarnAboutAdminCatalog()
+    private void WarnAboutProjectRootDir()
     {
-        if (!Directory.Exists (this.txtAdminCatalog.Text) && Path.IsPathRooted (this.txtAdminCatalog.Text) &&
-            MessageBox.Show(string.Format(StringTable.GetString(1084311038), Path.GetFullPath(this.txtAdminCatalog.Text)), StringTable.GetString(1084310938), 
+        if (!Directory.Exists (this.txtProjectRootDir.Text) && Path.IsPathRooted (this.txtProjectRootDir.Text) &&
+            MessageBox.Show(string.Format(StringTable.GetString(1084311038), Path.GetFullPath(this.txtProjectRootDir.Text)), StringTable.GetString(1084310938), 
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
         {
             try
             {
-                Directory.CreateDirectory(this.txtAdminCatalog.Text);
+                Directory.CreateDirectory(this.txtProjectRootDir.Text);
                 // After creating the folder the box is rewritten to the full path, which raises
                 // TextChanged and enables Apply again.
-                this.txtAdminCatalog.Text = Path.GetFullPath(this.txtAdminCatalog.Text);
+                this.txtProjectRootDir.Text = Path.GetFullPath(this.txtProjectRootDir.Text);
             }
             catch (Exception)
             {
@@ -961,6 +960,4 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         this.HandleException(e.ExceptionObject as Exception);
     }
     #endregion
-
-    private delegate void CloseDelegate(object sender, EventArgs e);
 }

@@ -27,8 +27,8 @@ public sealed partial class MainForm : Form
     private TabPage server_tab;
     private TabPage security_tab;
     private Button stop_btn;
-    private Label server_port_lbl;
-    private TextBox server_port_txt_box;
+    private Label tcp_port_lbl;
+    private TextBox tcp_port_txt_box;
     private TextBox location_txt_box;
     private FolderBrowserDialog folder_browser_dlg;
     private Button browse_btn;
@@ -36,8 +36,8 @@ public sealed partial class MainForm : Form
     private Button save_btn;
     private Button restart_btn;
     private CheckBox http_enabled_chk;
-    private Label uri_port_lbl;
-    private TextBox uri_port_txt_box;
+    private Label http_port_lbl;
+    private TextBox http_port_txt_box;
     private CheckBox tcp_enabled_chk;
     private Label uri_lbl;
     private TextBox uri_txt_box;
@@ -45,17 +45,17 @@ public sealed partial class MainForm : Form
     private Label password_lbl;
     private TextBox confirm_password_txt_box;
     private Button broadcast_btn;
-    private Label label3;
+    private Label confirm_password_lbl;
     private TabPage application_tab;
     private Button start_btn;
     private System.Windows.Forms.Timer timer;
     private TextBox broadcast_txt_box;
     private Label broadcast_lbl;
-    private Label label1;
+    private Label status_caption_lbl;
     private Label remoting_status;
     private Button restart_app_btn;
     private Button close_app_btn;
-    private Label server_running_lbl;
+    private Label app_broadcast_lbl;
     private TextBox app_broadcast_txt_box;
     private Button app_broadcast_btn;
 
@@ -100,16 +100,16 @@ public sealed partial class MainForm : Form
 
                 serverLib.RegisterServerListeners();
 
-                // ShutdownReady lets the hosted server ask the panel to close. Form_OnClose
+                // ShutdownReady lets the hosted server ask the panel to close. Its handler
                 // marshals that request onto the UI thread.
-                serverLib.ShutdownReady += new EventHandler(Form_OnClose);
+                serverLib.ShutdownReady += new EventHandler(ServerLib_ShutdownReady);
 
                 // Mono leaves hidden the page it selects when the selected page is removed, so the
                 // page that stays is selected first.
                 tab_control.SelectedTab = application_tab;
                 tab_control.TabPages.Remove(this.service_tab);
 
-                StartUpdatingServerSettings();
+                StartCheckingRegistration();
 
                 tab_control.TabPages.Remove(security_tab);
                 tab_control.TabPages.Remove(server_tab);
@@ -129,10 +129,10 @@ public sealed partial class MainForm : Form
             }
 
             tcp_enabled_chk.Checked = serverLib.ServerSettingsDataRow.TcpEnabled;
-            server_port_txt_box.Text = serverLib.ServerSettingsDataRow.TcpPort.ToString();
+            tcp_port_txt_box.Text = serverLib.ServerSettingsDataRow.TcpPort.ToString();
 
             http_enabled_chk.Checked = serverLib.ServerSettingsDataRow.HttpEnabled;
-            uri_port_txt_box.Text = serverLib.ServerSettingsDataRow.HttpPort.ToString();
+            http_port_txt_box.Text = serverLib.ServerSettingsDataRow.HttpPort.ToString();
 
             uri_txt_box.Text = serverLib.ServerSettingsDataRow.ServerUri;
             location_txt_box.Text = serverLib.ServerSettingsDataRow.ProjectRootDir;
@@ -157,18 +157,18 @@ public sealed partial class MainForm : Form
 
         notify_icon.Text = this.Text;
 
-        server_port_txt_box.Leave += new EventHandler(TcpLostFocus);
-        uri_port_txt_box.Leave += new EventHandler((object sender, EventArgs args) =>
+        tcp_port_txt_box.Leave += new EventHandler(TcpLostFocus);
+        http_port_txt_box.Leave += new EventHandler((object sender, EventArgs args) =>
         {
             ushort port;
 
             // TryParse into ushort accepts exactly 0 to 65535. Any other text, including an empty
             // box, is replaced by the stored HTTP port. SaveButton_Click relies on this, because
             // its ushort.Parse call would throw on invalid text.
-            if (!ushort.TryParse(this.uri_port_txt_box.Text, out port))
+            if (!ushort.TryParse(this.http_port_txt_box.Text, out port))
             {
-                MessageBox.Show(string.Format(ResourceText.PORT_MESSAGE, (ushort)0, (ushort)65535));
-                this.uri_port_txt_box.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
+                MessageBox.Show(string.Format(ResourceText.PORT_MESSAGE, ushort.MinValue, ushort.MaxValue));
+                this.http_port_txt_box.Text = this.serverLib.ServerSettingsDataRow.HttpPort.ToString();
             }
 
         });
@@ -211,15 +211,12 @@ public sealed partial class MainForm : Form
     /// Invoke runs CloseFromEvents synchronously on the UI thread. That lets Close be called safely
     /// when the event is raised from another thread, and the caller blocks until the close has run.
     /// </summary>
-    void Form_OnClose(object sender, EventArgs e)
+    void ServerLib_ShutdownReady(object sender, EventArgs e)
 	{
-		CloseHandler invoker = new CloseHandler(CloseFromEvents);
-
-		object[] args = { sender, e };
-        this.Invoke(invoker, args);
+        this.Invoke(new CloseHandler(CloseFromEvents), new object[] { sender, e });
 	}
 
-    void StartUpdatingServerSettings()
+    void StartCheckingRegistration()
     {
         // 300000 ms is 5 minutes. The registration check repeats at that interval for as long as
         // the form lives.
@@ -370,10 +367,10 @@ public sealed partial class MainForm : Form
         PasswordConfirmLostFocus(sender, e);
 
         serverLib.ServerSettingsDataRow.TcpEnabled = tcp_enabled_chk.Checked;
-        serverLib.ServerSettingsDataRow.TcpPort = ushort.Parse(server_port_txt_box.Text);
+        serverLib.ServerSettingsDataRow.TcpPort = ushort.Parse(tcp_port_txt_box.Text);
 
         serverLib.ServerSettingsDataRow.HttpEnabled = http_enabled_chk.Checked;
-        serverLib.ServerSettingsDataRow.HttpPort = ushort.Parse(uri_port_txt_box.Text);
+        serverLib.ServerSettingsDataRow.HttpPort = ushort.Parse(http_port_txt_box.Text);
         serverLib.ServerSettingsDataRow.ServerUri = uri_txt_box.Text;
 
         serverLib.ServerSettingsDataRow.ProjectRootDir = location_txt_box.Text;
@@ -515,10 +512,10 @@ public sealed partial class MainForm : Form
     {
         ushort port;
 
-        if (!ushort.TryParse(server_port_txt_box.Text, out port))
+        if (!ushort.TryParse(tcp_port_txt_box.Text, out port))
         {
-            MessageBox.Show(string.Format(ResourceText.PORT_MESSAGE, (ushort)0, (ushort)65535));
-            server_port_txt_box.Text = serverLib.ServerSettingsDataRow.TcpPort.ToString();
+            MessageBox.Show(string.Format(ResourceText.PORT_MESSAGE, ushort.MinValue, ushort.MaxValue));
+            tcp_port_txt_box.Text = serverLib.ServerSettingsDataRow.TcpPort.ToString();
         }
     }
 
@@ -575,13 +572,13 @@ public sealed partial class MainForm : Form
     /// </summary>
     void HandleException(Exception e)
     {
-        bool isHandled = false;
+        bool rethrow = false;
 
         try
         {
-            isHandled = ExceptionPolicy.HandleException(e, ResourceText.ERROR_STRING_UNHANDLED_EXCEPTION);
+            rethrow = ExceptionPolicy.HandleException(e, ResourceText.ERROR_STRING_UNHANDLED_EXCEPTION);
         }
-        catch (Exception) { if (isHandled) throw; }
+        catch (Exception) { if (rethrow) throw; }
 
         Close();
     }
@@ -610,7 +607,7 @@ public sealed partial class MainForm : Form
         this.tab_control = new System.Windows.Forms.TabControl();
         this.service_tab = new System.Windows.Forms.TabPage();
         this.remoting_status = new System.Windows.Forms.Label();
-        this.label1 = new System.Windows.Forms.Label();
+        this.status_caption_lbl = new System.Windows.Forms.Label();
         this.broadcast_lbl = new System.Windows.Forms.Label();
         this.broadcast_txt_box = new System.Windows.Forms.TextBox();
         this.broadcast_btn = new System.Windows.Forms.Button();
@@ -618,7 +615,7 @@ public sealed partial class MainForm : Form
         this.restart_btn = new System.Windows.Forms.Button();
         this.stop_btn = new System.Windows.Forms.Button();
         this.application_tab = new System.Windows.Forms.TabPage();
-        this.server_running_lbl = new System.Windows.Forms.Label();
+        this.app_broadcast_lbl = new System.Windows.Forms.Label();
         this.app_broadcast_txt_box = new System.Windows.Forms.TextBox();
         this.app_broadcast_btn = new System.Windows.Forms.Button();
         this.restart_app_btn = new System.Windows.Forms.Button();
@@ -626,17 +623,17 @@ public sealed partial class MainForm : Form
         this.server_tab = new System.Windows.Forms.TabPage();
         this.uri_lbl = new System.Windows.Forms.Label();
         this.uri_txt_box = new System.Windows.Forms.TextBox();
-        this.uri_port_lbl = new System.Windows.Forms.Label();
-        this.uri_port_txt_box = new System.Windows.Forms.TextBox();
+        this.http_port_lbl = new System.Windows.Forms.Label();
+        this.http_port_txt_box = new System.Windows.Forms.TextBox();
         this.http_enabled_chk = new System.Windows.Forms.CheckBox();
         this.tcp_enabled_chk = new System.Windows.Forms.CheckBox();
         this.path_lbl = new System.Windows.Forms.Label();
         this.browse_btn = new System.Windows.Forms.Button();
         this.location_txt_box = new System.Windows.Forms.TextBox();
-        this.server_port_lbl = new System.Windows.Forms.Label();
-        this.server_port_txt_box = new System.Windows.Forms.TextBox();
+        this.tcp_port_lbl = new System.Windows.Forms.Label();
+        this.tcp_port_txt_box = new System.Windows.Forms.TextBox();
         this.security_tab = new System.Windows.Forms.TabPage();
-        this.label3 = new System.Windows.Forms.Label();
+        this.confirm_password_lbl = new System.Windows.Forms.Label();
         this.confirm_password_txt_box = new System.Windows.Forms.TextBox();
         this.password_txt_box = new System.Windows.Forms.TextBox();
         this.password_lbl = new System.Windows.Forms.Label();
@@ -690,7 +687,7 @@ public sealed partial class MainForm : Form
         // tabPage1
         // 
         this.service_tab.Controls.Add(this.remoting_status);
-        this.service_tab.Controls.Add(this.label1);
+        this.service_tab.Controls.Add(this.status_caption_lbl);
         this.service_tab.Controls.Add(this.broadcast_lbl);
         this.service_tab.Controls.Add(this.broadcast_txt_box);
         this.service_tab.Controls.Add(this.broadcast_btn);
@@ -717,12 +714,12 @@ public sealed partial class MainForm : Form
         // 
         // label3
         // 
-        this.label1.AutoSize = true;
-        this.label1.Location = new System.Drawing.Point(13, 26);
-        this.label1.Name = "label3";
-        this.label1.Size = new System.Drawing.Size(79, 13);
-        this.label1.TabIndex = 6;
-        this.label1.Text = "Server Status, Is :";
+        this.status_caption_lbl.AutoSize = true;
+        this.status_caption_lbl.Location = new System.Drawing.Point(13, 26);
+        this.status_caption_lbl.Name = "label3";
+        this.status_caption_lbl.Size = new System.Drawing.Size(79, 13);
+        this.status_caption_lbl.TabIndex = 6;
+        this.status_caption_lbl.Text = "Server Status, Is :";
         // 
         // label2
         // 
@@ -786,7 +783,7 @@ public sealed partial class MainForm : Form
         // 
         // tabPage3
         // 
-        this.application_tab.Controls.Add(this.server_running_lbl);
+        this.application_tab.Controls.Add(this.app_broadcast_lbl);
         this.application_tab.Controls.Add(this.app_broadcast_txt_box);
         this.application_tab.Controls.Add(this.app_broadcast_btn);
         this.application_tab.Controls.Add(this.restart_app_btn);
@@ -800,13 +797,13 @@ public sealed partial class MainForm : Form
         // 
         // label5
         // 
-        this.server_running_lbl.AutoSize = true;
-        this.server_running_lbl.Location = new System.Drawing.Point(12, 174);
-        this.server_running_lbl.Name = "label5";
-        this.server_running_lbl.Size = new System.Drawing.Size(96, 13);
-        this.server_running_lbl.TabIndex = 8;
-        this.server_running_lbl.Text = "Broadcast Network Packet";
-        this.server_running_lbl.Visible = false;
+        this.app_broadcast_lbl.AutoSize = true;
+        this.app_broadcast_lbl.Location = new System.Drawing.Point(12, 174);
+        this.app_broadcast_lbl.Name = "label5";
+        this.app_broadcast_lbl.Size = new System.Drawing.Size(96, 13);
+        this.app_broadcast_lbl.TabIndex = 8;
+        this.app_broadcast_lbl.Text = "Broadcast Network Packet";
+        this.app_broadcast_lbl.Visible = false;
         // 
         // textBox3
         // 
@@ -858,15 +855,15 @@ public sealed partial class MainForm : Form
         // 
         this.server_tab.Controls.Add(this.uri_lbl);
         this.server_tab.Controls.Add(this.uri_txt_box);
-        this.server_tab.Controls.Add(this.uri_port_lbl);
-        this.server_tab.Controls.Add(this.uri_port_txt_box);
+        this.server_tab.Controls.Add(this.http_port_lbl);
+        this.server_tab.Controls.Add(this.http_port_txt_box);
         this.server_tab.Controls.Add(this.tcp_enabled_chk);
         this.server_tab.Controls.Add(this.http_enabled_chk);
         this.server_tab.Controls.Add(this.path_lbl);
         this.server_tab.Controls.Add(this.browse_btn);
         this.server_tab.Controls.Add(this.location_txt_box);
-        this.server_tab.Controls.Add(this.server_port_lbl);
-        this.server_tab.Controls.Add(this.server_port_txt_box);
+        this.server_tab.Controls.Add(this.tcp_port_lbl);
+        this.server_tab.Controls.Add(this.tcp_port_txt_box);
         this.server_tab.Location = new System.Drawing.Point(4, 22);
         this.server_tab.Name = "tabPage2";
         this.server_tab.Padding = new System.Windows.Forms.Padding(3);
@@ -896,21 +893,21 @@ public sealed partial class MainForm : Form
         // 
         // label6
         // 
-        this.uri_port_lbl.AutoSize = true;
-        this.uri_port_lbl.Location = new System.Drawing.Point(159, 31);
-        this.uri_port_lbl.Name = "label6";
-        this.uri_port_lbl.Size = new System.Drawing.Size(58, 13);
-        this.uri_port_lbl.TabIndex = 8;
-        this.uri_port_lbl.Text = "HTTP Port:";
+        this.http_port_lbl.AutoSize = true;
+        this.http_port_lbl.Location = new System.Drawing.Point(159, 31);
+        this.http_port_lbl.Name = "label6";
+        this.http_port_lbl.Size = new System.Drawing.Size(58, 13);
+        this.http_port_lbl.TabIndex = 8;
+        this.http_port_lbl.Text = "HTTP Port:";
         // 
         // textBox4
         // 
-        this.uri_port_txt_box.Location = new System.Drawing.Point(223, 28);
-        this.uri_port_txt_box.MaxLength = 5;
-        this.uri_port_txt_box.Name = "textBox4";
-        this.uri_port_txt_box.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.uri_port_txt_box.Size = new System.Drawing.Size(68, 20);
-        this.uri_port_txt_box.TabIndex = 7;
+        this.http_port_txt_box.Location = new System.Drawing.Point(223, 28);
+        this.http_port_txt_box.MaxLength = 5;
+        this.http_port_txt_box.Name = "textBox4";
+        this.http_port_txt_box.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.http_port_txt_box.Size = new System.Drawing.Size(68, 20);
+        this.http_port_txt_box.TabIndex = 7;
         // 
         // checkBox2
         // 
@@ -966,27 +963,27 @@ public sealed partial class MainForm : Form
         // 
         // label1
         // 
-        this.server_port_lbl.AutoSize = true;
-        this.server_port_lbl.Location = new System.Drawing.Point(167, 57);
-        this.server_port_lbl.Name = "label1";
-        this.server_port_lbl.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.server_port_lbl.Size = new System.Drawing.Size(50, 13);
-        this.server_port_lbl.TabIndex = 1;
-        this.server_port_lbl.Text = "Remoting:";
-        this.server_port_lbl.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+        this.tcp_port_lbl.AutoSize = true;
+        this.tcp_port_lbl.Location = new System.Drawing.Point(167, 57);
+        this.tcp_port_lbl.Name = "label1";
+        this.tcp_port_lbl.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.tcp_port_lbl.Size = new System.Drawing.Size(50, 13);
+        this.tcp_port_lbl.TabIndex = 1;
+        this.tcp_port_lbl.Text = "Remoting:";
+        this.tcp_port_lbl.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
         // 
         // textBox1
         // 
-        this.server_port_txt_box.Location = new System.Drawing.Point(223, 54);
-        this.server_port_txt_box.MaxLength = 5;
-        this.server_port_txt_box.Name = "textBox1";
-        this.server_port_txt_box.RightToLeft = System.Windows.Forms.RightToLeft.No;
-        this.server_port_txt_box.Size = new System.Drawing.Size(68, 20);
-        this.server_port_txt_box.TabIndex = 0;
+        this.tcp_port_txt_box.Location = new System.Drawing.Point(223, 54);
+        this.tcp_port_txt_box.MaxLength = 5;
+        this.tcp_port_txt_box.Name = "textBox1";
+        this.tcp_port_txt_box.RightToLeft = System.Windows.Forms.RightToLeft.No;
+        this.tcp_port_txt_box.Size = new System.Drawing.Size(68, 20);
+        this.tcp_port_txt_box.TabIndex = 0;
         // 
         // tabPage4
         // 
-        this.security_tab.Controls.Add(this.label3);
+        this.security_tab.Controls.Add(this.confirm_password_lbl);
         this.security_tab.Controls.Add(this.confirm_password_txt_box);
         this.security_tab.Controls.Add(this.password_txt_box);
         this.security_tab.Controls.Add(this.password_lbl);
@@ -999,12 +996,12 @@ public sealed partial class MainForm : Form
         // 
         // label3
         // 
-        this.label3.AutoSize = true;
-        this.label3.Location = new System.Drawing.Point(3, 56);
-        this.label3.Name = "label3";
-        this.label3.Size = new System.Drawing.Size(93, 13);
-        this.label3.TabIndex = 3;
-        this.label3.Text = "Confirm Password:";
+        this.confirm_password_lbl.AutoSize = true;
+        this.confirm_password_lbl.Location = new System.Drawing.Point(3, 56);
+        this.confirm_password_lbl.Name = "label3";
+        this.confirm_password_lbl.Size = new System.Drawing.Size(93, 13);
+        this.confirm_password_lbl.TabIndex = 3;
+        this.confirm_password_lbl.Text = "Confirm Password:";
         // 
         // textBox3
         // 
