@@ -1,3 +1,3 @@
-// StringResources, MainForm2, LoginForm and ProjectEditorForm sit in ObdeTra.DBSignOff.Client;
+// StringResources, ScriptContentEditor, LoginForm and ProjectEditorForm sit in ObdeTra.DBSignOff.Client;
 // the client's global-namespace files use them without importing it.
 global using ObdeTra.DBSignOff.Client;

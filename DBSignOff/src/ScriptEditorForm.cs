@@ -22,7 +22,7 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
     private OpenFileDialog openScriptDialog;
     private TabControl scriptVersionsTabControl;
     private TabPage newVersionTabPage;
-    public MainForm2 ContentEditor;
+    public ScriptContentEditor ContentEditor;
     private CheckBox scriptDisabledCheckBox;
     private Int32 currentActiveVersionID;
     private bool addFirst;
@@ -60,7 +60,7 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
         this.scriptDisabledCheckBox = new CheckBox();
         this.scriptVersionsTabControl = new TabControl();
         this.newVersionTabPage = new TabPage();
-        this.ContentEditor = new MainForm2();
+        this.ContentEditor = new ScriptContentEditor();
         this.openScriptDialog = new OpenFileDialog();
         this.detailsSplitContainer.Panel1.SuspendLayout();
         this.detailsSplitContainer.Panel2.SuspendLayout();
@@ -317,7 +317,7 @@ public sealed class ScriptEditorForm : ScriptBrowserControl {
         this.scriptDescriptionTextBox.TextChanged += new EventHandler(OnFieldChanged);
         this.scriptDisabledCheckBox.CheckedChanged += new EventHandler(OnFieldChanged);
         this.ContentEditor.ContentBox.TextChanged += new EventHandler(OnFieldChanged);
-        this.ContentEditor.ImageButton.Click += new EventHandler(LoadScriptVersionButton_Click);
+        this.ContentEditor.LoadFileButton.Click += new EventHandler(LoadScriptVersionButton_Click);
     }
 
     private void deleteScriptButton_Click(Object sender, EventArgs e) {

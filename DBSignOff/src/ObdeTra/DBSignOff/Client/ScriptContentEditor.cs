@@ -6,18 +6,18 @@ namespace ObdeTra.DBSignOff
 	namespace Client
 	{
 		/// <summary>
-		/// Output panel: a multiline text box filling the area below a one-button toolstrip. The
-		/// button image uses black as its transparent colour.
+		/// Script text panel: a multiline text box filling the area below a one-button toolstrip, whose
+		/// button loads a file. The button image uses black as its transparent colour.
 		/// </summary>
-		public sealed class MainForm2 : System.Windows.Forms.UserControl
+		public sealed class ScriptContentEditor : System.Windows.Forms.UserControl
 		{
 			private System.ComponentModel.IContainer components;
 			private System.Windows.Forms.ToolStrip toolStrip;
 			public System.Windows.Forms.TextBox ContentBox;
 			private System.Windows.Forms.OpenFileDialog openFileDialog;
-			public System.Windows.Forms.ToolStripButton ImageButton;
+			public System.Windows.Forms.ToolStripButton LoadFileButton;
 
-			public MainForm2()
+			public ScriptContentEditor()
 			{
 				InitializeComponent();
 			}
@@ -36,12 +36,12 @@ namespace ObdeTra.DBSignOff
 				toolStrip = new System.Windows.Forms.ToolStrip();
 				ContentBox = new System.Windows.Forms.TextBox();
 				openFileDialog = new System.Windows.Forms.OpenFileDialog();
-				ImageButton = new System.Windows.Forms.ToolStripButton();
+				LoadFileButton = new System.Windows.Forms.ToolStripButton();
 				toolStrip.SuspendLayout();
 				SuspendLayout();
 				toolStrip.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
 				System.Windows.Forms.ToolStripItemCollection items = toolStrip.Items;
-				System.Windows.Forms.ToolStripItem[] itemArray = new System.Windows.Forms.ToolStripItem[] {ImageButton};
+				System.Windows.Forms.ToolStripItem[] itemArray = new System.Windows.Forms.ToolStripItem[] {LoadFileButton};
 				items.AddRange(itemArray);
 				toolStrip.Location = new System.Drawing.Point(0, 0);
 				toolStrip.Name = StringResources.GetString(-1782773790);
@@ -56,12 +56,12 @@ namespace ObdeTra.DBSignOff
 				ContentBox.Size = new System.Drawing.Size(470, 281);
 				ContentBox.TabIndex = 3;
 				openFileDialog.FileName = StringResources.GetString(-1782773671);
-				ImageButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-				ImageButton.Image = ImageResources.GetBitmap18();
-				ImageButton.ImageTransparentColor = System.Drawing.Color.Black;
-				ImageButton.Name = StringResources.GetString(-1782763860);
-				ImageButton.Size = new System.Drawing.Size(23, 22);
-				ImageButton.Text = StringResources.GetString(-1782763965);
+				LoadFileButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+				LoadFileButton.Image = ImageResources.GetBitmap18();
+				LoadFileButton.ImageTransparentColor = System.Drawing.Color.Black;
+				LoadFileButton.Name = StringResources.GetString(-1782763860);
+				LoadFileButton.Size = new System.Drawing.Size(23, 22);
+				LoadFileButton.Text = StringResources.GetString(-1782763965);
 				AutoScaleDimensions = new System.Drawing.SizeF(6.0f, 13.0f);
 				AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 				Controls.Add(ContentBox);
