@@ -3,12 +3,12 @@
 /// </summary>
 public enum NodeAction
 {
-    Properties,
-    ScriptView,
-    ScriptEdit,
-    Add,
-    VersionDetails,
-    VersionHistory,
-    Select,
+    AddChild,
+    InsertScriptBefore,
+    InsertScriptAfter,
+    Edit,
+    RunScripts,
+    RunHistory,
+    Refresh,
     Disconnect
 }

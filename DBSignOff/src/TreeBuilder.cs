@@ -468,14 +468,14 @@ public sealed class TreeBuilder
                     //should this node be shown
                     if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.OWNER))
                     {
-                        rmContext.Items.Add("New Project", null, frmParent.OnPropertiesClick);
+                        rmContext.Items.Add("New Project", null, frmParent.OnAddChildClick);
                     }
                 }
                 else if ((tnTree.Tag as PlaceHolderDS.FolderRow).Name == "Users")
                 {
                     if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.ADMIN))
                     {
-                        rmContext.Items.Add("New User", null, frmParent.OnPropertiesClick);
+                        rmContext.Items.Add("New User", null, frmParent.OnAddChildClick);
                     }
                 }
             }
@@ -485,13 +485,13 @@ public sealed class TreeBuilder
                 //should this node be shown
                 if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.MANAGE))
                 {
-                    rmContext.Items.Add("New Project Version", null, frmParent.OnPropertiesClick);
+                    rmContext.Items.Add("New Project Version", null, frmParent.OnAddChildClick);
                 }
 
                 //should this node be shown
                 if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.OWNER))
                 {
-                    rmContext.Items.Add("Rename Project", null, frmParent.OnAddClick);
+                    rmContext.Items.Add("Rename Project", null, frmParent.OnEditClick);
                 }
 
             }
@@ -500,12 +500,12 @@ public sealed class TreeBuilder
                 //should this node be shown
                 if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.EDIT))
                 {
-                    rmContext.Items.Add("New Script", null, frmParent.OnPropertiesClick);
+                    rmContext.Items.Add("New Script", null, frmParent.OnAddChildClick);
                 }
 
                 if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.MANAGE))
                 {
-                    rmContext.Items.Add("Rename Version", null, frmParent.OnAddClick);
+                    rmContext.Items.Add("Rename Version", null, frmParent.OnEditClick);
                 }
 
                 // The separator divides the edit actions from the version actions, which every
@@ -513,9 +513,9 @@ public sealed class TreeBuilder
                 rmContext.Items.Add("-");
 
                 rmContext.Items.Add("Make Active", null,
-                            frmParent.OnVersionDetailsClick);
+                            frmParent.OnRunScriptsClick);
 
-                rmContext.Items.Add("Run Scripts", null, frmParent.OnVersionHistoryClick);
+                rmContext.Items.Add("Run Scripts", null, frmParent.OnRunHistoryClick);
 
             }
             else if (tnTree.Tag is ScriptItemsDS.ScriptItemsRow)
@@ -523,17 +523,17 @@ public sealed class TreeBuilder
                 //should this node be shown
                 if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.EDIT))
                 {
-                    rmContext.Items.Add("Rename Script", null, frmParent.OnAddClick);
+                    rmContext.Items.Add("Rename Script", null, frmParent.OnEditClick);
                 }
 
                 if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.EDIT))
                 {
 
                     rmContext.Items.Add("Edit Script Code", null,
-                                frmParent.OnScriptViewClick);
+                                frmParent.OnInsertScriptBeforeClick);
 
                     rmContext.Items.Add("Delete Script Code", null,
-                                frmParent.OnScriptEditClick);
+                                frmParent.OnInsertScriptAfterClick);
                 }                
             }
             else if (tnTree.Tag is ScriptItemsDS.ScriptVersionsRow)
@@ -545,7 +545,7 @@ public sealed class TreeBuilder
                 //should this node be shown
                 if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.ADMIN))
                 {
-                    rmContext.Items.Add("Edit User", null, frmParent.OnAddClick);
+                    rmContext.Items.Add("Edit User", null, frmParent.OnEditClick);
                 }
             }
 
@@ -553,7 +553,7 @@ public sealed class TreeBuilder
             // Every node ends with a Properties item, whatever its type or the user's role.
             rmContext.Items.Add("-");
             rmContext.Items.Add("Properties", null,
-                frmParent.OnSelectClick);
+                frmParent.OnRefreshClick);
         }
 
         return rmContext;

@@ -301,46 +301,46 @@ public sealed partial class WarehouseBrowser : UserControl {
     /// The context menu stores the node it was opened for in its Tag. These handlers read that node
     /// back from the owning ToolStrip.
     /// </summary>
-    public void OnPropertiesClick(object sender, EventArgs e)
+    public void OnAddChildClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
 
-        TreefyUp(tn, NodeAction.Properties);
+        TreefyUp(tn, NodeAction.AddChild);
     }
 
-    public void OnScriptViewClick(object sender, EventArgs e)
+    public void OnInsertScriptBeforeClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.ScriptView);
+        TreefyUp(tn, NodeAction.InsertScriptBefore);
     }
 
-    public void OnScriptEditClick(object sender, EventArgs e)
+    public void OnInsertScriptAfterClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.ScriptEdit);
+        TreefyUp(tn, NodeAction.InsertScriptAfter);
     }
 
-    public void OnAddClick(object sender, EventArgs e)
+    public void OnEditClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.Add);
+        TreefyUp(tn, NodeAction.Edit);
     }
 
-    public void OnVersionDetailsClick(object sender, EventArgs e)
+    public void OnRunScriptsClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.VersionDetails);
+        TreefyUp(tn, NodeAction.RunScripts);
     }
 
-    public void OnVersionHistoryClick(object sender, EventArgs e)
+    public void OnRunHistoryClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.VersionHistory);
+        TreefyUp(tn, NodeAction.RunHistory);
     }
-    public void OnSelectClick(object sender, EventArgs e)
+    public void OnRefreshClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.Select);
+        TreefyUp(tn, NodeAction.Refresh);
     }
 
     public void OnDisconnectClick(object sender, EventArgs e)
@@ -360,7 +360,7 @@ public sealed partial class WarehouseBrowser : UserControl {
         TreeNode refreshTreeNode = null;
         DialogHost currentForm = null;
 
-        if (action==NodeAction.Properties)
+        if (action==NodeAction.AddChild)
         {
             if (currentTreeNode.Tag is PlaceHolderDS.FolderRow)
             {
@@ -378,7 +378,7 @@ public sealed partial class WarehouseBrowser : UserControl {
 
             refreshTreeNode = currentTreeNode;
         }
-        else if (action==NodeAction.Add)
+        else if (action==NodeAction.Edit)
         {
             if (currentTreeNode.Tag is ProjectsDS.ProjectsRow)
                 currentForm = new DialogHost(new ProjectEditorForm(_ClientViewFacade, currentTreeNode));
@@ -391,7 +391,7 @@ public sealed partial class WarehouseBrowser : UserControl {
 
             refreshTreeNode = currentTreeNode;
         }
-        else if (action == NodeAction.VersionDetails)
+        else if (action == NodeAction.RunScripts)
         {
             if (currentTreeNode.Tag is ProjectsDS.ProjectVersionsRow)
             {
@@ -404,7 +404,7 @@ public sealed partial class WarehouseBrowser : UserControl {
                 currentForm.FormBorderStyle = FormBorderStyle.Sizable;
             }
             refreshTreeNode = currentTreeNode;
-        } else if (action == NodeAction.VersionHistory) 
+        } else if (action == NodeAction.RunHistory) 
         {
             if (currentTreeNode.Tag is ProjectsDS.ProjectVersionsRow)
             {
@@ -416,17 +416,17 @@ public sealed partial class WarehouseBrowser : UserControl {
             }
             refreshTreeNode = currentTreeNode;
         }
-        else if (action == NodeAction.ScriptView)
+        else if (action == NodeAction.InsertScriptBefore)
         {
             if (currentTreeNode.Tag is ScriptItemsDS.ScriptItemsRow)
             {
                 currentForm = new DialogHost(new ScriptEditorForm(_ClientViewFacade, currentTreeNode, true, false));
             }
-            // Viewing or editing a script refreshes the parent node, so the script's siblings and
+            // Inserting a script refreshes the parent node, so the script's siblings and
             // the script itself are reloaded.
             refreshTreeNode = tnParent;
         }
-        else if (action == NodeAction.ScriptEdit)
+        else if (action == NodeAction.InsertScriptAfter)
         {
             if (currentTreeNode.Tag is ScriptItemsDS.ScriptItemsRow)
             {
@@ -435,7 +435,7 @@ public sealed partial class WarehouseBrowser : UserControl {
             refreshTreeNode = tnParent;
         }
 
-        else if (action == NodeAction.Select)
+        else if (action == NodeAction.Refresh)
         {
             refreshTreeNode = currentTreeNode;
         }
