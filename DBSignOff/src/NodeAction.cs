@@ -1,5 +1,5 @@
 /// <summary>
-/// What a tree menu item asks WarehouseBrowser.TreefyUp to do with the node it was opened for.
+/// What a tree menu item asks WarehouseBrowser.RunNodeAction to do with the node it was opened for.
 /// </summary>
 public enum NodeAction
 {

@@ -305,48 +305,48 @@ public sealed partial class WarehouseBrowser : UserControl {
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
 
-        TreefyUp(tn, NodeAction.AddChild);
+        RunNodeAction(tn, NodeAction.AddChild);
     }
 
     public void OnInsertScriptBeforeClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.InsertScriptBefore);
+        RunNodeAction(tn, NodeAction.InsertScriptBefore);
     }
 
     public void OnInsertScriptAfterClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.InsertScriptAfter);
+        RunNodeAction(tn, NodeAction.InsertScriptAfter);
     }
 
     public void OnEditClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.Edit);
+        RunNodeAction(tn, NodeAction.Edit);
     }
 
     public void OnRunScriptsClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.RunScripts);
+        RunNodeAction(tn, NodeAction.RunScripts);
     }
 
     public void OnRunHistoryClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.RunHistory);
+        RunNodeAction(tn, NodeAction.RunHistory);
     }
     public void OnRefreshClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.Refresh);
+        RunNodeAction(tn, NodeAction.Refresh);
     }
 
     public void OnDisconnectClick(object sender, EventArgs e)
     {
         TreeNode tn = ((((ToolStripItem)sender).Owner).Tag) as TreeNode;
-        TreefyUp(tn, NodeAction.Disconnect);
+        RunNodeAction(tn, NodeAction.Disconnect);
     }
     
     /// <summary>
@@ -354,7 +354,7 @@ public sealed partial class WarehouseBrowser : UserControl {
     /// dialog modally, and then reloads the affected node. If the combination of action and row
     /// type has no match, no dialog is shown, but the node is still refreshed.
     /// </summary>
-    private void TreefyUp(TreeNode currentTreeNode, NodeAction action)
+    private void RunNodeAction(TreeNode currentTreeNode, NodeAction action)
     {
         TreeNode tnParent = currentTreeNode.Parent;
         TreeNode refreshTreeNode = null;
