@@ -263,7 +263,7 @@ public sealed class TreeBuilder
 
 
 
-        (tnTree as WarehouseTreeNode).Depth = (int)tnTree.TreeView.Tag;
+        (tnTree as WarehouseTreeNode).Generation = (int)tnTree.TreeView.Tag;
         // Image keys are the full type name of the row, so the image list must use these names as
         // keys.
         tnTree.ImageKey = drData.GetType().ToString();
@@ -342,8 +342,8 @@ public sealed class TreeBuilder
     /// </summary>
     private Boolean GetReady(TreeNode tnParent, DataRow drData)
     {
-        //the node was loaded at the current tree depth, nothing to pull from the server
-        if ((tnParent as WarehouseTreeNode).Depth ==
+        //the node was loaded in the current tree generation, nothing to pull from the server
+        if ((tnParent as WarehouseTreeNode).Generation ==
             (int)tnParent.TreeView.Tag)
         {
             //server and client are in sync
@@ -426,7 +426,7 @@ public sealed class TreeBuilder
             tnParent.Tag = ucCurrent;
         }//else if (drData is UsersRow)
 
-        (tnParent as WarehouseTreeNode).Depth =
+        (tnParent as WarehouseTreeNode).Generation =
             (int)tnParent.TreeView.Tag;
 
         return true;
