@@ -38,14 +38,14 @@ public sealed class MainForm : Form, IConnectionProvider
     private ToolStripMenuItem fileMenuStripMenuItem;
     private ToolStripMenuItem settingsMenuStripMenuItem;
     private ToolStripMenuItem connectionSettingsMenuStripMenuItem;
-    private ToolStripMenuItem serverEventLogMenuStripMenuItem;
+    private ToolStripMenuItem serverConnectionMenuStripMenuItem;
     private ScriptWarehouseView scriptWarehouseView;
     private StatusStrip statusStrip;
     private SplitContainer splitContainer;
     public TabControl mainTabs;
-    private ToolStripMenuItem serverMessageToEventLogMenuStripMenuItem;
+    private ToolStripMenuItem changePasswordMenuStripMenuItem;
     private ToolStripMenuItem helpMenuStripMenuItem;
-    private ToolStripMenuItem messageServerConnectMenuStripMenuItem;
+    private ToolStripMenuItem aboutMenuStripMenuItem;
     private ToolStripMenuItem registrationMenuStripMenuItem;
 
     private void InitializeComponent()
@@ -55,11 +55,11 @@ public sealed class MainForm : Form, IConnectionProvider
         this.fileMenuStripMenuItem = new ToolStripMenuItem();
         this.settingsMenuStripMenuItem = new ToolStripMenuItem();
         this.connectionSettingsMenuStripMenuItem = new ToolStripMenuItem();
-        this.serverEventLogMenuStripMenuItem = new ToolStripMenuItem();
-        this.serverMessageToEventLogMenuStripMenuItem = new ToolStripMenuItem();
+        this.serverConnectionMenuStripMenuItem = new ToolStripMenuItem();
+        this.changePasswordMenuStripMenuItem = new ToolStripMenuItem();
         this.helpMenuStripMenuItem = new ToolStripMenuItem();
         this.registrationMenuStripMenuItem = new ToolStripMenuItem();
-        this.messageServerConnectMenuStripMenuItem = new ToolStripMenuItem();
+        this.aboutMenuStripMenuItem = new ToolStripMenuItem();
         this.statusStrip = new StatusStrip();
         this.splitContainer = new SplitContainer();
         this.acquireConnectionsControl = new WarehouseBrowser();
@@ -97,8 +97,8 @@ public sealed class MainForm : Form, IConnectionProvider
         // 
         this.settingsMenuStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
             this.connectionSettingsMenuStripMenuItem,
-            this.serverEventLogMenuStripMenuItem,
-            this.serverMessageToEventLogMenuStripMenuItem});
+            this.serverConnectionMenuStripMenuItem,
+            this.changePasswordMenuStripMenuItem});
         this.settingsMenuStripMenuItem.Name = StringResources.GetString(-1782768751);
         this.settingsMenuStripMenuItem.Size = new Size(48, 20);
         this.settingsMenuStripMenuItem.Text = StringResources.GetString(-1782768724);
@@ -110,24 +110,24 @@ public sealed class MainForm : Form, IConnectionProvider
         this.connectionSettingsMenuStripMenuItem.Text = StringResources.GetString(-1782768795);
         this.connectionSettingsMenuStripMenuItem.Click += new EventHandler(this.settingsForScriptExecution_Click);
         // 
-        // serverEventLogMenuStripMenuItem
+        // serverConnectionMenuStripMenuItem
         // 
-        this.serverEventLogMenuStripMenuItem.Name = StringResources.GetString(-1782768770);
-        this.serverEventLogMenuStripMenuItem.Size = new Size(192, 22);
-        this.serverEventLogMenuStripMenuItem.Text = StringResources.GetString(-1782768858);
-        this.serverEventLogMenuStripMenuItem.Click += new EventHandler((clickSender, clickEventArgs) =>
+        this.serverConnectionMenuStripMenuItem.Name = StringResources.GetString(-1782768770);
+        this.serverConnectionMenuStripMenuItem.Size = new Size(192, 22);
+        this.serverConnectionMenuStripMenuItem.Text = StringResources.GetString(-1782768858);
+        this.serverConnectionMenuStripMenuItem.Click += new EventHandler((clickSender, clickEventArgs) =>
         {
             DialogHost dialogHost = new DialogHost(new ConnectionSettingsForm2(SignOffServices));
             dialogHost.ShowDialog(this);
             dialogHost.Dispose();
         });
         // 
-        // serverMessageToEventLogMenuStripMenuItem
+        // changePasswordMenuStripMenuItem
         // 
-        this.serverMessageToEventLogMenuStripMenuItem.Name = StringResources.GetString(-1782768834);
-        this.serverMessageToEventLogMenuStripMenuItem.Size = new Size(192, 22);
-        this.serverMessageToEventLogMenuStripMenuItem.Text = StringResources.GetString(-1782768924);
-        this.serverMessageToEventLogMenuStripMenuItem.Click += new EventHandler((clickSender, clickEventArgs) =>
+        this.changePasswordMenuStripMenuItem.Name = StringResources.GetString(-1782768834);
+        this.changePasswordMenuStripMenuItem.Size = new Size(192, 22);
+        this.changePasswordMenuStripMenuItem.Text = StringResources.GetString(-1782768924);
+        this.changePasswordMenuStripMenuItem.Click += new EventHandler((clickSender, clickEventArgs) =>
         {
             DialogHost dialogHost = new DialogHost(new ChangePasswordForm(SignOffServices));
             dialogHost.ShowDialog(this);
@@ -138,7 +138,7 @@ public sealed class MainForm : Form, IConnectionProvider
         // 
         this.helpMenuStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
             this.registrationMenuStripMenuItem,
-            this.messageServerConnectMenuStripMenuItem});
+            this.aboutMenuStripMenuItem});
         this.helpMenuStripMenuItem.Name = StringResources.GetString(-1782768902);
         this.helpMenuStripMenuItem.Size = new Size(44, 20);
         this.helpMenuStripMenuItem.Text = StringResources.GetString(-1782769002);
@@ -154,11 +154,11 @@ public sealed class MainForm : Form, IConnectionProvider
             dialogHost.ShowDialog(this);
         });
         // 
-        // messageServerConnectMenuStripMenuItem
+        // aboutMenuStripMenuItem
         // 
-        this.messageServerConnectMenuStripMenuItem.Name = StringResources.GetString(-1782769085);
-        this.messageServerConnectMenuStripMenuItem.Size = new Size(116, 22);
-        this.messageServerConnectMenuStripMenuItem.Click += new EventHandler(this.helpAbout_Click);
+        this.aboutMenuStripMenuItem.Name = StringResources.GetString(-1782769085);
+        this.aboutMenuStripMenuItem.Size = new Size(116, 22);
+        this.aboutMenuStripMenuItem.Click += new EventHandler(this.helpAbout_Click);
         // 
         // statusStrip
         // 
@@ -279,18 +279,18 @@ public sealed class MainForm : Form, IConnectionProvider
 
         this.Text = StringResources.GetString(-1782769225);
 
-        messageServerConnectMenuStripMenuItem.Text = "Connect";
+        aboutMenuStripMenuItem.Text = "Connect";
         // Password change stays disabled until the browser raises its data-changed event.
-        serverMessageToEventLogMenuStripMenuItem.Enabled = false;
+        changePasswordMenuStripMenuItem.Enabled = false;
 
-        // When the browser reports a data change, the event-log item is disabled, the password
+        // When the browser reports a data change, the server item is disabled, the password
         // item is enabled and server messages are subscribed. The closed handler below restores
         // the two menu states.
         acquireConnectionsControl.AddDataChangedHandler(new EventHandler(connectServerToMessage));
         acquireConnectionsControl.AddClosedHandler(new EventHandler((closedSender, closedEventArgs) =>
         {
-            serverEventLogMenuStripMenuItem.Enabled = true;
-            serverMessageToEventLogMenuStripMenuItem.Enabled = false;
+            serverConnectionMenuStripMenuItem.Enabled = true;
+            changePasswordMenuStripMenuItem.Enabled = false;
         }));
 
         scriptWarehouseView.Visible = false;
@@ -315,8 +315,8 @@ public sealed class MainForm : Form, IConnectionProvider
 
     private void connectServerToMessage(object @sender, EventArgs eventArgs)
     {
-        serverEventLogMenuStripMenuItem.Enabled = false;
-        serverMessageToEventLogMenuStripMenuItem.Enabled = true;
+        serverConnectionMenuStripMenuItem.Enabled = false;
+        changePasswordMenuStripMenuItem.Enabled = true;
 
         SignOffServices.GetRemotingClient().ServerMessageReceived += new EventHandler(serverMessageNotice);
     }
@@ -404,11 +404,11 @@ public sealed class MainForm : Form, IConnectionProvider
     /// </summary>
     public bool Authorize()
     {
-        string scriptExecutionLogFileName;
+        string clientSettingsFileName;
 
         // The path returned here is the client settings file, which becomes the session's file
         // name and appears in the load-failure message.
-        if (!LoadClientSettings(out scriptExecutionLogFileName))
+        if (!LoadClientSettings(out clientSettingsFileName))
         {
             MessageBox.Show("No client settings file was found or created...session close", string.Empty,
                 MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -418,7 +418,7 @@ public sealed class MainForm : Form, IConnectionProvider
             return false;
         }
 
-        SignOffServices = new AppSession(scriptExecutionLogFileName);
+        SignOffServices = new AppSession(clientSettingsFileName);
 
         // Any one of the three conditions blocks use. Returning false without Application.Exit
         // keeps the form open with the browser and Settings menu disabled, while the Help menu,
@@ -459,7 +459,7 @@ public sealed class MainForm : Form, IConnectionProvider
         catch (Exception)
         {
             DialogResult dialogResult = MessageBox.Show(string.Format("Load failure with DBSignOff settings - Check format in file {0}. Would you like to retry the ADO.NET connection settings?",
-                scriptExecutionLogFileName), string.Empty, MessageBoxButtons.OKCancel);
+                clientSettingsFileName), string.Empty, MessageBoxButtons.OKCancel);
 
             // OK recreates the settings file, and a successful recreation lets Authorize return
             // true. Cancel or a second failure closes the application.
