@@ -356,9 +356,9 @@ public class ClientTests : IDisposable
         DataProxy proxy = server.Connect().RemoteDataProxy;
         int versionID = RemotingTests.AddProjectVersion(proxy);
         AppSession admin = SignIn(RemotingServer.ADMIN_USER_NAME, "admin");
-        admin.statusMessage = Path.Combine(folder, "ExecLog\\{0}-ExecStatus.xml");
+        admin.scriptExecutionLogPath = Path.Combine(folder, "ExecLog\\{0}-ExecStatus.xml");
         // a run of the version, which has no scripts yet
-        ScriptStatusDS log = new ScriptStatusDS(string.Format(admin.statusMessage, versionID), proxy.GetScriptItemsTable(versionID), proxy.GetActiveScriptVersionsTable(versionID));
+        ScriptStatusDS log = new ScriptStatusDS(string.Format(admin.scriptExecutionLogPath, versionID), proxy.GetScriptItemsTable(versionID), proxy.GetActiveScriptVersionsTable(versionID));
         log.LoadScriptStatusDataSet();
         log.AddNewBatchStatus("dev", out _);
         log.SaveScriptStatusDataSet();

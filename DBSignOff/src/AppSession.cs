@@ -15,12 +15,12 @@ public sealed class AppSession
 
     private string strClientconfigPath;
     private RemotingClient rcRemotingClient;
-    private RoleChecker tlsTreeLevelSet;
+    private RoleChecker accessRights;
     public TreeBuilder treeBuilder;
     public TreeView treeView;
-    public string statusMessage;
+    public string scriptExecutionLogPath;
     private RegistrationStatus rsRegStatus;
-    private ClientSettingsDataSet acfFiles;
+    private ClientSettingsDataSet clientSettings;
     #endregion Local Variables
     #region Public Functions
     public AppSession(
@@ -46,13 +46,13 @@ public sealed class AppSession
 
     public RoleChecker GetAccessRights()
     {
-        return this.tlsTreeLevelSet;
+        return this.accessRights;
     }//public RoleChecker GetAccessRights()
 
-    public void SetAccessRights(  RoleChecker tlsgsLogicSet )
+    public void SetAccessRights(  RoleChecker accessRights )
     {
-        this.tlsTreeLevelSet = tlsgsLogicSet;
-    }//public void SetAccessRights(  RoleChecker tlsgsLogicSet )
+        this.accessRights = accessRights;
+    }//public void SetAccessRights(  RoleChecker accessRights )
 
     /// <summary>
     /// The settings file is expected to hold exactly one server connection row. An empty table
@@ -60,12 +60,12 @@ public sealed class AppSession
     /// </summary>
     public ClientSettingsDataSet.ServerConnectionRow GetServerConnectionRow()
     {
-        return (this.acfFiles.GetServerConnectionTable().Rows[0] as ClientSettingsDataSet.ServerConnectionRow);
+        return (this.clientSettings.GetServerConnectionTable().Rows[0] as ClientSettingsDataSet.ServerConnectionRow);
     }//public ClientSettingsDataSet.ServerConnectionRow GetServerConnectionRow()
 
     public ClientSettingsDataSet.DbConnectionsDataTable GetConnectionTable()
     {
-        return this.acfFiles.GetDbConnectionsTable();
+        return this.clientSettings.GetDbConnectionsTable();
     }
     #endregion Local Properties
 
@@ -76,8 +76,8 @@ public sealed class AppSession
     /// </summary>
     public void LoadSettings()
     {
-        this.acfFiles = new ClientSettingsDataSet(); //new instance to avoid append problem
-        this.acfFiles.ReadXml(this.strClientconfigPath, XmlReadMode.Fragment);
+        this.clientSettings = new ClientSettingsDataSet(); //new instance to avoid append problem
+        this.clientSettings.ReadXml(this.strClientconfigPath, XmlReadMode.Fragment);
         //reload incase the file gets over written
 
         var strProtocol = this.GetServerConnectionRow().ConnProtocol;
@@ -99,7 +99,7 @@ public sealed class AppSession
 
     public void SaveSettings()
     {
-        this.acfFiles.WriteXml(this.strClientconfigPath);
+        this.clientSettings.WriteXml(this.strClientconfigPath);
     }//public void SaveSettings()
 
     /// <summary>
@@ -109,13 +109,13 @@ public sealed class AppSession
     public void ResetSettings()
     {
         //reload the settings file
-        this.acfFiles = new ClientSettingsDataSet(); //new instance to avoid append problem
-        this.acfFiles.ReadXml(this.strClientconfigPath, XmlReadMode.Fragment);
+        this.clientSettings = new ClientSettingsDataSet(); //new instance to avoid append problem
+        this.clientSettings.ReadXml(this.strClientconfigPath, XmlReadMode.Fragment);
         //remove all the rows
-        this.acfFiles.GetServerConnectionTable().Rows.Clear();
+        this.clientSettings.GetServerConnectionTable().Rows.Clear();
         // After clearing, exactly one default row is added, which keeps Rows[0] valid for
         // GetServerConnectionRow.
-        this.acfFiles.GetServerConnectionTable().AddServerConnectionRow(2,
+        this.clientSettings.GetServerConnectionTable().AddServerConnectionRow(2,
         11345, StringResources.GetString(-1782769949),
         StringResources.GetString(-1782769933), false);
         //save to file

@@ -299,7 +299,7 @@ public sealed class MainForm : Form, IConnectionProvider
         // on success, and the view stays hidden otherwise.
         if (Authorize())
         {
-            SignOffServices.statusMessage = LoadScriptExecutionLogFile();
+            SignOffServices.scriptExecutionLogPath = LoadScriptExecutionLogFile();
             acquireConnectionsControl.Attach(SignOffServices);
             scriptWarehouseView.BindSession(SignOffServices);
             scriptWarehouseView.Visible = true;

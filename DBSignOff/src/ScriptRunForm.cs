@@ -712,7 +712,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
     /// </summary>
     private void LoadStatusDataSet()
     {
-        string projCache = string.Format(session.statusMessage,
+        string projCache = string.Format(session.scriptExecutionLogPath,
             activeProjectVersionId);
         m_dsScriptStatus = new ScriptStatusDS(projCache, cachedScriptItems, cachedScriptVersions);
         m_dsScriptStatus.LoadScriptStatusDataSet();

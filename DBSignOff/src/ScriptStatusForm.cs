@@ -64,7 +64,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
 
     /// <summary>
     /// Both arguments must be set before Load runs. The Load handler casts the node's Tag to a
-    /// ProjectVersionsRow and reads the session's remoting client and statusMessage.
+    /// ProjectVersionsRow and reads the session's remoting client and scriptExecutionLogPath.
     /// </summary>
     public ScriptStatusForm(AppSession st, System.Windows.Forms.TreeNode n)
         : this()
@@ -428,7 +428,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
             _projectVersionID = (_selectedNode.Tag as ProjectsDS.ProjectVersionsRow).ProjectVersionID;
             dtScriptItems = this._statusInterface.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(_projectVersionID);
             dtScriptVersions = this._statusInterface.GetRemotingClient().RemoteDataProxy.GetActiveScriptVersionsTable(_projectVersionID);
-            string scriptVersionsLocalCache = string.Format(this._statusInterface.statusMessage, _projectVersionID);
+            string scriptVersionsLocalCache = string.Format(this._statusInterface.scriptExecutionLogPath, _projectVersionID);
             this._scriptStatus = new ScriptStatusDS(scriptVersionsLocalCache, dtScriptItems, dtScriptVersions);
             this._scriptStatus.LoadScriptStatusDataSet();
 
