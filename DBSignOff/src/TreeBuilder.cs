@@ -16,15 +16,15 @@ using ObdeTra.DBSignOff.Utilities;
 public sealed class TreeBuilder
 {
     #region Properties
-    private AppSession mfcMain;
+    private AppSession session;
     #endregion Properties
     #region Functions
     public TreeBuilder(
-        AppSession mfcMain
+        AppSession session
         )
     {
-        this.mfcMain = mfcMain;
-    }//public TreeBuilder(AppSession mfcMain)
+        this.session = session;
+    }//public TreeBuilder(AppSession session)
 
     #region Helper
     public void ClearTree(TreeView tvTreeView)
@@ -65,8 +65,8 @@ public sealed class TreeBuilder
         {
             //create the new node
             TreeNode tnNewNode = this.CreateTreeNode(tvTreeView,
-                this.CreateServerRow(this.mfcMain.GetRemotingClient().ServerName,
-                this.mfcMain.GetRemotingClient().ServiceName));
+                this.CreateServerRow(this.session.GetRemotingClient().ServerName,
+                this.session.GetRemotingClient().ServiceName));
 
 
             if (intDoSubDepth > 0)
@@ -83,14 +83,14 @@ public sealed class TreeBuilder
             if (tnExpandNode.Tag is PlaceHolderDS.ServerRow)
             {//root server node useful for cleaner display
                 //create the new node
-                TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                TreeNode tnProjects = this.CreateTreeNode(tnExpandNode,
                                             this.CreateFolderRow("Projects"));
                 if (intDoSubDepth > 0)
                 {
-                    this.PopulateTree(tvTreeView, tnPlan, intDoSubDepth);
+                    this.PopulateTree(tvTreeView, tnProjects, intDoSubDepth);
                 }
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanViewBasic(AccessLevel.ADMIN)){
+                if (this.session.GetAccessRights().CanViewBasic(AccessLevel.ADMIN)){
                     //create the new node
                     TreeNode tnUsers = this.CreateTreeNode(tnExpandNode,
                                                 this.CreateFolderRow("Users"));
@@ -108,15 +108,15 @@ public sealed class TreeBuilder
                 if ((tnExpandNode.Tag as PlaceHolderDS.FolderRow).Name == "Projects")
                 {
                     ProjectsDS.ProjectsDataTable pdCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetProjectsTable();
+                        this.session.GetRemotingClient().RemoteDataProxy.GetProjectsTable();
 
                     foreach (ProjectsDS.ProjectsRow prCurrent in pdCurrent)
                     {
-                        TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                        TreeNode tnChild = this.CreateTreeNode(tnExpandNode,
                                             prCurrent);
                         if (intDoSubDepth > 0)
                         {
-                            this.PopulateTree(tvTreeView, tnPlan, intDoSubDepth);
+                            this.PopulateTree(tvTreeView, tnChild, intDoSubDepth);
                         }
 
                     }//foreach (ProjectsRow prCurrent in pdCurrent)
@@ -124,7 +124,7 @@ public sealed class TreeBuilder
                 else if ((tnExpandNode.Tag as PlaceHolderDS.FolderRow).Name == "Users")
                 {
                     AuthenticationDS.UsersDataTable udCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetUsers();
+                        this.session.GetRemotingClient().RemoteDataProxy.GetUsers();
 
                     foreach (AuthenticationDS.UsersRow usrCurrent in udCurrent)
                     {
@@ -132,7 +132,7 @@ public sealed class TreeBuilder
                         if (usrCurrent.IsDeleted)
                             continue;
 
-                        TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                        TreeNode tnChild = this.CreateTreeNode(tnExpandNode,
                                             usrCurrent);
 
                     }//foreach (UsersRow usrCurrent in udCurrent)
@@ -143,26 +143,26 @@ public sealed class TreeBuilder
                 ProjectsDS.ProjectsRow prCurrent = (tnExpandNode.Tag as ProjectsDS.ProjectsRow);
 
                 //is this sync able
-                if (!this.GetReady(tnExpandNode, prCurrent))
+                if (!this.ResyncNode(tnExpandNode, prCurrent))
                 {
                     // The project no longer exists on the server, so the parent folder is rebuilt
                     // one level deep. That clears the parent's children and replaces the stale
                     // node, and it must return because tnExpandNode is no longer in the tree.
                     this.PopulateTree(tvTreeView, tnExpandNode.Parent, 1);
                     return;
-                }//if (this.GetReady(tnExpandNode, prCurrent))
+                }//if (this.ResyncNode(tnExpandNode, prCurrent))
 
 
                 ProjectsDS.ProjectVersionsDataTable pvdCurrent =
-                    this.mfcMain.GetRemotingClient().RemoteDataProxy.GetProjectVersionsTable(prCurrent.ProjectID);
+                    this.session.GetRemotingClient().RemoteDataProxy.GetProjectVersionsTable(prCurrent.ProjectID);
 
                 foreach (ProjectsDS.ProjectVersionsRow pvrCurrent in pvdCurrent)
                 {
-                    TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                    TreeNode tnChild = this.CreateTreeNode(tnExpandNode,
                                         pvrCurrent);
                     if (intDoSubDepth > 0)
                     {
-                        this.PopulateTree(tvTreeView, tnPlan, intDoSubDepth);
+                        this.PopulateTree(tvTreeView, tnChild, intDoSubDepth);
                     }
                 }//foreach (ProjectVersionsRow pvrCurrent in pvdCurrent)
             }
@@ -171,23 +171,23 @@ public sealed class TreeBuilder
                 ProjectsDS.ProjectVersionsRow pvrCurrent = (tnExpandNode.Tag as ProjectsDS.ProjectVersionsRow);
 
                 //is this sync able
-                if (!this.GetReady(tnExpandNode, pvrCurrent))
+                if (!this.ResyncNode(tnExpandNode, pvrCurrent))
                 {
                     this.PopulateTree(tvTreeView, tnExpandNode.Parent, 1);
                     return;
-                }//if (this.GetReady(tnExpandNode, pvrCurrent))
+                }//if (this.ResyncNode(tnExpandNode, pvrCurrent))
 
                 ScriptItemsDS.ScriptItemsDataTable ptdCurrent =
-                    this.mfcMain.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(pvrCurrent.ProjectVersionID);
+                    this.session.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(pvrCurrent.ProjectVersionID);
 
                 foreach (ScriptItemsDS.ScriptItemsRow ptrCurrent in ptdCurrent)
                 {
 
-                    TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                    TreeNode tnChild = this.CreateTreeNode(tnExpandNode,
                                         ptrCurrent);
                     // Scripts recurse regardless of the remaining depth. Script version nodes are
                     // therefore always loaded together with their scripts.
-                    this.PopulateTree(tvTreeView, tnPlan, intDoSubDepth);
+                    this.PopulateTree(tvTreeView, tnChild, intDoSubDepth);
                 }//foreach (ScriptItemsRow ptrCurrent in ptdCurrent)
             }//else if (tnExpandNode.Tag is ProjectVersionsRow)
             else if (tnExpandNode.Tag is ScriptItemsDS.ScriptItemsRow)
@@ -195,20 +195,20 @@ public sealed class TreeBuilder
                 ScriptItemsDS.ScriptItemsRow ptrCurrent = (tnExpandNode.Tag as ScriptItemsDS.ScriptItemsRow);
 
                 //can we find the document on the server
-                if (!this.GetReady(tnExpandNode, ptrCurrent))
+                if (!this.ResyncNode(tnExpandNode, ptrCurrent))
                 {
                     this.PopulateTree(tvTreeView, tnExpandNode.Parent, 1);
                     return;
                 }
 
                 ScriptItemsDS.ScriptVersionsDataTable pvdCurrent =
-                    this.mfcMain.GetRemotingClient().RemoteDataProxy.GetScriptVersionsTable(
+                    this.session.GetRemotingClient().RemoteDataProxy.GetScriptVersionsTable(
                        ptrCurrent.ProjectVersionID,
                     ptrCurrent.ScriptID);
 
                 foreach (ScriptItemsDS.ScriptVersionsRow pvrCurrent in pvdCurrent)
                 {
-                    TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                    TreeNode tnChild = this.CreateTreeNode(tnExpandNode,
                                         pvrCurrent);
                 }//foreach (ScriptVersionsRow pvrCurrent in pvdCurrent)
 
@@ -218,7 +218,7 @@ public sealed class TreeBuilder
                 AuthenticationDS.UsersRow usrCurrent = (tnExpandNode.Tag as AuthenticationDS.UsersRow);
 
                 //is this sync able
-                if (!this.GetReady(tnExpandNode, usrCurrent))
+                if (!this.ResyncNode(tnExpandNode, usrCurrent))
                 {
                     // User nodes have no children, so after a resync only a vanished user causes
                     // the parent to be rebuilt.
@@ -340,11 +340,11 @@ public sealed class TreeBuilder
     /// generation. It returns false when the row is gone. A node already stamped with the current
     /// generation is trusted without a server call.
     /// </summary>
-    private Boolean GetReady(TreeNode tnParent, DataRow drData)
+    private Boolean ResyncNode(TreeNode tnNode, DataRow drData)
     {
         //the node was loaded in the current tree generation, nothing to pull from the server
-        if ((tnParent as WarehouseTreeNode).Generation ==
-            (int)tnParent.TreeView.Tag)
+        if ((tnNode as WarehouseTreeNode).Generation ==
+            (int)tnNode.TreeView.Tag)
         {
             //server and client are in sync
             return true;
@@ -355,7 +355,7 @@ public sealed class TreeBuilder
         {
             //re-synchronize the data relations
             ProjectsDS.ProjectsDataTable pdCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetProjectsTable();
+                        this.session.GetRemotingClient().RemoteDataProxy.GetProjectsTable();
 
             ProjectsDS.ProjectsRow prCurrent = pdCurrent.FindByProjectID((drData as ProjectsDS.ProjectsRow).ProjectID);
 
@@ -366,15 +366,15 @@ public sealed class TreeBuilder
             {//reevaluate
                 // The node text and tag are replaced with the fresh row, so later reads see the
                 // server's current values.
-                tnParent.Text = tnParent.Name = prCurrent.ProjectName;
-                tnParent.Tag = prCurrent;
+                tnNode.Text = tnNode.Name = prCurrent.ProjectName;
+                tnNode.Tag = prCurrent;
             }
         }
         else if (drData is ProjectsDS.ProjectVersionsRow)
         {//re-synchronize the data relations
 
             ProjectsDS.ProjectVersionsDataTable pdCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetProjectVersionsTable(
+                        this.session.GetRemotingClient().RemoteDataProxy.GetProjectVersionsTable(
                         (drData as ProjectsDS.ProjectVersionsRow).ProjectID
                         );
 
@@ -385,14 +385,14 @@ public sealed class TreeBuilder
                 return false;
             }
             //reevaluate
-            tnParent.Text = tnParent.Name = pvrCurrent.VersionName;
-            tnParent.Tag = pvrCurrent;
+            tnNode.Text = tnNode.Name = pvrCurrent.VersionName;
+            tnNode.Tag = pvrCurrent;
         }//else if (drData is ProjectVersionsRow)
         else if (drData is ScriptItemsDS.ScriptItemsRow)
         {//re-synchronize the data relations
 
             ScriptItemsDS.ScriptItemsDataTable ptdCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(
+                        this.session.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(
                         (drData as ScriptItemsDS.ScriptItemsRow).ProjectVersionID
                         );
 
@@ -405,14 +405,14 @@ public sealed class TreeBuilder
             }
 
             //reevaluate
-            tnParent.Text = tnParent.Name = ptrCurrent.ScriptName;
-            tnParent.Tag = ptrCurrent;
+            tnNode.Text = tnNode.Name = ptrCurrent.ScriptName;
+            tnNode.Tag = ptrCurrent;
         }//else if (drData is ScriptItemsRow)
         else if (drData is AuthenticationDS.UsersRow)
         {//re-synchronize the data relations
 
             AuthenticationDS.UsersDataTable udCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetUsers();
+                        this.session.GetRemotingClient().RemoteDataProxy.GetUsers();
 
             AuthenticationDS.UsersRow ucCurrent = udCurrent.FindByUserID((drData as AuthenticationDS.UsersRow).UserID);
 
@@ -422,15 +422,15 @@ public sealed class TreeBuilder
             }
 
             //reevaluate
-            tnParent.Text = tnParent.Name = ucCurrent.UserName;
-            tnParent.Tag = ucCurrent;
+            tnNode.Text = tnNode.Name = ucCurrent.UserName;
+            tnNode.Tag = ucCurrent;
         }//else if (drData is UsersRow)
 
-        (tnParent as WarehouseTreeNode).Generation =
-            (int)tnParent.TreeView.Tag;
+        (tnNode as WarehouseTreeNode).Generation =
+            (int)tnNode.TreeView.Tag;
 
         return true;
-    }//private Boolean GetReady(TreeNode tnParent, DataRow drData)
+    }//private Boolean ResyncNode(TreeNode tnNode, DataRow drData)
 
     #region Context Menu
     /// <summary>
@@ -466,14 +466,14 @@ public sealed class TreeBuilder
                 if ((tnTree.Tag as PlaceHolderDS.FolderRow).Name == "Projects")
                 {
                     //should this node be shown
-                    if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.OWNER))
+                    if (this.session.GetAccessRights().CanAccess(AccessLevel.OWNER))
                     {
                         rmContext.Items.Add("New Project", null, frmParent.OnAddChildClick);
                     }
                 }
                 else if ((tnTree.Tag as PlaceHolderDS.FolderRow).Name == "Users")
                 {
-                    if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.ADMIN))
+                    if (this.session.GetAccessRights().CanAccess(AccessLevel.ADMIN))
                     {
                         rmContext.Items.Add("New User", null, frmParent.OnAddChildClick);
                     }
@@ -483,13 +483,13 @@ public sealed class TreeBuilder
             {
                 //add a project version
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.MANAGE))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.MANAGE))
                 {
                     rmContext.Items.Add("New Project Version", null, frmParent.OnAddChildClick);
                 }
 
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.OWNER))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.OWNER))
                 {
                     rmContext.Items.Add("Rename Project", null, frmParent.OnEditClick);
                 }
@@ -498,12 +498,12 @@ public sealed class TreeBuilder
             else if (tnTree.Tag is ProjectsDS.ProjectVersionsRow)
             {
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.EDIT))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.EDIT))
                 {
                     rmContext.Items.Add("New Script", null, frmParent.OnAddChildClick);
                 }
 
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.MANAGE))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.MANAGE))
                 {
                     rmContext.Items.Add("Rename Version", null, frmParent.OnEditClick);
                 }
@@ -521,12 +521,12 @@ public sealed class TreeBuilder
             else if (tnTree.Tag is ScriptItemsDS.ScriptItemsRow)
             {
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.EDIT))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.EDIT))
                 {
                     rmContext.Items.Add("Rename Script", null, frmParent.OnEditClick);
                 }
 
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.EDIT))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.EDIT))
                 {
 
                     rmContext.Items.Add("Edit Script Code", null,
@@ -543,7 +543,7 @@ public sealed class TreeBuilder
             else if (tnTree.Tag is AuthenticationDS.UsersRow)
             {
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.ADMIN))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.ADMIN))
                 {
                     rmContext.Items.Add("Edit User", null, frmParent.OnEditClick);
                 }
