@@ -45,9 +45,9 @@ public class ScriptBrowserControl : UserControl, IDisplayText
     /// </summary>
     protected Boolean ValidateNodeSelection(TreeNode tnSelected)
     {
-        Boolean bProjectVersionFlag = false;
-        Boolean bProjectFlag = false;
-        Boolean bScriptItemFlag = false;
+        Boolean bScriptMissing = false;
+        Boolean bVersionMissing = false;
+        Boolean bProjectMissing = false;
         Boolean bUsersFlag = false;
 
         // Reset first so the project step below can tell whether the project version step already
@@ -72,7 +72,7 @@ public class ScriptBrowserControl : UserControl, IDisplayText
                 if (currentScriptItem == null)//need to get the parent of the document version
                 {
                     tnSelected = tnSelected.Parent;//node to get the project version
-                    bProjectVersionFlag = true;//set flag that node....
+                    bScriptMissing = true;//set flag that node....
                     //should be active
                 }
                 else
@@ -85,7 +85,7 @@ public class ScriptBrowserControl : UserControl, IDisplayText
                     if (this.scriptVersions == null)//sanity check
                     {
                         tnSelected = tnSelected.Parent;//find the parent of the node for project version
-                        bProjectVersionFlag = true;
+                        bScriptMissing = true;
                     }
                 }
             }//else
@@ -93,7 +93,7 @@ public class ScriptBrowserControl : UserControl, IDisplayText
 
         // This is reached either because a script check failed and tnSelected now points at the
         // parent, or because a project version was selected directly.
-        if (bProjectVersionFlag ||
+        if (bScriptMissing ||
             tnSelected.Tag is ProjectsDS.ProjectVersionsRow)
         {
             //take the project id from the project version row before
@@ -107,11 +107,11 @@ public class ScriptBrowserControl : UserControl, IDisplayText
             this.projectVersion = this.projectVersions.FindByProjectVersionID((tnSelected.Tag as ProjectsDS.ProjectVersionsRow).ProjectVersionID);
             if (this.projectVersion == null)
             {//wrong node get project node
-                bProjectFlag = true;
+                bVersionMissing = true;
             }
         }
 
-        if (bProjectFlag ||
+        if (bVersionMissing ||
             tnSelected.Tag is ProjectsDS.ProjectsRow)
         {
             // A nonzero id means the project version step set it and the project list is
@@ -129,7 +129,7 @@ public class ScriptBrowserControl : UserControl, IDisplayText
             this.project = this.projects.FindByProjectID(this.projectId);
             if (this.project == null)//sanity
             {
-                bScriptItemFlag = true;
+                bProjectMissing = true;
             }
         }
 
@@ -144,7 +144,7 @@ public class ScriptBrowserControl : UserControl, IDisplayText
 
         // The checks below run from the top level down, so only one message appears even when
         // several levels are missing.
-        if (bScriptItemFlag)//no such project
+        if (bProjectMissing)//no such project
         {
             MessageBox.Show("The selected project cannnot be found.  Please restart the application",
                                     string.Empty,
@@ -155,7 +155,7 @@ public class ScriptBrowserControl : UserControl, IDisplayText
             return false;
         }
 
-        if (bProjectFlag)
+        if (bVersionMissing)
         {//neither the selected nor the parent exist
             MessageBox.Show("The user has removed the project version from the repository.\r\nPlease verify the repository connection and restart the application.",
                                     string.Empty,
@@ -164,9 +164,9 @@ public class ScriptBrowserControl : UserControl, IDisplayText
             this.ParentForm.Close();
 
             return false;
-        }//if (bProjectFlag)
+        }//if (bVersionMissing)
 
-        if (bProjectVersionFlag)
+        if (bScriptMissing)
         {//the script or its project version is gone
             MessageBox.Show(
                 "The selected document or project version has been removed.  Please restart the application",
