@@ -387,7 +387,7 @@ public class ClientTests : IDisposable
         typeof(client::WarehouseBrowser).GetField("ProjectExplorerTreeView", Private).SetValue(browser, tree);
 
         // a right-click on empty space has cleared the selection; then the refresh button
-        typeof(client::WarehouseBrowser).GetMethod("ProjectExplorerCommitToolStripButton_Clicked", Private).Invoke(browser, new object[] { null, EventArgs.Empty });
+        typeof(client::WarehouseBrowser).GetMethod("ProjectExplorerRefreshToolStripButton_Clicked", Private).Invoke(browser, new object[] { null, EventArgs.Empty });
         Assert.Equal(new[] { "DBSignOff -> localhost" }, Texts(tree.Nodes));
     }
 }

@@ -16,13 +16,13 @@ public sealed partial class WarehouseBrowser : UserControl {
     ToolStrip ProjectExplorerToolStrip;
     ToolStripButton ProjectExplorerAddConnectionToolStripButton;
     ToolStripButton ProjectExplorerCloseConnectionToolStripButton;
-    ToolStripButton ProjectExplorerCommitToolStripButton;
+    ToolStripButton ProjectExplorerRefreshToolStripButton;
     DialogHost _ConnectionForm;
     AppSession _ClientViewFacade;
 
     //Events
-    EventHandler _AddServerClickedHandler;
-    EventHandler _RemoveServerClickedHandler;
+    EventHandler _DataChangedHandler;
+    EventHandler _ClosedHandler;
 
     public WarehouseBrowser() {
         InitializeComponent();
@@ -40,7 +40,7 @@ public sealed partial class WarehouseBrowser : UserControl {
         this.ProjectExplorerToolStrip = new System.Windows.Forms.ToolStrip();
         this.ProjectExplorerAddConnectionToolStripButton = new System.Windows.Forms.ToolStripButton();
         this.ProjectExplorerCloseConnectionToolStripButton = new System.Windows.Forms.ToolStripButton();
-        this.ProjectExplorerCommitToolStripButton = new System.Windows.Forms.ToolStripButton();
+        this.ProjectExplorerRefreshToolStripButton = new System.Windows.Forms.ToolStripButton();
         this.ProjectExplorerToolStrip.SuspendLayout();
         this.SuspendLayout();
         // 
@@ -65,7 +65,7 @@ public sealed partial class WarehouseBrowser : UserControl {
         this.ProjectExplorerToolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
         this.ProjectExplorerAddConnectionToolStripButton,
         this.ProjectExplorerCloseConnectionToolStripButton,
-        this.ProjectExplorerCommitToolStripButton});
+        this.ProjectExplorerRefreshToolStripButton});
         this.ProjectExplorerToolStrip.Location = new System.Drawing.Point(0, 0);
         this.ProjectExplorerToolStrip.Name = "ProjectExplorerToolStrip";
         this.ProjectExplorerToolStrip.Size = new System.Drawing.Size(221, 25);
@@ -92,15 +92,15 @@ public sealed partial class WarehouseBrowser : UserControl {
         this.ProjectExplorerCloseConnectionToolStripButton.Text = "toolStripButton2";
         this.ProjectExplorerCloseConnectionToolStripButton.Click += new System.EventHandler(this.ProjectExplorerCloseConnectionToolStripButton_Clicked);
         // 
-        // ProjectExplorerCommitToolStripButton
+        // ProjectExplorerRefreshToolStripButton
         // 
-        this.ProjectExplorerCommitToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-        this.ProjectExplorerCommitToolStripButton.Image = ImageResources.GetBitmap27();
-        this.ProjectExplorerCommitToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
-        this.ProjectExplorerCommitToolStripButton.Name = "ProjectExplorerCommitToolStripButton";
-        this.ProjectExplorerCommitToolStripButton.Size = new System.Drawing.Size(23, 22);
-        this.ProjectExplorerCommitToolStripButton.Text = "toolStripButton1";
-        this.ProjectExplorerCommitToolStripButton.Click += new System.EventHandler(this.ProjectExplorerCommitToolStripButton_Clicked);
+        this.ProjectExplorerRefreshToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+        this.ProjectExplorerRefreshToolStripButton.Image = ImageResources.GetBitmap27();
+        this.ProjectExplorerRefreshToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+        this.ProjectExplorerRefreshToolStripButton.Name = "ProjectExplorerRefreshToolStripButton";
+        this.ProjectExplorerRefreshToolStripButton.Size = new System.Drawing.Size(23, 22);
+        this.ProjectExplorerRefreshToolStripButton.Text = "toolStripButton1";
+        this.ProjectExplorerRefreshToolStripButton.Click += new System.EventHandler(this.ProjectExplorerRefreshToolStripButton_Clicked);
         // 
         // WarehouseBrowser
         // 
@@ -122,23 +122,23 @@ public sealed partial class WarehouseBrowser : UserControl {
     public void AddDataChangedHandler(EventHandler eventHandler)
     {
         // These handlers are attached to the delegate that runs after a successful sign-in.
-        _AddServerClickedHandler += eventHandler;
+        _DataChangedHandler += eventHandler;
     }
     [MethodImpl(MethodImplOptions.Synchronized)]
     public void RemoveDataChangedHandler(EventHandler eventHandler)
     {
-        _AddServerClickedHandler -= eventHandler;
+        _DataChangedHandler -= eventHandler;
     }
     [MethodImpl(MethodImplOptions.Synchronized)]
     public void AddClosedHandler(EventHandler eventHandler)
     {
         // These handlers are attached to the delegate that runs after the connection is closed.
-        _RemoveServerClickedHandler += eventHandler;
+        _ClosedHandler += eventHandler;
     }
     [MethodImpl(MethodImplOptions.Synchronized)]
     public void RemoveClosedHandler(EventHandler eventHandler)
     {
-        _RemoveServerClickedHandler -= eventHandler;
+        _ClosedHandler -= eventHandler;
     }
     //
 
@@ -159,7 +159,7 @@ public sealed partial class WarehouseBrowser : UserControl {
         SetExplorerEnabled(false);
     }
 
-    public void OnRefreshRequested(object sender, System.EventArgs e) {
+    public void OnSaveSettingsRequested(object sender, System.EventArgs e) {
         _ClientViewFacade.SaveSettings();
     }
     /// <summary>
@@ -185,20 +185,20 @@ public sealed partial class WarehouseBrowser : UserControl {
         string errorMessage = string.Empty;
 
         //Always show the server/folder structure.
-        int intTreeViewState = 1;
+        int intTreeDepth = 1;
         try
         {
-            // A full rebuild clears every node and starts a fresh TreeBuilder, and it passes state
+            // A full rebuild clears every node and starts a fresh TreeBuilder, and it passes depth
             // 2 instead of 1 to PopulateTree.
             if (parentNode == null)
             {
                 ProjectExplorerTreeView.Nodes.Clear();
                 _ClientViewFacade.treeBuilder = new TreeBuilder(_ClientViewFacade);
-                intTreeViewState = 2;
+                intTreeDepth = 2;
             }
 
             //This call will eventually fail if the connection is not open.
-            _ClientViewFacade.treeBuilder.PopulateTree(treeViewControl,parentNode,intTreeViewState);
+            _ClientViewFacade.treeBuilder.PopulateTree(treeViewControl,parentNode,intTreeDepth);
 
             //Always select the first node by default.
             if (parentNode == null)
@@ -250,11 +250,11 @@ public sealed partial class WarehouseBrowser : UserControl {
         // A new dialog is created for every sign-in. The tree is built only when the dialog
         // returns OK.
         _ConnectionForm = new DialogHost(new LoginForm(_ClientViewFacade));
-        DialogResult DialogResult = _ConnectionForm.ShowDialog(this.ParentForm);
+        DialogResult dialogResult = _ConnectionForm.ShowDialog(this.ParentForm);
         _ConnectionForm.Dispose();
 
         //Only if the server connection was successfully added.
-        if (DialogResult == DialogResult.OK) {
+        if (dialogResult == DialogResult.OK) {
             //We have to redefine the entire tree view to protect against dummy/dead nodes.
             ExpandTreeView(ProjectExplorerTreeView,null);
             // A tree that failed to load has already closed the connection and told the listeners.
@@ -262,7 +262,7 @@ public sealed partial class WarehouseBrowser : UserControl {
                 return;
             SetExplorerEnabled(true);
             //Register with parent form that a server connection was added.
-            _AddServerClickedHandler.Invoke(this, null);
+            _DataChangedHandler.Invoke(this, null);
         }
     }
 
@@ -270,7 +270,7 @@ public sealed partial class WarehouseBrowser : UserControl {
         DeleteConnection();
     }
 
-    private void ProjectExplorerCommitToolStripButton_Clicked(object sender, EventArgs e) {
+    private void ProjectExplorerRefreshToolStripButton_Clicked(object sender, EventArgs e) {
         // A right-click on empty space leaves no node selected, and then there is nothing to refresh.
         if (ProjectExplorerTreeView.SelectedNode != null)
             RefreshNode(ProjectExplorerTreeView.SelectedNode);
@@ -282,8 +282,8 @@ public sealed partial class WarehouseBrowser : UserControl {
     /// </summary>
     private void ProjectExplorerTreeView_MouseDown(object sender, MouseEventArgs e) {
         if (e.Button == MouseButtons.Right) {
-            TreeNode ptnv = ProjectExplorerTreeView.GetNodeAt(e.X, e.Y);
-            ProjectExplorerTreeView.SelectedNode = ptnv;
+            TreeNode clickedNode = ProjectExplorerTreeView.GetNodeAt(e.X, e.Y);
+            ProjectExplorerTreeView.SelectedNode = clickedNode;
         }
     }
 
@@ -485,7 +485,7 @@ public sealed partial class WarehouseBrowser : UserControl {
 
         SetExplorerEnabled(false);
 
-        _RemoveServerClickedHandler.Invoke(this, null);
+        _ClosedHandler.Invoke(this, null);
     }
 
     /// <summary>
@@ -512,7 +512,7 @@ public sealed partial class WarehouseBrowser : UserControl {
     {
         ProjectExplorerAddConnectionToolStripButton.Enabled = !isEnabled;
         ProjectExplorerCloseConnectionToolStripButton.Enabled = isEnabled;
-        ProjectExplorerCommitToolStripButton.Enabled = isEnabled;
+        ProjectExplorerRefreshToolStripButton.Enabled = isEnabled;
     }
 
 }
