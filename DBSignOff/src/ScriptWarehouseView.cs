@@ -10,7 +10,7 @@ using ObdeTra.DBSignOff.RemotingLibrary;
 using ObdeTra.DBSignOff.Forms;
 
 public sealed class ScriptWarehouseView : UserControl {
-	private AppSession systemSettings;
+	private AppSession session;
 	private Dictionary<string, Icon> iconsDictionary = new Dictionary<string, Icon>();
 
 	public ScriptWarehouseView() {
@@ -21,11 +21,11 @@ public sealed class ScriptWarehouseView : UserControl {
 	/// Hooks the panel to the session's tree and remote channel. When the channel closes, the panel
 	/// is cleared.
 	/// </summary>
-	public void BindSession(AppSession systemSettings) {
-		this.systemSettings = systemSettings;
+	public void BindSession(AppSession session) {
+		this.session = session;
 
-		systemSettings.treeView.AfterSelect += OnAfterSelect;
-		systemSettings.GetRemotingClient().ChannelClosed += delegate(object sender, EventArgs ev) { UpdateDetail(null); };
+		session.treeView.AfterSelect += OnAfterSelect;
+		session.GetRemotingClient().ChannelClosed += delegate(object sender, EventArgs ev) { UpdateDetail(null); };
 		gridView.SelectionChanged += OnSelectionChanged;
 		// A right click selects the row under the pointer, so its context menu and the move
 		// buttons act on the row that was clicked.
@@ -84,7 +84,7 @@ public sealed class ScriptWarehouseView : UserControl {
 	}
 			
 	private void OnAfterSelect(object sender, TreeViewEventArgs tvea) {
-		UpdateDetail(systemSettings.treeView.SelectedNode);
+		UpdateDetail(session.treeView.SelectedNode);
 	}
 
 	/// <summary>
@@ -323,13 +323,13 @@ public sealed class ScriptWarehouseView : UserControl {
 		grid.Columns.Add(newCol);
 
 
-		ScriptItemsDS.ScriptSignOffsDataTable scriptsignoffs = this.systemSettings.GetRemotingClient().RemoteDataProxy.GetScriptSignOffsTable((treeNode.Tag as ProjectsDS.ProjectVersionsRow).ProjectVersionID);
+		ScriptItemsDS.ScriptSignOffsDataTable scriptsignoffs = this.session.GetRemotingClient().RemoteDataProxy.GetScriptSignOffsTable((treeNode.Tag as ProjectsDS.ProjectVersionsRow).ProjectVersionID);
 
 		ScriptExecStatus signoutstatus = ScriptExecStatus.Inactive;
 		int currRunCode = 0;
 		int currSignOffCode = 0;
-		int scriptRunOrder = 0;
-		int versionRunOrder = 0;
+		int signedOffVersionNum = 0;
+		int activeVersionNum = 0;
 		Bitmap execImage, signoutImage;
 		string signoutToolTip, executionToolTip;
 		int newRow;
@@ -343,34 +343,34 @@ public sealed class ScriptWarehouseView : UserControl {
 		foreach (TreeNode node in treeNode.Nodes) {
 			ScriptItemsDS.ScriptItemsRow scriptRow = node.Tag as ScriptItemsDS.ScriptItemsRow;
 			ScriptItemsDS.ScriptSignOffsRow rowForScript = scriptsignoffs.FindByScriptID(scriptRow.ScriptID);
-			versionRunOrder = 0;
-			scriptRunOrder = 0;
+			activeVersionNum = 0;
+			signedOffVersionNum = 0;
 			signoutModifier = string.Empty;
 			signoutModDate = string.Empty;
 			signoutDateString = string.Empty;
-			// versionRunOrder comes from the active version. scriptRunOrder is set only when a
+			// activeVersionNum comes from the active version. signedOffVersionNum is set only when a
 			// sign-off beyond UnSigned exists for that exact version. signoutDateString ends up
 			// holding the date of the last child version visited.
 			foreach(TreeNode node2 in node.Nodes){
 				ScriptItemsDS.ScriptVersionsRow vrow = node2.Tag as ScriptItemsDS.ScriptVersionsRow;
 				signoutDateString = vrow.VersionDate.ToString();
 				if (vrow.ScriptVersionID == scriptRow.ActiveVersionID) {
-					versionRunOrder = vrow.VersionNum;
+					activeVersionNum = vrow.VersionNum;
 					signoutModifier = vrow.CreatedBy;
 					signoutModDate = vrow.VersionDate.ToString();
 				}
 				if (rowForScript != null && rowForScript.SignOffState > (int)ScriptExecStatus.UnSigned && vrow.ScriptVersionID == rowForScript.ScriptVersionID) {
-					scriptRunOrder = vrow.VersionNum;
+					signedOffVersionNum = vrow.VersionNum;
 				}
 			}
 			if (rowForScript != null) {
 				// For a signed-off script, StatusProxy compares the current run order and active
 				// version with the ones recorded at sign-off.
-				StatusProxy.GetStatusImages(scriptRow.ScriptID, EnumConverter.Int32ToEnum<ScriptExecStatus>(rowForScript.SignOffState), ref signoutstatus, scriptRow.RunOrder, rowForScript.RunOrder, scriptRow.ActiveVersionID, rowForScript.ScriptVersionID, versionRunOrder, (rowForScript.SignOffState > (int)ScriptExecStatus.UnSigned ? scriptRunOrder : 0), ref currRunCode, ref currSignOffCode, out signoutImage, out execImage, out executionToolTip, out signoutToolTip);
+				StatusProxy.GetStatusImages(scriptRow.ScriptID, EnumConverter.Int32ToEnum<ScriptExecStatus>(rowForScript.SignOffState), ref signoutstatus, scriptRow.RunOrder, rowForScript.RunOrder, scriptRow.ActiveVersionID, rowForScript.ScriptVersionID, activeVersionNum, (rowForScript.SignOffState > (int)ScriptExecStatus.UnSigned ? signedOffVersionNum : 0), ref currRunCode, ref currSignOffCode, out signoutImage, out execImage, out executionToolTip, out signoutToolTip);
 			} else {
 				// With no sign-off row, the script's own run order and active version are passed
 				// on both sides, so they are compared with themselves and the state is UnSigned.
-				StatusProxy.GetStatusImages(scriptRow.ScriptID, ScriptExecStatus.UnSigned, ref signoutstatus, scriptRow.RunOrder, scriptRow.RunOrder, scriptRow.ActiveVersionID, scriptRow.ActiveVersionID, versionRunOrder, 0, ref currRunCode, ref currSignOffCode, out signoutImage, out execImage, out executionToolTip, out signoutToolTip);
+				StatusProxy.GetStatusImages(scriptRow.ScriptID, ScriptExecStatus.UnSigned, ref signoutstatus, scriptRow.RunOrder, scriptRow.RunOrder, scriptRow.ActiveVersionID, scriptRow.ActiveVersionID, activeVersionNum, 0, ref currRunCode, ref currSignOffCode, out signoutImage, out execImage, out executionToolTip, out signoutToolTip);
 			}
 			// The eleven values must follow the order of the eleven columns added above. Adding,
 			// removing or moving a column means changing this argument list to match.
@@ -436,14 +436,14 @@ public sealed class ScriptWarehouseView : UserControl {
 	}
 
 	private void AddToPending(object sender, EventArgs ev) {
-		if (systemSettings.treeView.SelectedNode != null) {
-			systemSettings.treeView.SelectedNode.Nodes.Add(StringResources.GetString(-1782767503));
-			UpdateDetail(systemSettings.treeView.SelectedNode);
+		if (session.treeView.SelectedNode != null) {
+			session.treeView.SelectedNode.Nodes.Add(StringResources.GetString(-1782767503));
+			UpdateDetail(session.treeView.SelectedNode);
 		}
 	}
 
 	private void ExecuteSelectedNode(object sender, EventArgs ev) {
-		PlaceHolderDS.ServerRow serverRow = systemSettings.treeView.SelectedNode.Tag as PlaceHolderDS.ServerRow;
+		PlaceHolderDS.ServerRow serverRow = session.treeView.SelectedNode.Tag as PlaceHolderDS.ServerRow;
 	}
 
 	private void UpButton_Click(object sender, EventArgs e) {
@@ -474,7 +474,7 @@ public sealed class ScriptWarehouseView : UserControl {
 		// sent, along with the version id.
 		ScriptItemsDS.ScriptItemsDataTable changed = (currRow.Table.GetChanges() as ScriptItemsDS.ScriptItemsDataTable);
 		try {
-			systemSettings.GetRemotingClient().RemoteDataProxy.SaveScriptDataChanges(changed, verid);
+			session.GetRemotingClient().RemoteDataProxy.SaveScriptDataChanges(changed, verid);
 			(currNode.Parent as WarehouseTreeNode).ChildrenLoaded = false; // reload the version node
 			// Clearing the selection first makes AfterSelect fire even when the parent is already
 			// selected, so UpdateDetail rebuilds the grid from the reloaded nodes.
