@@ -232,7 +232,7 @@ public sealed class AboutForm : ScriptBrowserControl
 		// 
 		// pb_Logo
 		// 
-		pb_Logo.Image = ImageResources.GetBitmap21();
+		pb_Logo.Image = ImageResources.GetLogoBitmap();
 		pb_Logo.Location = new Point(82, 12);
 		pb_Logo.Name = StringResources.GetString(-1782770538);
 		pb_Logo.Size = new Size(134, 50);
@@ -241,7 +241,7 @@ public sealed class AboutForm : ScriptBrowserControl
 		// 
 		// pb_Icon
 		// 
-		pb_Icon.Image = ImageResources.GetBitmap07();
+		pb_Icon.Image = ImageResources.GetAboutIconBitmap();
 		pb_Icon.Location = new Point(37, 76);
 		pb_Icon.Name = StringResources.GetString(-1782770520);
 		pb_Icon.Size = new Size(70, 70);

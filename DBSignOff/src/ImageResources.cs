@@ -34,7 +34,7 @@ internal sealed class ImageResources
 		resourceCulture = culture;
 	}
 
-	internal static Icon GetIcon01()
+	internal static Icon GetCancelledIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782767932), resourceCulture);
 	}
@@ -44,7 +44,7 @@ internal sealed class ImageResources
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782767914), resourceCulture);
 	}
 
-	internal static Icon GetIcon03()
+	internal static Icon GetNoSelectionIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782767893), resourceCulture);
 	}
@@ -54,17 +54,17 @@ internal sealed class ImageResources
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768000), resourceCulture);
 	}
 
-	internal static Bitmap GetBitmap05()
+	internal static Bitmap GetCloseConnectionBitmap()
 	{
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782767976), resourceCulture);
 	}
 
-	internal static Bitmap GetBitmap06()
+	internal static Bitmap GetMoveDownBitmap()
 	{
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782767949), resourceCulture);
 	}
 
-	internal static Bitmap GetBitmap07()
+	internal static Bitmap GetAboutIconBitmap()
 	{
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768060), resourceCulture);
 	}
@@ -89,7 +89,7 @@ internal sealed class ImageResources
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768121), resourceCulture);
 	}
 
-	internal static Icon GetIcon12()
+	internal static Icon GetWarningsIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768101), resourceCulture);
 	}
@@ -99,12 +99,12 @@ internal sealed class ImageResources
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768085), resourceCulture);
 	}
 
-	internal static Icon GetIcon14()
+	internal static Icon GetNothingToRunIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768069), resourceCulture);
 	}
 
-	internal static Icon GetIcon15()
+	internal static Icon GetSuccessIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768180), resourceCulture);
 	}
@@ -114,27 +114,27 @@ internal sealed class ImageResources
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768154), resourceCulture);
 	}
 
-	internal static Icon GetIcon17()
+	internal static Icon GetFolderIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768256), resourceCulture);
 	}
 
-	internal static Bitmap GetBitmap18()
+	internal static Bitmap GetLoadFileBitmap()
 	{
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768237), resourceCulture);
 	}
 
-	internal static Icon GetIcon19()
+	internal static Icon GetReadyIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768217), resourceCulture);
 	}
 
-	internal static Bitmap GetBitmap20()
+	internal static Bitmap GetRunningBitmap()
 	{
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768204), resourceCulture);
 	}
 
-	internal static Bitmap GetBitmap21()
+	internal static Bitmap GetLogoBitmap()
 	{
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768313), resourceCulture);
 	}
@@ -144,17 +144,17 @@ internal sealed class ImageResources
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768299), resourceCulture);
 	}
 
-	internal static Bitmap GetBitmap23()
+	internal static Bitmap GetEditBitmap()
 	{
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768283), resourceCulture);
 	}
 
-	internal static Icon GetIcon24()
+	internal static Icon GetProjectIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768269), resourceCulture);
 	}
 
-	internal static Icon GetIcon25()
+	internal static Icon GetProjectVersionIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768379), resourceCulture);
 	}
@@ -164,7 +164,7 @@ internal sealed class ImageResources
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768356), resourceCulture);
 	}
 
-	internal static Bitmap GetBitmap27()
+	internal static Bitmap GetRefreshBitmap()
 	{
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782773915), resourceCulture);
 	}
@@ -184,17 +184,17 @@ internal sealed class ImageResources
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768424), resourceCulture);
 	}
 
-	internal static Icon GetIcon31()
+	internal static Icon GetScriptIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768408), resourceCulture);
 	}
 
-	internal static Icon GetIcon32()
+	internal static Icon GetScriptVersionIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768389), resourceCulture);
 	}
 
-	internal static Icon GetIcon33()
+	internal static Icon GetServerIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768493), resourceCulture);
 	}
@@ -229,12 +229,12 @@ internal sealed class ImageResources
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768514), resourceCulture);
 	}
 
-	internal static Bitmap GetBitmap40()
+	internal static Bitmap GetMoveUpBitmap()
 	{
 		return (Bitmap)GetResourceManager().GetObject(StringResources.GetString(-1782768619), resourceCulture);
 	}
 
-	internal static Icon GetIcon41()
+	internal static Icon GetUserIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768604), resourceCulture);
 	}
@@ -244,7 +244,7 @@ internal sealed class ImageResources
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768587), resourceCulture);
 	}
 
-	internal static Icon GetIcon43()
+	internal static Icon GetErrorIcon()
 	{
 		return (Icon)GetResourceManager().GetObject(StringResources.GetString(-1782768697), resourceCulture);
 	}

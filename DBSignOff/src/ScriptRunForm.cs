@@ -647,7 +647,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
         m_settingsGb.Enabled = session.GetAccessRights().CanSignOff();
 
         m_globalLogTextBox.Text = "Ready (Press Start button to begin)";
-        m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetIcon19(), new System.Drawing.Size(32, 32)).ToBitmap();
+        m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetReadyIcon(), new System.Drawing.Size(32, 32)).ToBitmap();
 
         // Status data is loaded only for a project-version node. For any other node,
         // m_dsScriptStatus stays null, and later calls that read it will fail.
@@ -1000,7 +1000,7 @@ public sealed class ScriptRunForm : ScriptBrowserControl
             m_dbManager.ScriptFinished += new EventHandler(DBManager_ScriptFinished);
             m_globalLogTextBox.Text = StringResources.GetString(-1782772848);
 
-            m_statusPictureBox.Image = ImageResources.GetBitmap20();
+            m_statusPictureBox.Image = ImageResources.GetRunningBitmap();
             // The execution date is stamped on the UI thread just before the worker starts, so it
             // marks the start of the batch, not its end.
             m_currentStatusProxy.CurrentBatch.ExecDate = DateTime.Now;
@@ -1206,12 +1206,12 @@ public sealed class ScriptRunForm : ScriptBrowserControl
         if (e.Error != null)
         {
             m_globalLogTextBox.Text = string.Format(StringResources.GetString(-1782772930), e.Error.Message);
-            m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetIcon43(), new System.Drawing.Size(32, 32)).ToBitmap();
+            m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetErrorIcon(), new System.Drawing.Size(32, 32)).ToBitmap();
         }
         else if (!string.IsNullOrEmpty(e.Result as string))
         {
             m_globalLogTextBox.Text = string.Format(StringResources.GetString(-1782773021), e.Result);
-            m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetIcon43(), new System.Drawing.Size(32, 32)).ToBitmap();
+            m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetErrorIcon(), new System.Drawing.Size(32, 32)).ToBitmap();
         }
         else
         {
@@ -1223,29 +1223,29 @@ public sealed class ScriptRunForm : ScriptBrowserControl
             if (e.Cancelled)
             {
                 m_globalLogTextBox.Text = StringResources.GetString(-1782773103);
-                m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetIcon01(), new System.Drawing.Size(32, 32)).ToBitmap();
+                m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetCancelledIcon(), new System.Drawing.Size(32, 32)).ToBitmap();
             }
             else if (m_dbManager.IsAbortExecution)
             {
                 m_globalLogTextBox.Text = StringResources.GetString(-1782773061);
-                m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetIcon01(), new System.Drawing.Size(32, 32)).ToBitmap();
+                m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetCancelledIcon(), new System.Drawing.Size(32, 32)).ToBitmap();
             }
             else if (m_dbManager.BatchExecStatus == ScriptExecStatus.FinishedWarnings)
             {
                 m_globalLogTextBox.Text = StringResources.GetString(-1782773149);
-                m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetIcon12(), new System.Drawing.Size(32, 32)).ToBitmap();
+                m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetWarningsIcon(), new System.Drawing.Size(32, 32)).ToBitmap();
             }
             else if (m_dbManager.BatchExecStatus == ScriptExecStatus.FinishedSuccess)
             {
                 m_globalLogTextBox.Text = StringResources.GetString(-1782773231);
                 m_statusPictureBox.Image = new System.Drawing.Icon(
-                    ImageResources.GetIcon15(), new System.Drawing.Size(32, 32)).ToBitmap();
+                    ImageResources.GetSuccessIcon(), new System.Drawing.Size(32, 32)).ToBitmap();
 
             }
             else if (m_dbManager.BatchExecStatus == ScriptExecStatus.Noop)
             {
                 m_globalLogTextBox.Text = StringResources.GetString(-1782773186);
-                m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetIcon14(), new System.Drawing.Size(32, 32)).ToBitmap();
+                m_statusPictureBox.Image = new System.Drawing.Icon(ImageResources.GetNothingToRunIcon(), new System.Drawing.Size(32, 32)).ToBitmap();
             }
             else
             {

@@ -47,13 +47,13 @@ public sealed class ScriptWarehouseView : UserControl {
 		UpdateDetail(null);
 		// Keys are the full type names of the row types. Tree nodes must use the same strings as
 		// their ImageKey.
-		iconsDictionary.Add(typeof(PlaceHolderDS.ServerRow).ToString(), new Icon(ImageResources.GetIcon33(), new Size(32, 32)));
-		iconsDictionary.Add(typeof(PlaceHolderDS.FolderRow).ToString(), new Icon(ImageResources.GetIcon17(), new Size(32, 32)));
-		iconsDictionary.Add(typeof(ProjectsDS.ProjectsRow).ToString(), new Icon(ImageResources.GetIcon24(), new Size(32, 32)));
-		iconsDictionary.Add(typeof(ProjectsDS.ProjectVersionsRow).ToString(), new Icon(ImageResources.GetIcon25(), new Size(32, 32)));
-		iconsDictionary.Add(typeof(ScriptItemsDS.ScriptItemsRow).ToString(), new Icon(ImageResources.GetIcon31(), new Size(32, 32)));
-		iconsDictionary.Add(typeof(ScriptItemsDS.ScriptVersionsRow).ToString(), new Icon(ImageResources.GetIcon32(), new Size(32, 32)));
-		iconsDictionary.Add(typeof(AuthenticationDS.UsersRow).ToString(), new Icon(ImageResources.GetIcon41(), new Size(32, 32)));
+		iconsDictionary.Add(typeof(PlaceHolderDS.ServerRow).ToString(), new Icon(ImageResources.GetServerIcon(), new Size(32, 32)));
+		iconsDictionary.Add(typeof(PlaceHolderDS.FolderRow).ToString(), new Icon(ImageResources.GetFolderIcon(), new Size(32, 32)));
+		iconsDictionary.Add(typeof(ProjectsDS.ProjectsRow).ToString(), new Icon(ImageResources.GetProjectIcon(), new Size(32, 32)));
+		iconsDictionary.Add(typeof(ProjectsDS.ProjectVersionsRow).ToString(), new Icon(ImageResources.GetProjectVersionIcon(), new Size(32, 32)));
+		iconsDictionary.Add(typeof(ScriptItemsDS.ScriptItemsRow).ToString(), new Icon(ImageResources.GetScriptIcon(), new Size(32, 32)));
+		iconsDictionary.Add(typeof(ScriptItemsDS.ScriptVersionsRow).ToString(), new Icon(ImageResources.GetScriptVersionIcon(), new Size(32, 32)));
+		iconsDictionary.Add(typeof(AuthenticationDS.UsersRow).ToString(), new Icon(ImageResources.GetUserIcon(), new Size(32, 32)));
 	}
 
 	/// <summary>
@@ -97,7 +97,7 @@ public sealed class ScriptWarehouseView : UserControl {
 			nameLabel.Text = StringResources.GetString(-1782767181);
 			pathLabel.Text = StringResources.GetString(-1782767284);
 			childrenLabel.Text = string.Format(StringResources.GetString(-1782767241), 0);
-			iconPictureBox.Image = ImageResources.GetIcon03().ToBitmap();
+			iconPictureBox.Image = ImageResources.GetNoSelectionIcon().ToBitmap();
 		} else {
 			nameLabel.Text = selectedNode.Text;
 			pathLabel.Text = selectedNode.FullPath;
@@ -656,7 +656,7 @@ public sealed class ScriptWarehouseView : UserControl {
 		// editButton
 		// 
 		this.editButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-		this.editButton.Image = ImageResources.GetBitmap23();
+		this.editButton.Image = ImageResources.GetEditBitmap();
 		this.editButton.ImageTransparentColor = System.Drawing.Color.Black;
 		this.editButton.Name = StringResources.GetString(-1782763600);
 		this.editButton.Size = new System.Drawing.Size(23, 22);
@@ -666,7 +666,7 @@ public sealed class ScriptWarehouseView : UserControl {
 		// upButton
 		// 
 		this.upButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-		this.upButton.Image = ImageResources.GetBitmap40();
+		this.upButton.Image = ImageResources.GetMoveUpBitmap();
 		this.upButton.ImageTransparentColor = System.Drawing.Color.Black;
 		this.upButton.Name = StringResources.GetString(-1782763696);
 		this.upButton.Size = new System.Drawing.Size(23, 22);
@@ -677,7 +677,7 @@ public sealed class ScriptWarehouseView : UserControl {
 		// downButton
 		// 
 		this.downButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-		this.downButton.Image = ImageResources.GetBitmap06();
+		this.downButton.Image = ImageResources.GetMoveDownBitmap();
 		this.downButton.ImageTransparentColor = System.Drawing.Color.Black;
 		this.downButton.Name = StringResources.GetString(-1782763769);
 		this.downButton.Size = new System.Drawing.Size(23, 22);

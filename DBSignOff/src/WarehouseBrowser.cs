@@ -85,7 +85,7 @@ public sealed partial class WarehouseBrowser : UserControl {
         // ProjectExplorerCloseConnectionToolStripButton
         // 
         this.ProjectExplorerCloseConnectionToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-        this.ProjectExplorerCloseConnectionToolStripButton.Image = ImageResources.GetBitmap05();
+        this.ProjectExplorerCloseConnectionToolStripButton.Image = ImageResources.GetCloseConnectionBitmap();
         this.ProjectExplorerCloseConnectionToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
         this.ProjectExplorerCloseConnectionToolStripButton.Name = "ProjectExplorerCloseConnectionToolStripButton";
         this.ProjectExplorerCloseConnectionToolStripButton.Size = new System.Drawing.Size(23, 22);
@@ -95,7 +95,7 @@ public sealed partial class WarehouseBrowser : UserControl {
         // ProjectExplorerRefreshToolStripButton
         // 
         this.ProjectExplorerRefreshToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-        this.ProjectExplorerRefreshToolStripButton.Image = ImageResources.GetBitmap27();
+        this.ProjectExplorerRefreshToolStripButton.Image = ImageResources.GetRefreshBitmap();
         this.ProjectExplorerRefreshToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
         this.ProjectExplorerRefreshToolStripButton.Name = "ProjectExplorerRefreshToolStripButton";
         this.ProjectExplorerRefreshToolStripButton.Size = new System.Drawing.Size(23, 22);
@@ -496,13 +496,13 @@ public sealed partial class WarehouseBrowser : UserControl {
         //Define the tree view image list.
         ProjectExplorerTreeView.ImageList = new ImageList();
         ProjectExplorerTreeView.ImageList.ColorDepth = ColorDepth.Depth32Bit;
-        ProjectExplorerTreeView.ImageList.Images.Add(typeof(PlaceHolderDS.ServerRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon33(), new System.Drawing.Size(16, 16)));
-        ProjectExplorerTreeView.ImageList.Images.Add(typeof(PlaceHolderDS.FolderRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon17(), new System.Drawing.Size(16, 16)));
-        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ProjectsDS.ProjectsRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon24(), new System.Drawing.Size(16, 16)));
-        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ProjectsDS.ProjectVersionsRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon25(), new System.Drawing.Size(16, 16)));
-        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ScriptItemsDS.ScriptItemsRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon31(), new System.Drawing.Size(16, 16)));
-        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ScriptItemsDS.ScriptVersionsRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon32(), new System.Drawing.Size(16, 16)));
-        ProjectExplorerTreeView.ImageList.Images.Add(typeof(AuthenticationDS.UsersRow).ToString(), new System.Drawing.Icon(ImageResources.GetIcon41(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(PlaceHolderDS.ServerRow).ToString(), new System.Drawing.Icon(ImageResources.GetServerIcon(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(PlaceHolderDS.FolderRow).ToString(), new System.Drawing.Icon(ImageResources.GetFolderIcon(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ProjectsDS.ProjectsRow).ToString(), new System.Drawing.Icon(ImageResources.GetProjectIcon(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ProjectsDS.ProjectVersionsRow).ToString(), new System.Drawing.Icon(ImageResources.GetProjectVersionIcon(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ScriptItemsDS.ScriptItemsRow).ToString(), new System.Drawing.Icon(ImageResources.GetScriptIcon(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(ScriptItemsDS.ScriptVersionsRow).ToString(), new System.Drawing.Icon(ImageResources.GetScriptVersionIcon(), new System.Drawing.Size(16, 16)));
+        ProjectExplorerTreeView.ImageList.Images.Add(typeof(AuthenticationDS.UsersRow).ToString(), new System.Drawing.Icon(ImageResources.GetUserIcon(), new System.Drawing.Size(16, 16)));
     }
 
     /// <summary>

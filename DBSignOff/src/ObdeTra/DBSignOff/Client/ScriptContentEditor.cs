@@ -57,7 +57,7 @@ namespace ObdeTra.DBSignOff
 				ContentBox.TabIndex = 3;
 				openFileDialog.FileName = StringResources.GetString(-1782773671);
 				LoadFileButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-				LoadFileButton.Image = ImageResources.GetBitmap18();
+				LoadFileButton.Image = ImageResources.GetLoadFileBitmap();
 				LoadFileButton.ImageTransparentColor = System.Drawing.Color.Black;
 				LoadFileButton.Name = StringResources.GetString(-1782763860);
 				LoadFileButton.Size = new System.Drawing.Size(23, 22);
