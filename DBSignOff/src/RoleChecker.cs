@@ -8,11 +8,11 @@ using ObdeTra.DBSignOff.ScriptWarehouse;
 public sealed class RoleChecker
 {
 	private AuthenticationDS.RolesRow _row;
-	private AuthenticationDS.UserRoles _enum;
+	private AuthenticationDS.UserRoles _role;
 	public RoleChecker(AuthenticationDS.RolesRow row)
 	{
 		_row = row;
-		_enum = EnumConverter.Int32ToEnum<AuthenticationDS.UserRoles>(_row.RoleID);
+		_role = EnumConverter.Int32ToEnum<AuthenticationDS.UserRoles>(_row.RoleID);
 	}
 
 	public bool CanViewBasic(AccessLevel mode)
@@ -21,11 +21,11 @@ public sealed class RoleChecker
 		switch (mode)
 		{
 			case AccessLevel.DataModel:
-				if (_enum == AuthenticationDS.UserRoles.Admin)
+				if (_role == AuthenticationDS.UserRoles.Admin)
 				{
 					value = true;
 				}
-				if(_enum == AuthenticationDS.UserRoles.DBA)
+				if(_role == AuthenticationDS.UserRoles.DBA)
 				{
 					value = true;
 				}
@@ -43,7 +43,7 @@ public sealed class RoleChecker
 		{
 			// Data model access is Admin only here, although CanViewBasic also lets DBA view it.
 			case AccessLevel.DataModel:
-				if (_enum == AuthenticationDS.UserRoles.Admin)
+				if (_role == AuthenticationDS.UserRoles.Admin)
 				{
 					value = true;
 				}
@@ -51,36 +51,36 @@ public sealed class RoleChecker
 			// Mode values not listed fall to default and return false, so a new AccessLevel is
 			// denied until a case is added.
 			case AccessLevel.ModifiedApproveScripts:
-				if (_enum == AuthenticationDS.UserRoles.Admin)
+				if (_role == AuthenticationDS.UserRoles.Admin)
 				{
 					value = true;
 				}
-				if(_enum == AuthenticationDS.UserRoles.DBA)
+				if(_role == AuthenticationDS.UserRoles.DBA)
 				{
 					value = true;
 				}
 				break;
 			case AccessLevel.ModifiedMarkAsOk:
-				if (_enum == AuthenticationDS.UserRoles.Admin)
+				if (_role == AuthenticationDS.UserRoles.Admin)
 				{
 					value = true;
 				}
-				if(_enum == AuthenticationDS.UserRoles.DBA)
+				if(_role == AuthenticationDS.UserRoles.DBA)
 				{
 					value = true;
 				}
 				break;
 			// Only mode where Developer is granted access.
 			case AccessLevel.IssueGroupProperties:
-				if (_enum == AuthenticationDS.UserRoles.Admin)
+				if (_role == AuthenticationDS.UserRoles.Admin)
 				{
 					value = true;
 				}
-				if(_enum == AuthenticationDS.UserRoles.DBA)
+				if(_role == AuthenticationDS.UserRoles.DBA)
 				{
 					value = true;
 				}
-				if (_enum == AuthenticationDS.UserRoles.Developer)
+				if (_role == AuthenticationDS.UserRoles.Developer)
 				{
 					value = true;
 				}
@@ -97,11 +97,11 @@ public sealed class RoleChecker
 	public bool IsPrivilegedUser()
 	{
 		bool value = false;
-		if (_enum == AuthenticationDS.UserRoles.Admin)
+		if (_role == AuthenticationDS.UserRoles.Admin)
 		{
 			value = true;
 		}
-		if(_enum == AuthenticationDS.UserRoles.DBA)
+		if(_role == AuthenticationDS.UserRoles.DBA)
 		{
 			value = true;
 		}
