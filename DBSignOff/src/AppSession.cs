@@ -115,7 +115,7 @@ public sealed class AppSession
         this.clientSettings.GetServerConnectionTable().Rows.Clear();
         // After clearing, exactly one default row is added, which keeps Rows[0] valid for
         // GetServerConnectionRow.
-        this.clientSettings.GetServerConnectionTable().AddServerConnectionRow(2,
+        this.clientSettings.GetServerConnectionTable().AddServerConnectionRow((int)ConnectionSettings.Protocol.Tcp,
         11345, StringResources.GetString(-1782769949),
         StringResources.GetString(-1782769933), false);
         //save to file
