@@ -10,7 +10,7 @@ public sealed class DialogHost : Form
     { 
         // Minimum and maximum are both pinned to the current size, so the user cannot resize the
         // dialog.
-        this.Controls.Add((Control)content); this.AutoSize = true; this.MinimumSize = Size; this.MaximumSize = Size; this.Text = content.Text; content.Dock = DockStyle.Fill; content.Location = new System.Drawing.Point(0, 0); content.Name = StringResources.GetString(-1782766011); content.TabIndex = 0; content.AutoSize = true; 
+        this.Controls.Add(content); this.AutoSize = true; this.MinimumSize = Size; this.MaximumSize = Size; this.Text = content.Text; content.Dock = DockStyle.Fill; content.Location = new System.Drawing.Point(0, 0); content.Name = StringResources.GetString(-1782766011); content.TabIndex = 0; content.AutoSize = true; 
     }
     protected override void Dispose(bool disposing) { if (disposing && components != null) { components.Dispose(); } base.Dispose(disposing); }
     private void InitializeComponent()

@@ -40,9 +40,7 @@ namespace ObdeTra.DBSignOff
 				toolStrip.SuspendLayout();
 				SuspendLayout();
 				toolStrip.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
-				System.Windows.Forms.ToolStripItemCollection items = toolStrip.Items;
-				System.Windows.Forms.ToolStripItem[] itemArray = new System.Windows.Forms.ToolStripItem[] {LoadFileButton};
-				items.AddRange(itemArray);
+				toolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {LoadFileButton});
 				toolStrip.Location = new System.Drawing.Point(0, 0);
 				toolStrip.Name = StringResources.GetString(-1782773790);
 				toolStrip.Size = new System.Drawing.Size(470, 25);
