@@ -27,11 +27,11 @@ public sealed class ChangePasswordForm : ScriptBrowserControl
   /// The users table is fetched once here. The Load handler looks up the current user in it, so
   /// this constructor must be used before the control is shown.
   /// </summary>
-  public ChangePasswordForm(AppSession status)
+  public ChangePasswordForm(AppSession appSession)
     : this()
   {
-    session = status;
-    users = status.GetRemotingClient().RemoteDataProxy.GetUsers();
+    session = appSession;
+    users = appSession.GetRemotingClient().RemoteDataProxy.GetUsers();
   }
 
   public ChangePasswordForm()
