@@ -1,14 +1,14 @@
 /// <summary>
-/// What a tree menu item asks WarehouseBrowser.TreefyUp to do with the node it was opened for.
+/// What a tree menu item asks WarehouseBrowser.RunNodeAction to do with the node it was opened for.
 /// </summary>
 public enum NodeAction
 {
-    Properties,
-    ScriptView,
-    ScriptEdit,
-    Add,
-    VersionDetails,
-    VersionHistory,
-    Select,
+    AddChild,
+    InsertScriptBefore,
+    InsertScriptAfter,
+    Edit,
+    RunScripts,
+    RunHistory,
+    Refresh,
     Disconnect
 }

@@ -64,7 +64,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
 
     /// <summary>
     /// Both arguments must be set before Load runs. The Load handler casts the node's Tag to a
-    /// ProjectVersionsRow and reads the session's remoting client and statusMessage.
+    /// ProjectVersionsRow and reads the session's remoting client and scriptExecutionLogPath.
     /// </summary>
     public ScriptStatusForm(AppSession appSession, System.Windows.Forms.TreeNode node)
         : this()
@@ -428,7 +428,7 @@ public sealed class ScriptStatusForm : ScriptBrowserControl
             _projectVersionID = (_selectedNode.Tag as ProjectsDS.ProjectVersionsRow).ProjectVersionID;
             dtScriptItems = this._session.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(_projectVersionID);
             dtScriptVersions = this._session.GetRemotingClient().RemoteDataProxy.GetActiveScriptVersionsTable(_projectVersionID);
-            string statusCacheFile = string.Format(this._session.statusMessage, _projectVersionID);
+            string statusCacheFile = string.Format(this._session.scriptExecutionLogPath, _projectVersionID);
             this._scriptStatus = new ScriptStatusDS(statusCacheFile, dtScriptItems, dtScriptVersions);
             this._scriptStatus.LoadScriptStatusDataSet();
 

@@ -8,325 +8,6 @@ using ObdeTra.DBSignOff.RemotingLibrary;
 using ObdeTra.DBSignOff.ScriptWarehouse;
 using ObdeTra.DBSignOff.Utilities;
 
-public class ScriptBrowserControl : UserControl, IDisplayText
-{
-    #region Members
-    protected TreeNode currentNode;
-    protected ScriptItemsDS.ScriptItemsDataTable scriptItems;
-    protected ScriptItemsDS.ScriptVersionsDataTable scriptVersions;
-    protected ScriptItemsDS.ScriptItemsDataTable cachedScriptItems;
-    protected ScriptItemsDS.ScriptVersionsDataTable cachedScriptVersions;
-    protected ScriptItemsDS.ScriptItemsRow currentScriptItem;
-    protected ProjectsDS.ProjectVersionsDataTable projectVersions;
-    protected ProjectsDS.ProjectVersionsRow projectVersion;
-    protected ProjectsDS.ProjectsDataTable projects;
-    protected ProjectsDS.ProjectsRow project;
-    protected int activeProjectVersionId;
-    protected int projectId;
-    protected AuthenticationDS.UsersDataTable users;
-    protected AuthenticationDS.UsersRow user;
-    protected AppSession session;
-    protected Boolean isEditable;
-    protected Button saveButton;
-    protected Boolean hasChanges;
-    #endregion Members
-
-    #region Functions
-
-    #region Events
-    protected void OnFieldChanged(object sender, EventArgs e)
-    {
-        if (!this.isEditable)
-            return;
-        this.saveButton.Enabled = true;
-        this.hasChanges = true;
-
-    }//OnFieldChanged
-
-    /// <summary>
-    /// Checks that the row behind the selected node still exists on the server. A missing item is
-    /// handled by walking up to its parent level, and the most serious missing level decides which
-    /// message is shown. On any failure the parent form is closed and false is returned, so callers
-    /// must not touch the form afterwards.
-    /// </summary>
-    protected Boolean ValidateNodeSelection(TreeNode tnSelected)
-    {
-        Boolean bProjectVersionFlag = false;
-        Boolean bProjectFlag = false;
-        Boolean bScriptItemFlag = false;
-        Boolean bUsersFlag = false;
-
-        // Reset first so the project step below can tell whether the project version step already
-        // supplied the project id.
-        this.projectId = 0;
-
-        if (tnSelected.Tag is ScriptItemsDS.ScriptItemsRow)
-        {
-            if (this.scriptItems == null)
-            {
-                // Without a loaded script table the script cannot be checked, so the check moves
-                // up to the project version node that holds the script. Nothing is missing yet:
-                // the version check below decides.
-                tnSelected = tnSelected.Parent;//find the parent of the document calling
-                //the control and select it instead of the document node
-            }
-            else
-            {
-                this.currentScriptItem =
-                    this.scriptItems.FindByScriptID((tnSelected.Tag as ScriptItemsDS.ScriptItemsRow).ScriptID
-                    );
-                if (currentScriptItem == null)//need to get the parent of the document version
-                {
-                    tnSelected = tnSelected.Parent;//node to get the project version
-                    bProjectVersionFlag = true;//set flag that node....
-                    //should be active
-                }
-                else
-                {
-                    // This reloads the versions for the active project version, not for the
-                    // version stored on the script row.
-                    this.scriptVersions =
-                        this.session.GetRemotingClient().RemoteDataProxy.GetScriptVersionsTable(this.activeProjectVersionId,
-                        this.currentScriptItem.ScriptID);//retrieve the new document version  table
-                    if (this.scriptVersions == null)//sanity check
-                    {
-                        tnSelected = tnSelected.Parent;//find the parent of the node for project version
-                        bProjectVersionFlag = true;
-                    }
-                }
-            }//else
-        }
-
-        // This is reached either because a script check failed and tnSelected now points at the
-        // parent, or because a project version was selected directly.
-        if (bProjectVersionFlag ||
-            tnSelected.Tag is ProjectsDS.ProjectVersionsRow)
-        {
-            //take the project id from the project version row before
-            //loading the versions of that project
-            this.projectId = (tnSelected.Tag as ProjectsDS.ProjectVersionsRow).ProjectID;
-
-            this.projectVersions =
-               this.session.GetRemotingClient().RemoteDataProxy.GetProjectVersionsTable(this.projectId);
-            // The version table is reloaded from the server on every call, so a version deleted by
-            // another user is reported as missing here.
-            this.projectVersion = this.projectVersions.FindByProjectVersionID((tnSelected.Tag as ProjectsDS.ProjectVersionsRow).ProjectVersionID);
-            if (this.projectVersion == null)
-            {//wrong node get project node
-                bProjectFlag = true;
-            }
-        }
-
-        if (bProjectFlag ||
-            tnSelected.Tag is ProjectsDS.ProjectsRow)
-        {
-            // A nonzero id means the project version step set it and the project list is
-            // refetched. Otherwise the id comes from the selected project node and the project
-            // list already held by the control is used.
-            if (this.projectId == 0)
-            {
-                this.projectId = (tnSelected.Tag as ProjectsDS.ProjectsRow).ProjectID;
-            }
-            else
-            {
-                this.projects =
-                   this.session.GetRemotingClient().RemoteDataProxy.GetProjectsTable();
-            }
-            this.project = this.projects.FindByProjectID(this.projectId);
-            if (this.project == null)//sanity
-            {
-                bScriptItemFlag = true;
-            }
-        }
-
-        if (tnSelected.Tag is AuthenticationDS.UsersRow)
-        {
-            this.user = this.users.FindByUserID((tnSelected.Tag as AuthenticationDS.UsersRow).UserID);
-            if (this.user == null)
-            {
-                bUsersFlag = true;
-            }
-        }
-
-        // The checks below run from the top level down, so only one message appears even when
-        // several levels are missing.
-        if (bScriptItemFlag)//no such project
-        {
-            MessageBox.Show("The selected project cannnot be found.  Please restart the application",
-                                    string.Empty,
-                                    MessageBoxButtons.OK,
-                                    MessageBoxIcon.Exclamation);
-            this.ParentForm.Close();
-
-            return false;
-        }
-
-        if (bProjectFlag)
-        {//neither the selected nor the parent exist
-            MessageBox.Show("The user has removed the project version from the repository.\r\nPlease verify the repository connection and restart the application.",
-                                    string.Empty,
-                                    MessageBoxButtons.OK,
-                                    MessageBoxIcon.Exclamation);
-            this.ParentForm.Close();
-
-            return false;
-        }//if (bProjectFlag)
-
-        if (bProjectVersionFlag)
-        {//the script or its project version is gone
-            MessageBox.Show(
-                "The selected document or project version has been removed.  Please restart the application",
-                                    string.Empty,
-                                    MessageBoxButtons.OK,
-                                    MessageBoxIcon.Exclamation);
-            this.ParentForm.Close();
-
-            return false;
-        }
-
-        if (bUsersFlag)
-        {//no such user
-            MessageBox.Show("The selected user cannnot be found.  Please restart the application",
-                                    string.Empty,
-                                    MessageBoxButtons.OK,
-                                    MessageBoxIcon.Exclamation);
-            this.ParentForm.Close();
-
-            return false;
-        }
-
-        return true;
-
-    }//bool ValidateNodeSelection(TreeNode tnSelected)
-
-
-
-    #endregion Events
-    #endregion Functions
-}//public class ScriptBrowserControl : UserControl
-
-/// <summary>
-/// Holds the per-session state: the remoting client, the access rights, the tree objects, and the
-/// client settings loaded from the XML file at strClientconfigPath.
-/// </summary>
-public sealed class AppSession
-{
-
-    #region Local Variables
-
-    private string strClientconfigPath;
-    private RemotingClient rcRemotingClient;
-    private RoleChecker tlsTreeLevelSet;
-    public TreeBuilder treeBuilder;
-    public TreeView treeView;
-    public string statusMessage;
-    private RegistrationStatus rsRegStatus;
-    private ClientSettingsDataSet acfFiles;
-    #endregion Local Variables
-    #region Public Functions
-    public AppSession(
-        string strClientconfigPath
-        )
-    {
-        this.strClientconfigPath = strClientconfigPath;
-        this.rcRemotingClient = new RemotingClient();
-        // The registration status is read once, when the session is built, and is then only
-        // returned by GetRegistrationStatus.
-        this.rsRegStatus = ProductInfo.GetRegStatus();
-    }//public AppSession()
-    #region Local Properties
-    public RegistrationStatus GetRegistrationStatus()
-    {
-        return this.rsRegStatus;
-    }//public RegistrationStatus GetRegistrationStatus()
-
-    public RemotingClient GetRemotingClient()
-    {
-        return this.rcRemotingClient;
-    }//public RemotingClient GetRemotingClient()
-
-    public RoleChecker GetAccessRights()
-    {
-        return this.tlsTreeLevelSet;
-    }//public RoleChecker GetAccessRights()
-
-    public void SetAccessRights(  RoleChecker tlsgsLogicSet )
-    {
-        this.tlsTreeLevelSet = tlsgsLogicSet;
-    }//public void SetAccessRights(  RoleChecker tlsgsLogicSet )
-
-    /// <summary>
-    /// The settings file is expected to hold exactly one server connection row. An empty table
-    /// throws here, which is why ResetSettings always writes one default row.
-    /// </summary>
-    public ClientSettingsDataSet.ServerConnectionRow GetServerConnectionRow()
-    {
-        return (this.acfFiles.GetServerConnectionTable().Rows[0] as ClientSettingsDataSet.ServerConnectionRow);
-    }//public ClientSettingsDataSet.ServerConnectionRow GetServerConnectionRow()
-
-    public ClientSettingsDataSet.DbConnectionsDataTable GetConnectionTable()
-    {
-        return this.acfFiles.GetDbConnectionsTable();
-    }
-    #endregion Local Properties
-
-    #region Local Methods
-    /// <summary>
-    /// A fresh data set is created because ReadXml into an existing one would add the file's rows
-    /// to rows already loaded, and Rows[0] could then be stale.
-    /// </summary>
-    public void LoadSettings()
-    {
-        this.acfFiles = new ClientSettingsDataSet(); //new instance to avoid append problem
-        this.acfFiles.ReadXml(this.strClientconfigPath, XmlReadMode.Fragment);
-        //reload incase the file gets over written
-
-        var strProtocol = this.GetServerConnectionRow().ConnProtocol;
-        var strPort = this.GetServerConnectionRow().CommPort;
-        var strServer = this.GetServerConnectionRow().ServerName;
-        var strService = this.GetServerConnectionRow().ServiceName;
-
-    }//public void LoadSettings()
-
-    /// <summary>
-    /// File.Create truncates or creates the file, so any existing settings are lost before the
-    /// defaults are written.
-    /// </summary>
-    public void CreateSettingsFile()
-    {
-        File.Create(this.strClientconfigPath).Close();
-        this.ResetSettings();
-    }//public void CreateSettingsFile()
-
-    public void SaveSettings()
-    {
-        this.acfFiles.WriteXml(this.strClientconfigPath);
-    }//public void SaveSettings()
-
-    /// <summary>
-    /// Like LoadSettings, the file is read into a fresh data set, so rows already loaded are not
-    /// read in twice.
-    /// </summary>
-    public void ResetSettings()
-    {
-        //reload the settings file
-        this.acfFiles = new ClientSettingsDataSet(); //new instance to avoid append problem
-        this.acfFiles.ReadXml(this.strClientconfigPath, XmlReadMode.Fragment);
-        //remove all the rows
-        this.acfFiles.GetServerConnectionTable().Rows.Clear();
-        // After clearing, exactly one default row is added, which keeps Rows[0] valid for
-        // GetServerConnectionRow.
-        this.acfFiles.GetServerConnectionTable().AddServerConnectionRow(2,
-        11345, StringResources.GetString(-1782769949),
-        StringResources.GetString(-1782769933), false);
-        //save to file
-        this.SaveSettings();
-    }//public void ResetSettings()
-
-    #endregion Local Methods
-    #endregion Public Functions
-}//public sealed class AppSession
-
 /// <summary>
 /// Builds the browser tree lazily, loading each node's children from the server when it is
 /// expanded. Each node is stamped with the tree's current generation number, which TreeView.Tag
@@ -335,15 +16,15 @@ public sealed class AppSession
 public sealed class TreeBuilder
 {
     #region Properties
-    private AppSession mfcMain;
+    private AppSession session;
     #endregion Properties
     #region Functions
     public TreeBuilder(
-        AppSession mfcMain
+        AppSession session
         )
     {
-        this.mfcMain = mfcMain;
-    }//public TreeBuilder(AppSession mfcMain)
+        this.session = session;
+    }//public TreeBuilder(AppSession session)
 
     #region Helper
     public void ClearTree(TreeView tvTreeView)
@@ -384,8 +65,8 @@ public sealed class TreeBuilder
         {
             //create the new node
             TreeNode tnNewNode = this.CreateTreeNode(tvTreeView,
-                this.CreateServerRow(this.mfcMain.GetRemotingClient().ServerName,
-                this.mfcMain.GetRemotingClient().ServiceName));
+                this.CreateServerRow(this.session.GetRemotingClient().ServerName,
+                this.session.GetRemotingClient().ServiceName));
 
 
             if (intDoSubDepth > 0)
@@ -402,14 +83,14 @@ public sealed class TreeBuilder
             if (tnExpandNode.Tag is PlaceHolderDS.ServerRow)
             {//root server node useful for cleaner display
                 //create the new node
-                TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                TreeNode tnProjects = this.CreateTreeNode(tnExpandNode,
                                             this.CreateFolderRow("Projects"));
                 if (intDoSubDepth > 0)
                 {
-                    this.PopulateTree(tvTreeView, tnPlan, intDoSubDepth);
+                    this.PopulateTree(tvTreeView, tnProjects, intDoSubDepth);
                 }
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanViewBasic(AccessLevel.ADMIN)){
+                if (this.session.GetAccessRights().CanViewBasic(AccessLevel.ADMIN)){
                     //create the new node
                     TreeNode tnUsers = this.CreateTreeNode(tnExpandNode,
                                                 this.CreateFolderRow("Users"));
@@ -427,15 +108,15 @@ public sealed class TreeBuilder
                 if ((tnExpandNode.Tag as PlaceHolderDS.FolderRow).Name == "Projects")
                 {
                     ProjectsDS.ProjectsDataTable pdCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetProjectsTable();
+                        this.session.GetRemotingClient().RemoteDataProxy.GetProjectsTable();
 
                     foreach (ProjectsDS.ProjectsRow prCurrent in pdCurrent)
                     {
-                        TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                        TreeNode tnChild = this.CreateTreeNode(tnExpandNode,
                                             prCurrent);
                         if (intDoSubDepth > 0)
                         {
-                            this.PopulateTree(tvTreeView, tnPlan, intDoSubDepth);
+                            this.PopulateTree(tvTreeView, tnChild, intDoSubDepth);
                         }
 
                     }//foreach (ProjectsRow prCurrent in pdCurrent)
@@ -443,7 +124,7 @@ public sealed class TreeBuilder
                 else if ((tnExpandNode.Tag as PlaceHolderDS.FolderRow).Name == "Users")
                 {
                     AuthenticationDS.UsersDataTable udCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetUsers();
+                        this.session.GetRemotingClient().RemoteDataProxy.GetUsers();
 
                     foreach (AuthenticationDS.UsersRow usrCurrent in udCurrent)
                     {
@@ -451,7 +132,7 @@ public sealed class TreeBuilder
                         if (usrCurrent.IsDeleted)
                             continue;
 
-                        TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                        TreeNode tnChild = this.CreateTreeNode(tnExpandNode,
                                             usrCurrent);
 
                     }//foreach (UsersRow usrCurrent in udCurrent)
@@ -462,26 +143,26 @@ public sealed class TreeBuilder
                 ProjectsDS.ProjectsRow prCurrent = (tnExpandNode.Tag as ProjectsDS.ProjectsRow);
 
                 //is this sync able
-                if (!this.GetReady(tnExpandNode, prCurrent))
+                if (!this.ResyncNode(tnExpandNode, prCurrent))
                 {
                     // The project no longer exists on the server, so the parent folder is rebuilt
                     // one level deep. That clears the parent's children and replaces the stale
                     // node, and it must return because tnExpandNode is no longer in the tree.
                     this.PopulateTree(tvTreeView, tnExpandNode.Parent, 1);
                     return;
-                }//if (this.GetReady(tnExpandNode, prCurrent))
+                }//if (this.ResyncNode(tnExpandNode, prCurrent))
 
 
                 ProjectsDS.ProjectVersionsDataTable pvdCurrent =
-                    this.mfcMain.GetRemotingClient().RemoteDataProxy.GetProjectVersionsTable(prCurrent.ProjectID);
+                    this.session.GetRemotingClient().RemoteDataProxy.GetProjectVersionsTable(prCurrent.ProjectID);
 
                 foreach (ProjectsDS.ProjectVersionsRow pvrCurrent in pvdCurrent)
                 {
-                    TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                    TreeNode tnChild = this.CreateTreeNode(tnExpandNode,
                                         pvrCurrent);
                     if (intDoSubDepth > 0)
                     {
-                        this.PopulateTree(tvTreeView, tnPlan, intDoSubDepth);
+                        this.PopulateTree(tvTreeView, tnChild, intDoSubDepth);
                     }
                 }//foreach (ProjectVersionsRow pvrCurrent in pvdCurrent)
             }
@@ -490,23 +171,23 @@ public sealed class TreeBuilder
                 ProjectsDS.ProjectVersionsRow pvrCurrent = (tnExpandNode.Tag as ProjectsDS.ProjectVersionsRow);
 
                 //is this sync able
-                if (!this.GetReady(tnExpandNode, pvrCurrent))
+                if (!this.ResyncNode(tnExpandNode, pvrCurrent))
                 {
                     this.PopulateTree(tvTreeView, tnExpandNode.Parent, 1);
                     return;
-                }//if (this.GetReady(tnExpandNode, pvrCurrent))
+                }//if (this.ResyncNode(tnExpandNode, pvrCurrent))
 
                 ScriptItemsDS.ScriptItemsDataTable ptdCurrent =
-                    this.mfcMain.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(pvrCurrent.ProjectVersionID);
+                    this.session.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(pvrCurrent.ProjectVersionID);
 
                 foreach (ScriptItemsDS.ScriptItemsRow ptrCurrent in ptdCurrent)
                 {
 
-                    TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                    TreeNode tnChild = this.CreateTreeNode(tnExpandNode,
                                         ptrCurrent);
                     // Scripts recurse regardless of the remaining depth. Script version nodes are
                     // therefore always loaded together with their scripts.
-                    this.PopulateTree(tvTreeView, tnPlan, intDoSubDepth);
+                    this.PopulateTree(tvTreeView, tnChild, intDoSubDepth);
                 }//foreach (ScriptItemsRow ptrCurrent in ptdCurrent)
             }//else if (tnExpandNode.Tag is ProjectVersionsRow)
             else if (tnExpandNode.Tag is ScriptItemsDS.ScriptItemsRow)
@@ -514,20 +195,20 @@ public sealed class TreeBuilder
                 ScriptItemsDS.ScriptItemsRow ptrCurrent = (tnExpandNode.Tag as ScriptItemsDS.ScriptItemsRow);
 
                 //can we find the document on the server
-                if (!this.GetReady(tnExpandNode, ptrCurrent))
+                if (!this.ResyncNode(tnExpandNode, ptrCurrent))
                 {
                     this.PopulateTree(tvTreeView, tnExpandNode.Parent, 1);
                     return;
                 }
 
                 ScriptItemsDS.ScriptVersionsDataTable pvdCurrent =
-                    this.mfcMain.GetRemotingClient().RemoteDataProxy.GetScriptVersionsTable(
+                    this.session.GetRemotingClient().RemoteDataProxy.GetScriptVersionsTable(
                        ptrCurrent.ProjectVersionID,
                     ptrCurrent.ScriptID);
 
                 foreach (ScriptItemsDS.ScriptVersionsRow pvrCurrent in pvdCurrent)
                 {
-                    TreeNode tnPlan = this.CreateTreeNode(tnExpandNode,
+                    TreeNode tnChild = this.CreateTreeNode(tnExpandNode,
                                         pvrCurrent);
                 }//foreach (ScriptVersionsRow pvrCurrent in pvdCurrent)
 
@@ -537,7 +218,7 @@ public sealed class TreeBuilder
                 AuthenticationDS.UsersRow usrCurrent = (tnExpandNode.Tag as AuthenticationDS.UsersRow);
 
                 //is this sync able
-                if (!this.GetReady(tnExpandNode, usrCurrent))
+                if (!this.ResyncNode(tnExpandNode, usrCurrent))
                 {
                     // User nodes have no children, so after a resync only a vanished user causes
                     // the parent to be rebuilt.
@@ -582,7 +263,7 @@ public sealed class TreeBuilder
 
 
 
-        (tnTree as WarehouseTreeNode).Depth = (int)tnTree.TreeView.Tag;
+        (tnTree as WarehouseTreeNode).Generation = (int)tnTree.TreeView.Tag;
         // Image keys are the full type name of the row, so the image list must use these names as
         // keys.
         tnTree.ImageKey = drData.GetType().ToString();
@@ -659,11 +340,11 @@ public sealed class TreeBuilder
     /// generation. It returns false when the row is gone. A node already stamped with the current
     /// generation is trusted without a server call.
     /// </summary>
-    private Boolean GetReady(TreeNode tnParent, DataRow drData)
+    private Boolean ResyncNode(TreeNode tnNode, DataRow drData)
     {
-        //the node was loaded at the current tree depth, nothing to pull from the server
-        if ((tnParent as WarehouseTreeNode).Depth ==
-            (int)tnParent.TreeView.Tag)
+        //the node was loaded in the current tree generation, nothing to pull from the server
+        if ((tnNode as WarehouseTreeNode).Generation ==
+            (int)tnNode.TreeView.Tag)
         {
             //server and client are in sync
             return true;
@@ -674,7 +355,7 @@ public sealed class TreeBuilder
         {
             //re-synchronize the data relations
             ProjectsDS.ProjectsDataTable pdCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetProjectsTable();
+                        this.session.GetRemotingClient().RemoteDataProxy.GetProjectsTable();
 
             ProjectsDS.ProjectsRow prCurrent = pdCurrent.FindByProjectID((drData as ProjectsDS.ProjectsRow).ProjectID);
 
@@ -685,15 +366,15 @@ public sealed class TreeBuilder
             {//reevaluate
                 // The node text and tag are replaced with the fresh row, so later reads see the
                 // server's current values.
-                tnParent.Text = tnParent.Name = prCurrent.ProjectName;
-                tnParent.Tag = prCurrent;
+                tnNode.Text = tnNode.Name = prCurrent.ProjectName;
+                tnNode.Tag = prCurrent;
             }
         }
         else if (drData is ProjectsDS.ProjectVersionsRow)
         {//re-synchronize the data relations
 
             ProjectsDS.ProjectVersionsDataTable pdCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetProjectVersionsTable(
+                        this.session.GetRemotingClient().RemoteDataProxy.GetProjectVersionsTable(
                         (drData as ProjectsDS.ProjectVersionsRow).ProjectID
                         );
 
@@ -704,14 +385,14 @@ public sealed class TreeBuilder
                 return false;
             }
             //reevaluate
-            tnParent.Text = tnParent.Name = pvrCurrent.VersionName;
-            tnParent.Tag = pvrCurrent;
+            tnNode.Text = tnNode.Name = pvrCurrent.VersionName;
+            tnNode.Tag = pvrCurrent;
         }//else if (drData is ProjectVersionsRow)
         else if (drData is ScriptItemsDS.ScriptItemsRow)
         {//re-synchronize the data relations
 
             ScriptItemsDS.ScriptItemsDataTable ptdCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(
+                        this.session.GetRemotingClient().RemoteDataProxy.GetScriptItemsTable(
                         (drData as ScriptItemsDS.ScriptItemsRow).ProjectVersionID
                         );
 
@@ -724,14 +405,14 @@ public sealed class TreeBuilder
             }
 
             //reevaluate
-            tnParent.Text = tnParent.Name = ptrCurrent.ScriptName;
-            tnParent.Tag = ptrCurrent;
+            tnNode.Text = tnNode.Name = ptrCurrent.ScriptName;
+            tnNode.Tag = ptrCurrent;
         }//else if (drData is ScriptItemsRow)
         else if (drData is AuthenticationDS.UsersRow)
         {//re-synchronize the data relations
 
             AuthenticationDS.UsersDataTable udCurrent =
-                        this.mfcMain.GetRemotingClient().RemoteDataProxy.GetUsers();
+                        this.session.GetRemotingClient().RemoteDataProxy.GetUsers();
 
             AuthenticationDS.UsersRow ucCurrent = udCurrent.FindByUserID((drData as AuthenticationDS.UsersRow).UserID);
 
@@ -741,15 +422,15 @@ public sealed class TreeBuilder
             }
 
             //reevaluate
-            tnParent.Text = tnParent.Name = ucCurrent.UserName;
-            tnParent.Tag = ucCurrent;
+            tnNode.Text = tnNode.Name = ucCurrent.UserName;
+            tnNode.Tag = ucCurrent;
         }//else if (drData is UsersRow)
 
-        (tnParent as WarehouseTreeNode).Depth =
-            (int)tnParent.TreeView.Tag;
+        (tnNode as WarehouseTreeNode).Generation =
+            (int)tnNode.TreeView.Tag;
 
         return true;
-    }//private Boolean GetReady(TreeNode tnParent, DataRow drData)
+    }//private Boolean ResyncNode(TreeNode tnNode, DataRow drData)
 
     #region Context Menu
     /// <summary>
@@ -785,16 +466,16 @@ public sealed class TreeBuilder
                 if ((tnTree.Tag as PlaceHolderDS.FolderRow).Name == "Projects")
                 {
                     //should this node be shown
-                    if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.OWNER))
+                    if (this.session.GetAccessRights().CanAccess(AccessLevel.OWNER))
                     {
-                        rmContext.Items.Add("New Project", null, frmParent.OnPropertiesClick);
+                        rmContext.Items.Add("New Project", null, frmParent.OnAddChildClick);
                     }
                 }
                 else if ((tnTree.Tag as PlaceHolderDS.FolderRow).Name == "Users")
                 {
-                    if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.ADMIN))
+                    if (this.session.GetAccessRights().CanAccess(AccessLevel.ADMIN))
                     {
-                        rmContext.Items.Add("New User", null, frmParent.OnPropertiesClick);
+                        rmContext.Items.Add("New User", null, frmParent.OnAddChildClick);
                     }
                 }
             }
@@ -802,29 +483,29 @@ public sealed class TreeBuilder
             {
                 //add a project version
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.MANAGE))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.MANAGE))
                 {
-                    rmContext.Items.Add("New Project Version", null, frmParent.OnPropertiesClick);
+                    rmContext.Items.Add("New Project Version", null, frmParent.OnAddChildClick);
                 }
 
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.OWNER))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.OWNER))
                 {
-                    rmContext.Items.Add("Rename Project", null, frmParent.OnAddClick);
+                    rmContext.Items.Add("Rename Project", null, frmParent.OnEditClick);
                 }
 
             }
             else if (tnTree.Tag is ProjectsDS.ProjectVersionsRow)
             {
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.EDIT))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.EDIT))
                 {
-                    rmContext.Items.Add("New Script", null, frmParent.OnPropertiesClick);
+                    rmContext.Items.Add("New Script", null, frmParent.OnAddChildClick);
                 }
 
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.MANAGE))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.MANAGE))
                 {
-                    rmContext.Items.Add("Rename Version", null, frmParent.OnAddClick);
+                    rmContext.Items.Add("Rename Version", null, frmParent.OnEditClick);
                 }
 
                 // The separator divides the edit actions from the version actions, which every
@@ -832,27 +513,27 @@ public sealed class TreeBuilder
                 rmContext.Items.Add("-");
 
                 rmContext.Items.Add("Make Active", null,
-                            frmParent.OnVersionDetailsClick);
+                            frmParent.OnRunScriptsClick);
 
-                rmContext.Items.Add("Run Scripts", null, frmParent.OnVersionHistoryClick);
+                rmContext.Items.Add("Run Scripts", null, frmParent.OnRunHistoryClick);
 
             }
             else if (tnTree.Tag is ScriptItemsDS.ScriptItemsRow)
             {
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.EDIT))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.EDIT))
                 {
-                    rmContext.Items.Add("Rename Script", null, frmParent.OnAddClick);
+                    rmContext.Items.Add("Rename Script", null, frmParent.OnEditClick);
                 }
 
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.EDIT))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.EDIT))
                 {
 
                     rmContext.Items.Add("Edit Script Code", null,
-                                frmParent.OnScriptViewClick);
+                                frmParent.OnInsertScriptBeforeClick);
 
                     rmContext.Items.Add("Delete Script Code", null,
-                                frmParent.OnScriptEditClick);
+                                frmParent.OnInsertScriptAfterClick);
                 }                
             }
             else if (tnTree.Tag is ScriptItemsDS.ScriptVersionsRow)
@@ -862,9 +543,9 @@ public sealed class TreeBuilder
             else if (tnTree.Tag is AuthenticationDS.UsersRow)
             {
                 //should this node be shown
-                if (this.mfcMain.GetAccessRights().CanAccess(AccessLevel.ADMIN))
+                if (this.session.GetAccessRights().CanAccess(AccessLevel.ADMIN))
                 {
-                    rmContext.Items.Add("Edit User", null, frmParent.OnAddClick);
+                    rmContext.Items.Add("Edit User", null, frmParent.OnEditClick);
                 }
             }
 
@@ -872,7 +553,7 @@ public sealed class TreeBuilder
             // Every node ends with a Properties item, whatever its type or the user's role.
             rmContext.Items.Add("-");
             rmContext.Items.Add("Properties", null,
-                frmParent.OnSelectClick);
+                frmParent.OnRefreshClick);
         }
 
         return rmContext;
